@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class EnableOnPlatforms : MonoBehaviour 
+{
+	public bool m_enableOnAndroid = true;
+	public bool m_enableOnIOS = true;
+
+	private bool m_shouldBeEnabled = true;
+
+	void Awake()
+	{
+		m_shouldBeEnabled = m_enableOnAndroid;
+	}
+
+	void OnEnable()
+	{
+		// Turned off on enable and again each frame, so re-activating it does not last.
+		if(!m_shouldBeEnabled)
+		{
+			gameObject.SetActive(false);
+		}
+	}
+
+	void Update()
+	{
+		if(!m_shouldBeEnabled)
+		{
+			gameObject.SetActive(false);
+		}
+	}
+}

@@ -1,0 +1,50 @@
+using System.Collections;
+
+/// <summary>
+/// Moves a local building to new coordinates; the constructor takes lat before lon, the reverse of
+/// the fields.
+/// </summary>
+public class SetBuildingPositionLogic : TransactionLogic
+{
+    private BuildingInstance m_instance;
+    private float m_lon;
+    private float m_lat;
+
+  public SetBuildingPositionLogic (BuildingInstance instance, float lat, float lon) : 
+    base (TransactionLogic.eProperties.ORDER_DEPENDENT)
+  {
+    Assert.Test (instance.IsLocalPlayer (), "Building not local");
+    this.m_instance = instance;
+    this.m_lon = lon;
+    this.m_lat = lat;
+  }
+
+  public override string GetHandlerID ()
+  {
+    return "setBuildingPosition";
+  }
+
+  protected override void GetData (Hashtable ht)
+  {
+    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
+    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
+    ht ["instID"] = (object) this.m_instance.ID;
+    ht ["lon"] = (object) this.m_lon;
+    ht ["lat"] = (object) this.m_lat;
+    ht ["defID"] = (object) this.m_instance.m_defID;
+  }
+
+  /// <summary>
+  /// Coordinates change locally only when the transaction applies, not at construction.
+  /// </summary>
+  protected override void Apply ()
+  {
+    this.m_instance.m_coords.Longitude = this.m_lon;
+    this.m_instance.m_coords.Latitude = this.m_lat;
+  }
+
+  protected override bool HandleResponse (string json)
+  {
+    return true;
+  }
+}

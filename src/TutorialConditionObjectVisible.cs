@@ -1,0 +1,32 @@
+using UnityEngine;
+
+/// <summary>
+/// Met when the named child of the screen is active in the hierarchy and not scaled to zero, which
+/// covers children hidden by scale alone.
+/// </summary>
+public class TutorialConditionObjectVisible : TutorialCondition
+{
+	private string m_screenName;
+
+	private string m_childName;
+
+	public TutorialConditionObjectVisible(string screen, string child)
+	{
+		m_screenName = screen;
+		m_childName = child;
+	}
+
+	public override bool IsMet()
+	{
+		Transform transform = FEScreenManager.Instance().FindScreen(m_screenName).transform;
+		if ((bool)transform)
+		{
+			Transform transform2 = GameObjectUtils.FindChildTransform(transform, m_childName);
+			if ((bool)transform2)
+			{
+				return transform2.gameObject.activeInHierarchy && transform2.lossyScale != Vector3.zero;
+			}
+		}
+		return false;
+	}
+}
