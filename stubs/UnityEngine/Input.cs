@@ -1,0 +1,48 @@
+// Stand-in for the Unity engine's Input: a headless player has no touches, mouse or keys, so nothing is ever pressed.
+using System;
+
+namespace UnityEngine
+{
+	public enum TouchPhase
+	{
+		Began,
+		Moved,
+		Stationary,
+		Ended,
+		Canceled
+	}
+
+	public enum KeyCode
+	{
+		Tab = 9,
+		Escape = 27,
+		Plus = 43,
+		Minus = 45,
+		A = 97,
+		P = 112,
+		R = 114,
+		KeypadMinus = 269,
+		KeypadPlus = 270
+	}
+
+	public struct Touch
+	{
+		public TouchPhase phase { get; set; }
+	}
+
+	public static class Input
+	{
+		public static int touchCount { get { return 0; } }
+		public static string inputString { get { return ""; } }
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
+
+		public static Touch GetTouch(int index)
+		{
+			throw new ArgumentException("Index out of bounds.");
+		}
+
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return false; }
+	}
+}
