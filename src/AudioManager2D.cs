@@ -279,7 +279,7 @@ class AudioManager2D : MonoBehaviour
 
 	/** Create a proxy and attempt to play something. Someone else is worrying about total survey, so if you're going to hit the limit on simultaneous play back, you need to have a big score with this sound before you get anything back (well, presuming all the proxys are available). 
 */
-	public int CreateSource(string clipID, Transform target, bool looped)
+	public int CreateSource(string clipID, Transform target = null, bool looped = false)
 	{
 		Clip clip;
 		if(m_idToClip.TryGetValue(clipID, out clip))

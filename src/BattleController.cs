@@ -991,7 +991,7 @@ public class BattleController : MonoBehaviour
 
 				// End the recording instead of faking some end battle conditions because we could end up wanting to
 				// replay the following attacks.  Simpler to just nuke this aborted attack
-				ReplayManager.Instance().StopRecording(GetTimeElapsed(), savedRecording:false);
+				ReplayManager.Instance().StopRecording(GetTimeElapsed(), upload:false);
 
 				SetBattleFinished();
 				PlayerData.GetAchievements().RestorePreBattleStats();

@@ -69,6 +69,8 @@ public class BattleTarget : TrackedActiveObject<BattleTarget>
 		Blockade,
 		Turret,
 		Construction,
+		None,
+		Wall,
 	};
 
 	// The type of armour this object has
@@ -78,5 +80,6 @@ public class BattleTarget : TrackedActiveObject<BattleTarget>
 		Artillery,
 		Scout,
 		Building,
+		Heavy,
 	}
 }

@@ -44,7 +44,7 @@ public class ConstructionTanksScreen : MonoBehaviour
         public bool baseUpgrade;
     }
 
-    public static void Show(FreeTankCallback callbackIfTankFreed)
+    public static void Show(FreeTankCallback callbackIfTankFreed = null)
     {
         ConstructionTanksScreen constructionTankScreen = FEScreenManager.Instance().FindScreenComponent<ConstructionTanksScreen>("ConstructionTanks");
         constructionTankScreen.Init(callbackIfTankFreed);

@@ -44,7 +44,7 @@ public class GameParams : MonoBehaviour
         Hashtable outter = new Hashtable(2);
         outter["data"] = paramsHashtable;
         outter["encrypted"] = encrypted;
-        outter["version"] = encrypted.GetHashCode();
+        outter["version"] = (int)FNV1a_32.GetHash(encrypted);
 
         return MiniJSON.JsonEncode(outter);
     }
@@ -58,7 +58,7 @@ public class GameParams : MonoBehaviour
         HashTableReader reader = new HashTableReader( json );
         Serialise(reader);
 
-        return encrypted.GetHashCode();
+        return (int)FNV1a_32.GetHash(encrypted);
     }
 
 	

@@ -42,7 +42,7 @@ public class GameTweaks : MonoBehaviour
         Hashtable outter = new Hashtable(2);
         outter["data"] = paramsHashtable;
         outter["encrypted"] = encrypted;
-        outter["version"] = encrypted.GetHashCode();
+        outter["version"] = (int)FNV1a_32.GetHash(encrypted);
 
         return MiniJSON.JsonEncode(outter);
     }
@@ -56,7 +56,7 @@ public class GameTweaks : MonoBehaviour
         HashTableReader reader = new HashTableReader( json );
         Serialise(reader);
 
-        return encrypted.GetHashCode();
+        return (int)FNV1a_32.GetHash(encrypted);
     }
 
 	

@@ -25,7 +25,8 @@ public class MapPOI
         HOTEL, 
         SPORT_LEISURE, 
         STADIUM, 
-        NUM_TYPES
+        NUM_TYPES,
+        EventVenue
     };
     
     public string 	id = string.Empty;

@@ -236,14 +236,14 @@ public class MapTilePOI : MapTileData
 				Hashtable coordDesc = poiDesc["location"] as Hashtable;
 				poi.coord = new MapCoord((float)(double)coordDesc["latitude"], (float)(double)coordDesc["longitude"]);
 				poi.name = poiDesc["name"] as string;
-				poi.kind = MapPOI.eType.EventVenue;
+				poi.kind = (byte)MapPOI.eType.EventVenue;
 				poi.id = poiDesc["token"] as string;
 			}
 			else
 			{
 				poi.coord = new MapCoord((float)(double)poiDesc["lat"], (float)(double)poiDesc["lon"]);
 				poi.name = poiDesc["name"] as string;
-				poi.kind = (MapPOI.eType)(byte)(double)poiDesc["kind"];
+				poi.kind = (byte)(double)poiDesc["kind"];
 				poi.id = ((double)poiDesc["id"]).ToString();
 			}
 
@@ -281,7 +281,7 @@ public class MapTilePOI : MapTileData
 
 					poi.coord = new MapCoord(lat, lon);
 					poi.name = reader.ReadString();
-					poi.kind = (MapPOI.eType)reader.ReadByte();
+					poi.kind = reader.ReadByte();
 					
 
 					Assert.Test(!m_pois.ContainsKey(poi.id), "Duplicate poi read from disk");

@@ -189,7 +189,7 @@ internal class MusicManager : MonoBehaviour
         return MusicManager.g_instance;
     }
 
-    public void TransitionMusic(string clipID, float fadeOutTime, float fadeInTime)
+    public void TransitionMusic(string clipID, float fadeOutTime = 0f, float fadeInTime = 0f)
     {
         // Asking for the track that is already playing leaves it untouched.
         if (clipID == this.m_playingClip.m_id)

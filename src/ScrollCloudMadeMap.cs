@@ -27,7 +27,7 @@ public class ScrollCloudMadeMap : MonoBehaviour
 	private void OnTransitionToScreenStarted()
 	{
 		MapController.Instance().SetZoomExtents(m_minZoom, m_maxZoom);
-		TileManager.Instance().SetTileRendering(enable: true);
+		TileManager.Instance().SetTileRendering(enabled: true);
 		SetMapCentre(m_startCoords);
 		SetZoom(m_startZoom);
 		// The keyframe must be set before measuring, as the centring below uses the camera's final
@@ -65,7 +65,7 @@ public class ScrollCloudMadeMap : MonoBehaviour
 
 	private void SetZoom(float zoom)
 	{
-		MapController.Instance().SetZoom(zoom, respond: true);
+		MapController.Instance().SetZoom(zoom, refreshAll: true);
 	}
 
 	private void OnZoom(float zoom)
@@ -75,6 +75,6 @@ public class ScrollCloudMadeMap : MonoBehaviour
 		// to the controller's limits.
 		num += zoom / 100f;
 		num = Mathf.Clamp(num, MapController.Instance().MinZoom(), MapController.Instance().MaxZoom());
-		MapController.Instance().SetZoom(num, respond: false);
+		MapController.Instance().SetZoom(num, refreshAll: false);
 	}
 }

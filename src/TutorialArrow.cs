@@ -16,7 +16,9 @@ public class TutorialArrow
 
 		SALVAGE,
 
-		FARMING_UI
+		FARMING_UI,
+
+		NONE
 	}
 
 	private string m_screenName;

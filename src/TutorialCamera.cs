@@ -59,8 +59,8 @@ public class TutorialCamera
 		else if (m_type == eType.EMPTY_GARRISON)
 		{
 			// Takes the first garrison with no defending tanks; if none exists no pan happens.
-			List<GarrisonMapObject> instances = TrackedObject<GarrisonMapObject>.GetInstances();
-			using (List<GarrisonMapObject>.Enumerator enumerator = instances.GetEnumerator())
+			IList<GarrisonMapObject> instances = TrackedObject<GarrisonMapObject>.GetInstances();
+			using (IEnumerator<GarrisonMapObject> enumerator = instances.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{

@@ -234,7 +234,7 @@ public class ViewBaseScreen : MonoBehaviour
 		// set road name
 		if (roadAttachedTo != null)
 		{
-			string streetName = roadAttachedTo.m_streetA.GetStreetName(roadAttachedTo.m_streetB);
+			string streetName = roadAttachedTo.a.GetStreetName(roadAttachedTo.b);
 			// A connection without a street name shows the localized footpath text in its place.
 			m_contextMenuRoadLabel.text = (streetName != string.Empty) ? streetName : Localization.Get("TEXT_Public_Footpath");
 		}

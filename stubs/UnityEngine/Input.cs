@@ -30,8 +30,41 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 	}
 
+	public enum LocationServiceStatus
+	{
+		Stopped,
+		Initializing,
+		Running,
+		Failed
+	}
+
+	public struct LocationInfo
+	{
+		public float latitude { get; set; }
+		public float longitude { get; set; }
+	}
+
+	// A desktop has no location device: the service is off and never gets a fix.
+	public class LocationService
+	{
+		public bool isEnabledByUser { get { return false; } }
+		public LocationServiceStatus status { get; private set; }
+		public LocationInfo lastData { get { return new LocationInfo(); } }
+
+		public void Start()
+		{
+			status = LocationServiceStatus.Failed;
+		}
+
+		public void Stop()
+		{
+			status = LocationServiceStatus.Stopped;
+		}
+	}
+
 	public static class Input
 	{
+		public static LocationService location { get; } = new LocationService();
 		public static int touchCount { get { return 0; } }
 		public static string inputString { get { return ""; } }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }

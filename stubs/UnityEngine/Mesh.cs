@@ -82,6 +82,17 @@ namespace UnityEngine
 			return (T[])value.Clone();
 		}
 
+		// Only submesh 0 is kept: it is the whole triangle list.
+		public int[] GetTriangles(int submesh)
+		{
+			if (submesh != 0)
+			{
+				Debug.LogError("Failed getting triangles. Submesh index is out of bounds.");
+				return new int[0];
+			}
+			return (int[])m_triangles.Clone();
+		}
+
 		public Bounds bounds { get { return m_bounds; } }
 
 		internal Mesh Copy()

@@ -4,6 +4,10 @@ using Xunit;
 // The engine stand-in is one world per process, so tests take turns.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+namespace Game.Tests;
+
+using Assert = Xunit.Assert;
+
 // The road geometry that battles and base placement rest on.
 public class NavPointUtilsTests
 {

@@ -3,6 +3,10 @@ using System.IO;
 using System.Xml.Serialization;
 using Xunit;
 
+namespace Game.Tests;
+
+using Assert = Xunit.Assert;
+
 // The map's road vectors arrive as OSM XML read through these classes.
 public class OsmTests
 {

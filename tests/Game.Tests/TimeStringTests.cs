@@ -1,5 +1,9 @@
 using Xunit;
 
+namespace Game.Tests;
+
+using Assert = Xunit.Assert;
+
 // Timers across the game show at most two units, largest first.
 public class TimeStringTests
 {

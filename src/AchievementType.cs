@@ -1,0 +1,27 @@
+// One entry per achievement, each with up to AchievementParams.ACHIEVEMENT_LEVELS levels (AchievementId).
+public enum AchievementType
+{
+	upgradeBaseToLevelX,
+	increaseUnitLimitToX,
+	buildEachTurret,
+	buildXRoadblocks,
+	buildXConsumables,
+	farmXOil,
+	farmXMetal,
+	buildXUnits,
+	buyABuilderTank,
+	haveXPowerupsActive,
+	completeXUnitUpgrades,
+	destroyXBases,
+	destroyXBuildings,
+	destroyXUnits,
+	win3StarsXTimes,
+	defendXTimes,
+	lootXOil,
+	lootXMetal,
+	retaliateAgainstXUniqueRivals,
+	defeatXLeaderboardPlayers,
+	useXAirstrikes,
+	destroyXArtilleryWithScouts,
+	destroyXDefencesWithArtillery,
+}

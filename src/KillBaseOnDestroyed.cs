@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class KillBaseOnDestroyed : MonoBehaviour
+{
+	private void OnDestroyInBattle()
+	{
+		BattleController.Instance().OnBaseDestroyed(this);
+	}
+}

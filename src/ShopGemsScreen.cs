@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// The "ShopGems" screen: one button per gem pack (GemsPackIAP below it); only the packs the store
+// offers are shown, or with saleOnly only those of them on sale now.
+public class ShopGemsScreen : MonoBehaviour
+{
+	private List<string> m_availableProducts = new List<string>();
+	private bool m_saleOnly;
+
+	// Called before the screen is entered, with the product IDs the store can sell.
+	public void Init(List<string> availableProducts, bool saleOnly)
+	{
+		m_availableProducts = availableProducts ?? new List<string>();
+		m_saleOnly = saleOnly;
+	}
+
+	private void OnTransitionToScreenStarted()
+	{
+		IAPParams iapParams = SegmentParams.Instance().m_iapParams;
+		foreach (GemsPackIAP pack in GetComponentsInChildren<GemsPackIAP>(true))
+		{
+			bool shown = m_availableProducts.Contains(pack.m_productId);
+			if (m_saleOnly)
+			{
+				shown = shown && iapParams.IsSaleActive() && iapParams.IsSaleItem(pack.m_productId);
+			}
+			pack.gameObject.SetActive(shown);
+		}
+	}
+
+	private void OnBackButton()
+	{
+		FEScreenManager.Instance().PopScreen();
+	}
+}

@@ -1,0 +1,4 @@
+// BattleController imports this namespace but uses nothing from it at present.
+namespace TanksLSConstants
+{
+}

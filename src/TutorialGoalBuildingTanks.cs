@@ -1,0 +1,28 @@
+/// <summary>
+/// Counts the units in production over all the player's factories. With isBuilding true it is
+/// reached at numTanks or more, with false once fewer than numTanks are left in production.
+/// </summary>
+public class TutorialGoalBuildingTanks : TutorialGoal
+{
+	private int m_numTanks;
+	private bool m_isBuilding;
+
+	public TutorialGoalBuildingTanks(int numTanks, bool isBuilding)
+	{
+		m_numTanks = numTanks;
+		m_isBuilding = isBuilding;
+	}
+
+	public override bool IsComplete()
+	{
+		int num = 0;
+		foreach (TankFactoryInstance factory in PlayerData.GetBuildingInventory().m_tankFactories)
+		{
+			if (factory.IsBuilding())
+			{
+				num += factory.GetNumTanksBuilding();
+			}
+		}
+		return (num >= m_numTanks) == m_isBuilding;
+	}
+}

@@ -1,0 +1,20 @@
+// Building kinds; building definition IDs start with these names (e.g. "FARM_METAL_LV0", "GARRISON_LV2").
+public enum eBuildingType
+{
+	FARM,
+	SILO,
+	TANK_FACTORY,
+	GARRISON,
+	POWERUP_LAB,
+	RESEARCH_LAB,
+	DECORATION,
+	MINE,
+	HAMMER,
+	ROADBLOCK,
+	SPIKES,
+	ANTI_TANK_TOWER,
+	ANTI_SCOUT_TOWER,
+	ANTI_ARTILLERY_TOWER,
+	ANTI_AIR_TOWER,
+	NUM
+}

@@ -1,0 +1,12 @@
+public enum ePowerupType
+{
+	ARMOUR,
+	STRENGTH,
+	TANK_SPEED,
+	TANK_BUILD,
+	METAL_FARM,
+	OIL_FARM,
+	SHIELD,
+	IMMUNITY,
+	NUM
+}
