@@ -3,8 +3,40 @@ using UnityEngine;
 
 public static class Program
 {
+	// With no input device, the command line can tap one of LoginStartScreen's buttons:
+	// create NAME PASSWORD, login NAME PASSWORD, recover NAME EMAIL, reset NAME PASSWORD NEWPASSWORD.
 	public static void Main(string[] args)
 	{
+		GameHost.Register();
+		GameHost.Boot();
+		if (args.Length >= 3)
+		{
+			new GameObject("LoginTap").AddComponent<LoginTap>().m_args = args;
+		}
 		PlayerLoop.Run(1f / 30f);
+	}
+}
+
+// Stand-in for the user's tap on a LoginStartScreen button: types the inputs and sends the button's message once the screen is up.
+public class LoginTap : MonoBehaviour
+{
+	public string[] m_args;
+
+	private void Update()
+	{
+		FEScreenManager screens = FEScreenManager.Instance();
+		if (screens == null || screens.IsTransitioning() || !screens.IsAtScreen("LoginStartScreen"))
+		{
+			return;
+		}
+		LoginStartScreen screen = screens.FindScreenComponent<LoginStartScreen>("LoginStartScreen");
+		screen.m_playerName = m_args[1];
+		screen.m_password = m_args[0] == "recover" ? string.Empty : m_args[2];
+		screen.m_email = m_args[0] == "recover" ? m_args[2] : string.Empty;
+		screen.m_newPassword = m_args.Length > 3 ? m_args[3] : string.Empty;
+		string button = m_args[0] == "create" ? "OnCreateAccountClicked" : m_args[0] == "recover" ? "OnRecoverPasswordClicked" : m_args[0] == "reset" ? "OnResetPasswordClicked" : "OnLoginClicked";
+		Debug.Log("LoginStartScreen: " + button + " for " + m_args[1]);
+		screen.gameObject.SendMessage(button);
+		Destroy(this);
 	}
 }

@@ -36,6 +36,11 @@ public class MapServices : MonoBehaviour
 	{
 		g_instance = this;
 		m_services.Clear();
+		// Away from production the tiles come from the map service GetMapURL names.
+		if(!BuildSettings.UseProductionServers())
+		{
+			m_services.Add(new Service("GameMap", GetMapURL() + "tiles/{0}/{1}/{2}.png"));
+		}
 		// The list order sets the service indices used by SetService and GetService, and the disk
 		// cache folder comes from the service name.
 		m_services.Add(new Service("Cloudmade_Map", "http://c.ctile.cloudmade.com/" + m_apiKey + "/" + m_mapStyle + "@2x/" + m_tileResolution + "/{0}/{1}/{2}.png" + "?token=" + "YOUR_CLOUDMADE_TOKEN"));
@@ -76,8 +81,23 @@ public class MapServices : MonoBehaviour
 		return m_services[m_currentService].url;
 	}
 
+	// The map service address: the setting GAME_MAP_URL, by default this machine.
+	public static string GetMapURL()
+	{
+		string url = System.Environment.GetEnvironmentVariable("GAME_MAP_URL");
+		if(string.IsNullOrEmpty(url))
+		{
+			url = "http://127.0.0.1:8520/";
+		}
+		return url.EndsWith("/") ? url : url + "/";
+	}
+
 	public string GetWaysUrl()
 	{
+		if(!BuildSettings.UseProductionServers())
+		{
+			return GetMapURL() + "xapi?highway={TYPES}&bbox={MINLON},{MINLAT},{MAXLON},{MAXLAT}";
+		}
 		return "http://open.mapquestapi.com/xapi/api/0.6/way[highway={TYPES}][bbox={MINLON},{MINLAT},{MAXLON},{MAXLAT}]";
 	}
 

@@ -10,7 +10,7 @@ using System.Threading;
 
 // Answers one transaction: reads the request's data (and the player its authToken names, for
 // handlers that need one) and returns the reply's data; typed responses go into responses.
-internal delegate Hashtable Handler(Hashtable data, ServerPlayer player, ArrayList responses);
+internal delegate object Handler(Hashtable data, ServerPlayer player, ArrayList responses);
 
 // A transaction turned down: the reply's result, sent with this HTTP status.
 internal class Refusal : Exception
@@ -41,13 +41,15 @@ public class GameServer
 	private Dictionary<string, Entry> m_handlers = new Dictionary<string, Entry>();
 	private PlayerStore m_players;
 	private ParamFiles m_params;
+	private MapService m_map;
+	private Replays m_replays;
 
 	// keepState false keeps the players in memory only; otherwise they live in state/players.json.
 	public GameServer(int port, string dataDir, bool keepState = true)
 	{
 		m_port = port;
 		m_players = new PlayerStore(keepState ? Path.Combine(dataDir, "state", "players.json") : null, Path.Combine(dataDir, "newplayer.json"));
-		m_params = new ParamFiles(Path.Combine(dataDir, "params"));
+		m_params = new ParamFiles(Path.Combine(dataDir, "params"), keepState ? Path.Combine(dataDir, "state", "params") : null);
 
 		Accounts accounts = new Accounts(m_players, m_params);
 		Register("login", false, accounts.Login);
@@ -55,6 +57,65 @@ public class GameServer
 		Register("recoverPassword", false, accounts.RecoverPassword);
 		Register("resetPassword", true, accounts.ResetPassword);
 		Register("getParamFiles", true, m_params.GetParamFiles);
+
+		ParamDefs defs = new ParamDefs(Path.Combine(dataDir, "params"));
+		Bases bases = new Bases(m_players, defs, m_params, Path.Combine(dataDir, "newbase.json"));
+		Register("createBase", true, bases.CreateBase);
+		Register("checkDamageState", true, bases.CheckDamageState);
+		Register("startConstruction", true, bases.StartConstruction);
+		Register("finishConstruction", true, bases.FinishConstruction);
+		Register("instantFinishConstruction", true, bases.InstantFinishConstruction);
+		Register("setBuildingPosition", true, bases.SetBuildingPosition);
+		Register("startBuildingUpgrade", true, bases.StartBuildingUpgrade);
+		Register("finishBuildingUpgrade", true, bases.FinishBuildingUpgrade);
+		Register("instantFinishBuildingUpgrade", true, bases.InstantFinishBuildingUpgrade);
+		Register("startBaseUpgrade", true, bases.StartBaseUpgrade);
+		Register("instantFinishBaseUpgrade", true, bases.InstantFinishBaseUpgrade);
+		BaseActions actions = new BaseActions(defs);
+		Register("claimLevelUp", true, actions.ClaimLevelUp);
+		Register("collectFarm", true, actions.CollectFarm);
+		Register("setTutorialFarmTime", true, actions.SetTutorialFarmTime);
+		Register("buildTank", true, actions.BuildTank);
+		Register("collectTank", true, actions.CollectTank);
+		Register("instantCollectTank", true, actions.InstantCollectTank);
+		Register("cancelBuildingTanks", true, actions.CancelBuildingTanks);
+		Register("setGarrisonSpawnType", true, actions.SetGarrisonSpawnType);
+		Register("startVehicleResearch", true, actions.StartVehicleResearch);
+		Register("collectVehicleResearch", true, actions.CollectVehicleResearch);
+		Register("instantCollectVehicleResearch", true, actions.InstantCollectVehicleResearch);
+		Register("buyPowerup", true, actions.BuyPowerup);
+		Register("cancelPowerup", true, actions.CancelPowerup);
+		Register("boostPowerupLevel", true, actions.BoostPowerupLevel);
+		Register("boostPowerupTime", true, actions.BoostPowerupTime);
+		Register("buyBuilderTank", true, actions.BuyBuilderTank);
+		Register("repairBaseDamage", true, actions.RepairBaseDamage);
+		Register("claimSalvage", true, actions.ClaimSalvage);
+		Register("setTutorialStep", true, actions.SetTutorialStep);
+
+		m_map = new MapService(Path.Combine(dataDir, "map"));
+		Pois pois = new Pois(m_map.m_extract, m_players, keepState ? Path.Combine(dataDir, "state", "pois.json") : null);
+		Register("getLocalPOIStates", false, pois.GetLocalPOIStates);
+		Register("getLocalPOIList", false, pois.GetLocalPOIList);
+		Register("getLocalBaseList", false, pois.GetLocalBaseList);
+		Register("getOpponentsInArea", false, pois.GetOpponentsInArea);
+		Register("createPOILogic", false, pois.CreatePOI);
+		Travel travel = new Travel(Path.Combine(dataDir, "map", "cities.json"), m_players);
+		Register("getTravelData", true, travel.GetTravelData);
+		Register("buyTravelTicket", true, travel.BuyTravelTicket);
+
+		Battles battles = new Battles(m_players, pois, dataDir);
+		Register("getAttackData", true, battles.GetAttackData);
+		Register("getQuickMatchOpponent", true, battles.GetQuickMatchOpponent);
+		Register("getRegionEventQuickMatch", true, battles.GetRegionEventQuickMatch);
+		Register("getTutorialBot", true, battles.GetTutorialBot);
+		Register("getPOIAttackData", true, battles.GetPOIAttackData);
+		Register("getRivalData", true, battles.GetRivalData);
+		Register("startBattle", true, battles.StartBattle);
+		Register("startAIBattle", true, battles.StartAIBattle);
+		Register("destroyTanks", true, battles.DestroyTanks);
+		Register("finishBattle", true, battles.FinishBattle);
+		Register("cancelBattle", true, battles.CancelBattle);
+		m_replays = new Replays(keepState ? Path.Combine(dataDir, "state", "replays") : null);
 	}
 
 	private void Register(string id, bool needsPlayer, Handler handler)
@@ -135,6 +196,16 @@ public class GameServer
 		{
 			HttpListenerRequest request = context.Request;
 			string path = request.Url.AbsolutePath;
+			if (request.HttpMethod == "GET" && m_map.Answer(context))
+			{
+				return;
+			}
+			if (path.StartsWith("/replays/"))
+			{
+				int replayStatus = m_replays.Serve(context, path.Substring(9));
+				Console.WriteLine(Stamp() + request.HttpMethod + " " + path + " -> " + replayStatus);
+				return;
+			}
 			int status = 200;
 			string text;
 			if (request.HttpMethod == "GET" && path == "/ping")

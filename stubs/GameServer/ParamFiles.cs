@@ -19,12 +19,15 @@ internal class ParamFiles
 	};
 
 	private string m_dir;
+	private string m_cipherDir;		// null: the encrypted texts are kept in memory only
 	private Hashtable[] m_envelopes = new Hashtable[FILES.GetLength(0)];
 	private DateTime[] m_stamps = new DateTime[FILES.GetLength(0)];
+	private string[] m_keys = new string[FILES.GetLength(0)];
 
-	public ParamFiles(string dir)
+	public ParamFiles(string dir, string cipherDir)
 	{
 		m_dir = dir;
+		m_cipherDir = cipherDir;
 		for (int i = 0; i < m_envelopes.Length; i++)
 		{
 			GetEnvelope(i);
@@ -65,12 +68,34 @@ internal class ParamFiles
 			{
 				throw new InvalidDataException(path + " is not a JSON object");
 			}
+			// The cipher takes a fresh IV each time and the client's version is a hash of the encrypted
+			// text, so a file is encrypted once per content and that text is kept across restarts.
+			string key = Convert.ToHexString(SHA256.HashData(bytes));
+			string cipherFile = (m_cipherDir != null) ? Path.Combine(m_cipherDir, FILES[i, 2] + "." + key) : null;
+			string encrypted;
+			if (key == m_keys[i])
+			{
+				encrypted = (string)m_envelopes[i]["encrypted"];
+			}
+			else if (cipherFile != null && File.Exists(cipherFile))
+			{
+				encrypted = File.ReadAllText(cipherFile);
+			}
+			else
+			{
+				encrypted = Encryption.Instance().Encrypt(MiniJSON.JsonEncode(payload));
+				if (cipherFile != null)
+				{
+					Directory.CreateDirectory(m_cipherDir);
+					File.WriteAllText(cipherFile, encrypted);
+				}
+			}
 			Hashtable envelope = new Hashtable();
 			envelope["data"] = payload;
-			envelope["encrypted"] = Encryption.Instance().Encrypt(MiniJSON.JsonEncode(payload));
-			// A hash of the bytes, so the version stays the same across restarts until the file changes.
-			envelope["version"] = BitConverter.ToInt32(SHA256.HashData(bytes), 0) & int.MaxValue;
+			envelope["encrypted"] = encrypted;
+			envelope["version"] = (int)FNV1a_32.GetHash(encrypted);
 			m_envelopes[i] = envelope;
+			m_keys[i] = key;
 			m_stamps[i] = stamp;
 		}
 		return m_envelopes[i];

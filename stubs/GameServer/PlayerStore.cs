@@ -30,6 +30,11 @@ internal class PlayerStore
 		}
 	}
 
+	public IEnumerable<ServerPlayer> All()
+	{
+		return m_players;
+	}
+
 	public ServerPlayer FindByID(string playerID)
 	{
 		return string.IsNullOrEmpty(playerID) ? null : m_players.Find(a => a.m_playerID == playerID);
