@@ -36,7 +36,8 @@ public abstract class GameRun : IDisposable
 		m_server.Stop();
 		PlayerLoop.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-		Directory.Delete(m_dir, true);
+		if (Directory.Exists(m_dir))
+			Directory.Delete(m_dir, true);
 	}
 
 	protected static string ServerData([CallerFilePath] string here = "")
