@@ -2,7 +2,7 @@
 using System;
 using UnityEngine;
 
-public static class GameHost
+public static partial class GameHost
 {
 	public static void Register()
 	{
@@ -10,6 +10,10 @@ public static class GameHost
 		PlayerLoop.RegisterPrefab("Prefabs/GameManagement", Prefab("GameManagement", typeof(ServerController), typeof(ServerTransactionController), typeof(GameStateController), typeof(TimeSequencer), typeof(TutorialController)));
 		PlayerLoop.RegisterPrefab("Prefabs/GameData", Prefab("GameData", typeof(TankStore), typeof(BuildingStore), typeof(GameParams), typeof(SegmentParams), typeof(GameTweaks), typeof(GameData)));
 		PlayerLoop.RegisterPrefab("Prefabs/PlayerData", Prefab("PlayerData", typeof(PlayerData)));
+		RegisterReplays();
+		RegisterBase();
+		RegisterActions();
+		RegisterBattle();
 		PlayerLoop.RegisterScene("Frontend", BuildFrontend);
 		PlayerLoop.RegisterScene("R2Map", BuildMap);
 	}
@@ -54,36 +58,20 @@ public static class GameHost
 		{
 			Child(chooseBase, name);
 		}
+		ReplayScreens(root);
+		BaseScreens(root);
+		ActionScreens(root);
+		BattleScreens(root);
 		root.SetActive(true);
 	}
 
-	// What the ChooseBase state's code looks up when it sets the map's place and zoom: the tile grid,
-	// the map's caches and renderers, and the camera with its keyframes.
+	// The R2Map scene: the world map (GameHost.Map.cs).
 	static void BuildMap()
 	{
-		GameObject tile = Prefab("MapTile", typeof(MeshRenderer), typeof(MapTile));
-		GameObject map = new GameObject("R2Map");
-		map.SetActive(false);
-		map.AddComponent<MapTileManager>().m_tilePrefab = tile;
-		map.AddComponent<MapController>();
-		map.AddComponent<MapServices>();
-		map.AddComponent<MapTileCache>();
-		map.AddComponent<MapTileDownloader>();
-		map.AddComponent<MapPOICacher>();
-		map.AddComponent<POIRenderer>();
-		map.AddComponent<PoiVectorRenderer>();
-		map.AddComponent<MapAiPathGenerator>();
-		map.AddComponent<NavPointManager>();
-		map.AddComponent<AsyncDiskWorker>();
-		map.SetActive(true);
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		foreach (string name in new string[] { "TopDown", "Tilted", "BasePlacement" })
-		{
-			Child(camera, name);
-		}
-		camera.AddComponent<CameraUseChildrenAsKeyframes>();
+		BuildWorldMap();
+		BaseObjects(MapController.Instance().gameObject);
+		BattleMap(MapController.Instance().gameObject);
+		ReplayMap();
 	}
 
 	static GameObject Screen(GameObject root, string name, params Type[] scripts)

@@ -4,15 +4,23 @@ using UnityEngine;
 public static class Program
 {
 	// With no input device, the command line can tap one of LoginStartScreen's buttons:
-	// create NAME PASSWORD, login NAME PASSWORD, recover NAME EMAIL, reset NAME PASSWORD NEWPASSWORD.
+	// create NAME PASSWORD, login NAME PASSWORD, recover NAME EMAIL, reset NAME PASSWORD NEWPASSWORD;
+	// and then (or alone, for a signed-in player) ChooseBaseLocation's: base LATITUDE LONGITUDE;
+	// and at the home base, the replay button of an attacker's row among the rivals: replay ATTACKER; or an attack:
+	// attack PLAYER, quickmatch or poi NAME (BattleTap.cs), with retreat to leave the battle at once; or a round of the
+	// base's actions: actions (ActionTap.cs).
 	public static void Main(string[] args)
 	{
 		GameHost.Register();
 		GameHost.Boot();
-		if (args.Length >= 3)
+		if (args.Length >= 3 && args[0] != "base")
 		{
 			new GameObject("LoginTap").AddComponent<LoginTap>().m_args = args;
 		}
+		BaseTap.FromArgs(args);
+		ReplayTap.FromArgs(args);
+		BattleTap.FromArgs(args);
+		ActionTap.FromArgs(args);
 		PlayerLoop.Run(1f / 30f);
 	}
 }

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The "BusyTransactionDialog" screen: up while transactions are on their way to the server. When the
-// last has finished it goes, and each one's callback then runs; a failure is logged.
+// last has finished it goes, and each successful one's callback then runs; a failure is logged and left to
+// GameStateController's recovery from failed transactions, as the callers move on to the next state.
 public class BusyTransactionDialog : MonoBehaviour
 {
 	private const string SCREEN_NAME = "BusyTransactionDialog";
@@ -53,7 +54,7 @@ public class BusyTransactionDialog : MonoBehaviour
 			{
 				Debug.LogWarning("BusyTransactionDialog: " + p.m_logic.GetHandlerID() + " failed (status " + p.m_logic.GetStatusCode() + ")");
 			}
-			if (p.m_callback != null)
+			else if (p.m_callback != null)
 			{
 				p.m_callback(p.m_logic);
 			}

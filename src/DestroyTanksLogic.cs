@@ -3,8 +3,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Reports the units spent so far in the current battle. The counts are running totals for the
-/// battle, so a later report (and FinishBattleLogic) repeats the earlier ones; only the units not
-/// taken out of the inventory by an earlier report of the same battle are taken out.
+/// battle, so a later report (and FinishBattleLogic) repeats the earlier ones. The inventory keeps
+/// the units until FinishBattleLogic takes them out: the battle's recording writes the attacker's
+/// inventory as it is when the battle ends.
 /// </summary>
 public class DestroyTanksLogic : TransactionLogic
 {
@@ -37,7 +38,6 @@ public class DestroyTanksLogic : TransactionLogic
 
 	protected override void Apply()
 	{
-		RemoveUsedTanks(m_usedTanks);
 	}
 
 	protected override bool HandleResponse(string json)

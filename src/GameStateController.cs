@@ -665,6 +665,7 @@ public class GameStateController : MonoBehaviour
 		// The login data is applied to PlayerData first, because the tutorial and base checks
 		// below read from it.
 		PlayerData.Instance().SetPlayerData(m_playerDataHastable, m_medals);
+		TutorialController.Instance().StartTutorial();
 
 		// Check whether we are in the tutorial.
 		if (TutorialController.Instance().IsInLesson() == true)

@@ -13,8 +13,8 @@ public class ReplayableObject : MonoBehaviour
 	
 	private void Awake()
 	{
-		// find a unique ID for this object
-		m_id = name.GetHashCode();
+		// find a unique ID for this object: from the name's MD5, as string.GetHashCode differs from run to run here
+		m_id = System.Convert.ToInt32(R2Signature.Md5Sum(name).Substring(0, 7), 16);
 	}
 	
 	

@@ -173,6 +173,24 @@ public class GameServer
 		m_thread.Join();
 	}
 
+	// A player's medals in the store, as won battles leave them (tests of who is listed near a place).
+	public void SetMedals(string playerID, int medals)
+	{
+		lock (m_lock)
+		{
+			m_players.FindByID(playerID).m_medals = medals;
+		}
+	}
+
+	// A player's units of a type in the store, as built and collected ones leave them (tests of battles).
+	public void SetUnits(string playerID, string type, int num)
+	{
+		lock (m_lock)
+		{
+			new BaseRecord(m_players.FindByID(playerID), null).Tanks(type)["num"] = num;
+		}
+	}
+
 	private void Listen()
 	{
 		while (true)
@@ -343,10 +361,13 @@ public class GameServer
 		return DateTime.Now.ToString("HH:mm:ss ", CultureInfo.InvariantCulture);
 	}
 
+	// Seconds the clock is put forward by, so that tests see timers run out without waiting.
+	public static double s_clockAhead;
+
 	// Server time, as the game's ServerTime counts it: seconds since the Unix epoch.
 	public static double Now()
 	{
-		return (DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds;
+		return (DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds + s_clockAhead;
 	}
 
 	internal static string Str(Hashtable ht, string key)

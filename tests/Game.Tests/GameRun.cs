@@ -58,8 +58,13 @@ public abstract class GameRun : IDisposable
 	protected void Start(string device)
 	{
 		PlayerLoop.Reset();
-		// The boot flag outlives a start within one process.
+		// The boot flag and the map cache's folder outlive a start within one process.
 		typeof(BootGame).GetField("g_gamebooted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		typeof(MapSettings).GetField("m_osmMapPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
+		// So does the base's selected map object.
+		typeof(BuildingMapObject).GetField("m_activeBuilding", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		ConstructionMapObject.activeConstruction = null;
+		BaseMapObject.activeBase = null;
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(m_dir, device));
 		GameHost.Register();
 		GameHost.Boot();
@@ -95,5 +100,28 @@ public abstract class GameRun : IDisposable
 		Start(device);
 		Tap("OnCreateAccountClicked", name, "Secret");
 		RunUntil(InChooseBase);
+	}
+
+	protected static bool InLocalBase()
+	{
+		GameStateController game = GameStateController.Instance();
+		return game != null && game.GetTargetState() == GameStateController.eState.LocalBase && !game.IsStateSwitchInProgress();
+	}
+
+	// A new account whose user picks a spot on ChooseBaseLocation (Player's `base LAT LON` tap), by default in the
+	// server's town between Church Street, Western Road, Ferry Road and High Street, and is in the created base.
+	protected void EnterNewBase(string device, string name, float latitude = 50.8216f, float longitude = -0.1475f)
+	{
+		CreateAccount(device, name);
+		ChooseSpot(latitude, longitude);
+		RunUntil(InLocalBase);
+	}
+
+	protected static BaseTap ChooseSpot(float latitude, float longitude)
+	{
+		BaseTap tap = new GameObject("BaseTap").AddComponent<BaseTap>();
+		tap.m_latitude = latitude;
+		tap.m_longitude = longitude;
+		return tap;
 	}
 }

@@ -1,0 +1,99 @@
+// Stand-in for the user's taps at the home base (`actions`): a set round of the base's screens' own handlers and clicks on
+// its buildings, each sent once its screen is on top and the game has nothing in hand, with waits while timers run.
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+public class ActionTap : MonoBehaviour
+{
+	// "Screen:Handler", "Screen/Button" (its OnClick), "Screen:back" (closed), "@DEFID" or "@BASE" (a click on the base's
+	// building), "~seconds" (a wait).
+	private static readonly string[] STEPS =
+	{
+		// A tank factory placed, and finished at once for gems when the garrison after it finds no free builder.
+		"ViewBase:OnShopClicked", "ShopTopLevel/ShopMilitary", "ShopMilitary/TANK_FACTORY_LV0", "ConfirmBuilding:OnConfirmClicked",
+		"ViewBase:OnShopClicked", "ShopTopLevel/ShopMilitary", "ShopMilitary/GARRISON_LV0", "ConstructionTanks/Builders/0", "ConfirmBuilding:OnConfirmClicked",
+		"UnitUnlock:OnNextClicked", "UnitUnlock:OnNextClicked", "~62",
+		// The metal farm upgraded and finished at once for gems.
+		"@FARM_METAL_LV0", "ViewBase:OnUpgradeButton", "UpgradeScreen:OnUpgrade", "@FARM_METAL_LV0", "ViewBase:OnFinishButton",
+		// A tank built and collected into the garrison; by then the oil farm has farmed long enough to be collected.
+		"@TANK_FACTORY_LV0", "ViewBase:OnBuildingActionButton", "TankFactory/Units/Tank", "TankFactory:OnBuild", "TankFactory:OnBackButton", "~62", "@TANK_FACTORY_LV0",
+		"@FARM_OIL_LV0",
+		// The base upgraded and finished at once, a second builder bought, and a research lab too dear for what is left.
+		"@BASE", "ViewBase:OnUpgradeButton", "UpgradeScreen:OnUpgrade", "@BASE", "ViewBase:OnFinishButton",
+		"ViewBase:OnShopClicked", "ShopTopLevel/ShopMilitary", "ShopMilitary/Builder", "MessageDialog:OnConfirm", "ShopTopLevel:back",
+		"ViewBase:OnShopClicked", "ShopTopLevel/ShopMilitary", "ShopMilitary/RESEARCH_LAB_LV0", "UnableToAffordDialog:OnCancel", "ShopMilitary:back", "ShopTopLevel:back",
+	};
+
+	private int m_step;
+	private float m_waitUntil;
+
+	public static void FromArgs(string[] args)
+	{
+		if (Array.IndexOf(args, "actions") >= 0)
+		{
+			new GameObject("ActionTap").AddComponent<ActionTap>();
+		}
+	}
+
+	private void Update()
+	{
+		GameStateController game = GameStateController.Instance();
+		FEScreenManager screens = FEScreenManager.Instance();
+		if (game == null || game.GetTargetState() != GameStateController.eState.LocalBase || game.IsStateSwitchInProgress() || screens.IsTransitioning()
+			|| ServerTransactionController.Instance().IsBusy() || Time.realtimeSinceStartup < m_waitUntil)
+		{
+			return;
+		}
+		if (m_step == STEPS.Length)
+		{
+			Debug.Log("ActionTap: done; " + Describe());
+			Application.Quit();
+			return;
+		}
+		string step = STEPS[m_step];
+		string screen = step.Split(':', '/')[0];
+		if (step[0] == '~')
+		{
+			m_waitUntil = Time.realtimeSinceStartup + float.Parse(step.Substring(1), CultureInfo.InvariantCulture);
+		}
+		else if (!screens.IsAtScreen(step[0] == '@' ? "ViewBase" : screen))
+		{
+			return;
+		}
+		else if (step[0] == '@')
+		{
+			BuildingsController buildings = BuildingsController.Instance();
+			Component building = step == "@BASE" ? buildings.m_base : buildings.m_buildings.First(b => b.GetBuildingInstance().m_defID == step.Substring(1));
+			building.SendMessage("OnClick");
+		}
+		else if (step.EndsWith(":back"))
+		{
+			screens.PopScreen(screen);
+		}
+		else
+		{
+			Transform at = screens.FindScreen(screen).transform;
+			if (step.Contains(':'))
+			{
+				at.SendMessage(step.Substring(screen.Length + 1));
+			}
+			else
+			{
+				at.Find(step.Substring(screen.Length + 1)).SendMessage("OnClick");
+			}
+		}
+		Debug.Log("ActionTap: " + step + (step[0] == '~' ? " seconds" : "") + "; " + Describe());
+		m_step++;
+	}
+
+	private static string Describe()
+	{
+		BaseData data = PlayerData.GetBaseData();
+		ResourceInventory held = data.GetResourceInventory();
+		return "oil " + held.GetOil() + ", metal " + held.GetMetal() + ", gems " + held.GetGems() + ", level " + (data.GetBaseLevel() + 1) + ", builders " + data.GetBuildersOwned()
+			+ ", units " + data.GetTankInventory().GetTotalNumOfTanks() + ", buildings " + string.Join(" ", data.GetBuildingInventory().m_buildings.Select(b => b.m_defID + (b.IsUpgrading() ? "(upgrading)" : "")))
+			+ string.Concat(data.GetBuildingInventory().m_constructions.Select(c => " " + c.m_defID + "(building)"));
+	}
+}

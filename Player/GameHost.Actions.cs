@@ -1,0 +1,177 @@
+// The start's part for the base's actions: the screens that place, upgrade and finish buildings, build units, research
+// them and buy builders, the shops' items, and the dialogs that say what cannot be afforded, each with the children and
+// inspector values it looks up, and no art.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+public static partial class GameHost
+{
+	// The circle a building being placed shows its placement with, which passes the drags on; and the wrecks a beaten
+	// attacker leaves on the base to be picked up.
+	static void RegisterActions()
+	{
+		GameObject circle = Template("Buildings/Placement/PlacementCircle", typeof(GOStateMachine));
+		Part<UIForwardEvents>(circle, "Collision");
+		Widgets(circle, "UI_Good", "UI_Bad");
+		Template("Buildings/Salvage/OilSalvagePickup", typeof(SalvagePickup));
+		Template("Buildings/Salvage/MetalSalvagePickup", typeof(SalvagePickup));
+		// Where a farm's harvest pops up from, found when the farm wakes, before its widget is put on.
+		Widgets(Resources.Load("Buildings/Templates/FARM") as GameObject, "UI/UI_Farming", "UI/UI_Full");
+		// The sounds the base's objects play on a tap, from an empty catalogue (no sound); the manager is internal.
+		GameObject manager = Resources.Load("Prefabs/GameManagement") as GameObject;
+		Type sounds = typeof(PlayerData).Assembly.GetType("AudioManager2D");
+		if (manager.GetComponent(sounds) == null)
+		{
+			Component audio = manager.AddComponent(sounds);
+			foreach (string name in new string[] { "m_clipCatalogue", "m_mixes" })
+			{
+				FieldInfo field = sounds.GetField(name);
+				field.SetValue(audio, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+			}
+		}
+	}
+
+	static void ActionScreens(GameObject root)
+	{
+		GameObject confirm = BaseScreen(root, "ConfirmBuilding", typeof(ConfirmBuildingScreen));
+		Widgets(confirm, "ConfirmButton", "CancelButton", "CODE_ReasonLabel#");
+		Part<PanelAnchoredToGameObject>(confirm, "Buttons");
+		Widgets(BaseScreen(root, "ConfirmationDialog", typeof(ConfirmationScreen)), "Title#", "Message#");
+		Widgets(BaseScreen(root, "UnableToAffordDialog", typeof(UnableToAffordDialog), typeof(GoToGemsShopConfirmationScreen)), "Message#");
+		// No script of the game's files goes with the repair screen's button.
+		Widgets(BaseScreen(root, "RepairBase"), "RepairButton");
+		UpgradeScreen(root);
+		TankFactoryScreen(root);
+		ResearchLabScreen(root);
+		GameObject unlock = BaseScreen(root, "UnitUnlock", typeof(UnitUnlockScreen), typeof(UIDataDictionary), typeof(GOStateMachine));
+		Widgets(unlock, "CODE_UnitNode");
+		GameObject builders = BaseScreen(root, "ConstructionTanks", typeof(ConstructionTanksScreen));
+		Widgets(builders, "ErrorMessage_Label#", "FlavourText_Label#");
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject slot = Part<SimpleStateMachine>(builders, "Builders/" + i).gameObject;
+			Widgets(slot, "ACTIVE/AnimNode/CostLabel#", "ACTIVE/Timer/TimeLabel#", "AVAILABLE", "AVAILABLECONTINUE", "AVAILABLETOBUY/Amount#", "UNAVAILABLE");
+			slot.AddComponent<BuyBuilderOnClick>();
+		}
+		// The shop's items; the top level's buttons open its pages.
+		GameObject shop = BaseScreen(root, "ShopTopLevel");
+		ShopPage(root, shop, "ShopResources", "FARM_METAL_LV0", "FARM_OIL_LV0", "SILO_METAL_LV0", "SILO_OIL_LV0");
+		ShopPage(root, shop, "ShopMilitary", "TANK_FACTORY_LV0", "GARRISON_LV0", "RESEARCH_LAB_LV0", "POWERUP_LAB_LV0");
+		ShopPage(root, shop, "ShopDefences", "ANTI_TANK_TOWER_LV0", "ROADBLOCK_LV0", "MINE_LV0", "DECORATION_LV0");
+		GameObject builder = At(root.transform.Find("ShopMilitary").gameObject, "Builder");
+		Widgets(builder, "AVAILABLE/GemsLabel#", "LOCKED/LockedLabel#", "TUTORIAL");
+		builder.AddComponent<BuyBuilderFromShopOnClick>();
+	}
+
+	static void ShopPage(GameObject root, GameObject shop, string name, params string[] buildings)
+	{
+		Part<PushScreenOnClick>(shop, name).m_screenName = name;
+		GameObject page = BaseScreen(root, name);
+		foreach (string id in buildings)
+		{
+			GameObject item = At(page, id);
+			Widgets(item, "AVAILABLE/MetalLabel#", "AVAILABLE/OilLabel#", "LOCKED/LockedLabel#", "TUTORIAL");
+			item.AddComponent<BuyBuildingOnClick>().m_buildingID = id;
+		}
+	}
+
+	static void UpgradeScreen(GameObject root)
+	{
+		GameObject screen = BaseScreen(root, "UpgradeScreen");
+		if (screen.GetComponent<UpgradeScreen>() != null)
+		{
+			return;
+		}
+		Widgets(screen, "Title#", "BuildingLabel#", "Time#", "BuildingModel", "NoUnlocks", "Unlocks/Grids/BuildingsGrid", "Unlocks/Grids/UnitsGrid", "4_Slots/PropertyValue#");
+		foreach (string state in new string[] { "Cost_Oil", "Cost_Metal", "NeedBaseUpgrade" })
+		{
+			Widgets(screen, "UpgradeButton/" + state + "/Label#");
+		}
+		foreach (string stat in new string[] { "1_Health", "2_Capacity", "3_Rate", "5_UnitLimit", "6_Damage", "7_Range", "8_FireRate" })
+		{
+			Widgets(screen, stat + "/PropertyValue#", stat + "/MetalIcon", stat + "/OilIcon");
+			Part<UISlider>(screen, stat + "/OldAmount");
+		}
+		for (int i = 0; i < 4; i++)
+		{
+			Part<UISprite>(screen, "4_Slots/" + i);
+		}
+		screen.transform.Find("UpgradeButton").gameObject.AddComponent<SimpleStateMachine>();
+		screen.transform.Find("Unlocks/Grids").gameObject.AddComponent<SimpleStateMachine>();
+		Part<SRUIGrid>(screen, "Stats");
+		Part<DraggableList>(screen, "Unlocks/Grids/BuildingsGrid");
+		Part<DraggableList>(screen, "Unlocks/Grids/UnitsGrid");
+		UpgradeScreen upgrade = screen.AddComponent<UpgradeScreen>();
+		upgrade.m_unlockPanel = screen.transform.Find("Unlocks").gameObject;
+		upgrade.m_noUnlockPanel = screen.transform.Find("NoUnlocks").gameObject;
+		upgrade.timeCostLabel = screen.transform.Find("Time").GetComponent<UILabel>();
+	}
+
+	// The factory's screen with a unit button for each type.
+	static void TankFactoryScreen(GameObject root)
+	{
+		GameObject screen = BaseScreen(root, "TankFactory", typeof(TankFactoryScreen));
+		Widgets(screen, "BuildButton", "BUSY", "PayButton", "CollectButton", "QueueLabel#", "OilRequired#", "MetalRequired#", "BuildTime#", "SpaceLabel#", "TimeToFinish#", "GemsToFinish#");
+		foreach (TankDefinition.TankType type in Enum.GetValues(typeof(TankDefinition.TankType)))
+		{
+			GameObject unit = At(screen, "Units/" + type);
+			Widgets(unit, "NameLabel#", "OilLabel#", "MetalLabel#");
+			Part<UISprite>(unit, "TankIcon");
+			unit.AddComponent<BuyTankOnClick>().m_tankType = type;
+		}
+	}
+
+	// The lab's screen: its states, the stat bars of its inspector, and the list of unit types built from a button template.
+	static void ResearchLabScreen(GameObject root)
+	{
+		GameObject screen = BaseScreen(root, "ResearchLab");
+		if (screen.GetComponent<ResearchLabScreen>() != null)
+		{
+			return;
+		}
+		Part<SimpleStateMachine>(screen, "States");
+		Widgets(screen, "States/AVAILABLE/OilRequired#", "States/AVAILABLE/BuildTime#", "States/AVAILABLE/BuildButton", "States/AVAILABLE/DetailsOrPrompt/Details",
+			"States/AVAILABLE/DetailsOrPrompt/Prompt", "States/BUSY/TimeToFinish#", "States/BUSY/GemsToFinish#", "States/BUSY/TankName#", "States/BUSY/CollectButton",
+			"States/BUSY/PayButton", "Title/LevelLabel#");
+		Part<SimpleStateMachine>(screen, "States/AVAILABLE/DetailsOrPrompt");
+		Part<SRUIGrid>(screen, "States/AVAILABLE/Details");
+		Part<UISprite>(screen, "States/BUSY/TankIcon");
+		Part<SRUIGrid>(screen, "States/BUSY/CODE_UnitLevel");
+		for (int i = 0; i < 3; i++)
+		{
+			Widgets(screen, "States/BUSY/CODE_UnitLevel/" + i);
+		}
+		GameObject button = PlayerLoop.CreatePrefab("ResearchButton");
+		button.AddComponent<SimpleStateMachine>();
+		Widgets(button, "AVAILABLE/NameLabel#", "LOCKED/LockedLabel#", "LOCKED/NameLabel#", "UNKNOWN", "Selected");
+		Part<UISprite>(button, "AVAILABLE/TankIcon");
+		Part<UISprite>(button, "LOCKED/TankIcon");
+		button.AddComponent<SelectResearchOnClick>();
+		Part<DraggableList>(screen, "States/AVAILABLE/List").m_buttonTemplate = button;
+		ResearchLabScreen lab = screen.AddComponent<ResearchLabScreen>();
+		Array stats = Enum.GetValues(typeof(ResearchLabScreen.Stat));
+		lab.m_statBars = new ResearchLabScreen.StatBar[stats.Length];
+		for (int i = 0; i < stats.Length; i++)
+		{
+			GameObject bar = At(screen, "States/AVAILABLE/Details/" + stats.GetValue(i));
+			Widgets(bar, "CODE_PropertyName#");
+			foreach (string amount in new string[] { "OldAmount", "NewAmount" })
+			{
+				Part<UISlider>(bar, amount).gameObject.AddComponent<UISmoothAnimateSlider>();
+			}
+			lab.m_statBars[i] = new ResearchLabScreen.StatBar { m_stat = (ResearchLabScreen.Stat)stats.GetValue(i), m_gameObject = bar };
+		}
+	}
+
+	static GameObject At(GameObject parent, string path)
+	{
+		Widgets(parent, path);
+		return parent.transform.Find(path).gameObject;
+	}
+
+	static T Part<T>(GameObject parent, string path) where T : Component
+	{
+		return At(parent, path).AddComponent<T>();
+	}
+}

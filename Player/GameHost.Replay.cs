@@ -1,0 +1,153 @@
+// The start's part for replays: the replay manager beside the game manager, the replay screen and the battle HUD with the
+// children they look up when they wake, the music table, and the battle's controllers in the map scene that the Replay state
+// calls on. The battle's parts are put in only where no other part of the start has put them.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class GameHost
+{
+	// ReplayManager finds its AmazonS3 on its own object, and must be up before BattleController
+	// registers its ReplayableObject, so it goes in with the game manager at boot.
+	static void RegisterReplays()
+	{
+		GameObject manager = Resources.Load("Prefabs/GameManagement") as GameObject;
+		manager.AddComponent<AmazonS3>();
+		manager.AddComponent<ReplayManager>();
+		PlayerLoop.RegisterPrefab("Effects/DragPathRenderer", Prefab("DragPathRenderer", typeof(MeshFilter), typeof(MeshRenderer), typeof(BatchLineRenderer)));
+	}
+
+	static void ReplayScreens(GameObject root)
+	{
+		GameObject replay = Screen(root, "ReplayScreen", typeof(GOStateMachine), typeof(ReplayAttackScreen));
+		ReplayLabels(replay, "CODE_PlayerName", "CODE_AttackDate", "CODE_OilLabel", "CODE_MetalLabel");
+		Child(replay, "Flag").AddComponent<PlayerFlag>();
+		ReplayLabels(Child(replay, "CODE_MedalsWon"), "CODE_MedalLabel");
+		ReplayLabels(Child(replay, "CODE_MedalsLost"), "CODE_MedalLabel");
+		// HomeScreen pushes it for attacks on the base not yet seen; the tutorial points at its ReplayButton.
+		if (root.transform.Find("YouHaveBeenAttackedV2") == null)
+		{
+			Child(Screen(root, "YouHaveBeenAttackedV2"), "ReplayButton");
+		}
+		if (Object.FindObjectOfType<BattleHUDController>() == null)
+		{
+			ReplayBattleHud();
+		}
+		if (Object.FindObjectOfType(REPLAY_MUSIC) == null)
+		{
+			ReplayMusic();
+		}
+	}
+
+	static readonly Type REPLAY_MUSIC = typeof(BattleController).Assembly.GetType("MusicManager");
+
+	// The music table by the ids the code plays, with no clips (no sound); MusicManager is internal to the game.
+	static void ReplayMusic()
+	{
+		GameObject music = new GameObject("MusicManager");
+		music.SetActive(false);
+		Component manager = music.AddComponent(REPLAY_MUSIC);
+		Type clip = REPLAY_MUSIC.GetNestedType("Clip");
+		string[] ids = { "ThemeMusic", "AmbientBaseMusic", "PreBattleMusic", "BattleMusic", "WinMusic", "LoseMusic" };
+		Array clips = Array.CreateInstance(clip, ids.Length);
+		for (int i = 0; i < ids.Length; i++)
+		{
+			object entry = Activator.CreateInstance(clip);
+			clip.GetField("m_id").SetValue(entry, ids[i]);
+			clips.SetValue(entry, i);
+		}
+		REPLAY_MUSIC.GetField("m_clips").SetValue(manager, clips);
+		music.SetActive(true);
+	}
+
+	// The HUD the battle screens take under them at their transition; it hides itself when it wakes.
+	static void ReplayBattleHud()
+	{
+		GameObject hud = new GameObject("BattleHUD");
+		hud.SetActive(false);
+		GameObject messages = Child(hud, "Messages");
+		foreach (string name in new string[] { "CODE_PrimaryMessage", "CODE_SecondaryMessage", "CODE_NegativeMessage" })
+		{
+			GameObject message = Child(messages, name);
+			message.AddComponent<Animation>();
+			ReplayLabels(message, "Label");
+			message.AddComponent<HUDMessage>();
+		}
+		GameObject stars = Child(messages, "StarWon");
+		stars.AddComponent<Animation>();
+		ReplayLabels(stars, "CODE_StarMessage");
+		foreach (string name in new string[] { "StarFull1", "StarFull2", "StarFull3" })
+		{
+			Child(stars, name);
+		}
+		stars.AddComponent<HUDStarWonMessage>();
+		messages.AddComponent<BattleHUDMessages>();
+		GameObject resources = Child(hud, "Resources");
+		foreach (string name in new string[] { "CODE_OilBar", "CODE_MetalBar", "CODE_MedalBar" })
+		{
+			GameObject bar = Child(resources, name);
+			bar.AddComponent<UISlider>();
+			bar.AddComponent<UILabel>();
+			bar.AddComponent<UILabelNumberTicker>();
+		}
+		ReplayLabels(resources, "CODE_NegMedalsLabel", "CODE_PlayerName", "CODE_Location");
+		resources.AddComponent<BattleHUDResources>();
+		GameObject powerups = Child(hud, "Powerups");
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject slot = Child(powerups, "Powerup_" + i);
+			slot.AddComponent<Animation>();
+			Child(slot, "Frame").AddComponent<UISprite>();
+		}
+		powerups.AddComponent<BattleHUDPowerups>();
+		hud.AddComponent<BattleHUDController>();
+		hud.SetActive(true);
+	}
+
+	// What the Replay state's base building and battle call on, under the map's root so that they
+	// scroll with it: each controller on an object of its own (the containers' children are theirs to
+	// destroy), unless the scene has it already.
+	static void ReplayMap()
+	{
+		GameObject map = MapController.Instance().gameObject;
+		List<GameObject> added = new List<GameObject>();
+		foreach (Type type in new Type[] { typeof(BattleRewardsController), typeof(AirstrikeController), typeof(IngamePoolManager), typeof(GameObjectPoolController),
+			typeof(UnitsContainer), typeof(SpawnPointsContainer), typeof(FramerateTracker), typeof(ThreatController), typeof(BattleController) })
+		{
+			if (Object.FindObjectOfType(type) == null)
+			{
+				GameObject holder = Child(map, type.Name);
+				holder.SetActive(false);
+				holder.AddComponent(type);
+				added.Add(holder);
+			}
+		}
+		// Inspector values: no pools made up front, and the tables of battle length by base and POI
+		// level holding the field's own 120 s.
+		foreach (GameObject holder in added)
+		{
+			GameObjectPoolController pools = holder.GetComponent<GameObjectPoolController>();
+			if (pools != null)
+			{
+				pools.m_poolsToCreate = new GameObjectPoolController.CreatePool[0];
+			}
+			BattleController battle = holder.GetComponent<BattleController>();
+			if (battle != null)
+			{
+				battle.m_baseBattleTimes = new float[] { 120f };
+				battle.m_poiBattleTimes = new float[] { 120f };
+			}
+			holder.SetActive(true);
+		}
+		new GameObject("ReplayLog").AddComponent<ReplayLog>();
+	}
+
+	static void ReplayLabels(GameObject parent, params string[] names)
+	{
+		foreach (string name in names)
+		{
+			Child(parent, name).AddComponent<UILabel>();
+		}
+	}
+}
