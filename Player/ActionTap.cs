@@ -7,13 +7,13 @@ using UnityEngine;
 
 public class ActionTap : MonoBehaviour
 {
-	// "Screen:Handler", "Screen/Button" (its OnClick), "Screen:back" (closed), "@DEFID" or "@BASE" (a click on the base's
-	// building), "~seconds" (a wait).
+	// "Screen:Handler", "Screen/Button" (its OnClick), "@DEFID" or "@BASE" (a click on the base's building), "~seconds" (a
+	// wait).
 	private static readonly string[] STEPS =
 	{
 		// A tank factory placed, and finished at once for gems when the garrison after it finds no free builder.
-		"ViewBase:OnShopClicked", "ShopTopLevel/ShopMilitary", "ShopMilitary/TANK_FACTORY_LV0", "ConfirmBuilding:OnConfirmClicked",
-		"ViewBase:OnShopClicked", "ShopTopLevel/ShopMilitary", "ShopMilitary/GARRISON_LV0", "ConstructionTanks/Builders/0", "ConfirmBuilding:OnConfirmClicked",
+		"ViewBase:OnShopClicked", "ShopTopLevel/MilitaryButton", "ShopMilitary/TankFactory", "ConfirmBuilding:OnConfirmClicked",
+		"ViewBase:OnShopClicked", "ShopTopLevel/MilitaryButton", "ShopMilitary/Garrison", "ConstructionTanks/Builders/0", "ConfirmBuilding:OnConfirmClicked",
 		"UnitUnlock:OnNextClicked", "UnitUnlock:OnNextClicked", "~62",
 		// The metal farm upgraded and finished at once for gems.
 		"@FARM_METAL_LV0", "ViewBase:OnUpgradeButton", "UpgradeScreen:OnUpgrade", "@FARM_METAL_LV0", "ViewBase:OnFinishButton",
@@ -22,8 +22,8 @@ public class ActionTap : MonoBehaviour
 		"@FARM_OIL_LV0",
 		// The base upgraded and finished at once, a second builder bought, and a research lab too dear for what is left.
 		"@BASE", "ViewBase:OnUpgradeButton", "UpgradeScreen:OnUpgrade", "@BASE", "ViewBase:OnFinishButton",
-		"ViewBase:OnShopClicked", "ShopTopLevel/ShopMilitary", "ShopMilitary/Builder", "MessageDialog:OnConfirm", "ShopTopLevel:back",
-		"ViewBase:OnShopClicked", "ShopTopLevel/ShopMilitary", "ShopMilitary/RESEARCH_LAB_LV0", "UnableToAffordDialog:OnCancel", "ShopMilitary:back", "ShopTopLevel:back",
+		"ViewBase:OnShopClicked", "ShopTopLevel/MilitaryButton", "ShopMilitary/ConstructionTank", "MessageDialog:OnConfirm", "ShopTopLevel/BackButton",
+		"ViewBase:OnShopClicked", "ShopTopLevel/MilitaryButton", "ShopMilitary/ResearchLab", "UnableToAffordDialog:OnCancel", "ShopMilitary/BackButton", "ShopTopLevel/BackButton",
 	};
 
 	private int m_step;
@@ -67,10 +67,6 @@ public class ActionTap : MonoBehaviour
 			BuildingsController buildings = BuildingsController.Instance();
 			Component building = step == "@BASE" ? buildings.m_base : buildings.m_buildings.First(b => b.GetBuildingInstance().m_defID == step.Substring(1));
 			building.SendMessage("OnClick");
-		}
-		else if (step.EndsWith(":back"))
-		{
-			screens.PopScreen(screen);
 		}
 		else
 		{

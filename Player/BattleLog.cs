@@ -15,7 +15,8 @@ public class BattleLog : MonoBehaviour
 	private bool m_results;
 	private float m_elapsed;
 
-	private void Update()
+	// After the frame's coroutines, where missiles strike.
+	private void LateUpdate()
 	{
 		BattleController battle = BattleController.Instance();
 		if (battle == null || ReplayManager.Instance().Mode == ReplayManager.eMode.PLAYBACK)

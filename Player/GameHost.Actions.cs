@@ -35,7 +35,8 @@ public static partial class GameHost
 	static void ActionScreens(GameObject root)
 	{
 		GameObject confirm = BaseScreen(root, "ConfirmBuilding", typeof(ConfirmBuildingScreen));
-		Widgets(confirm, "ConfirmButton", "CancelButton", "CODE_ReasonLabel#");
+		Widgets(confirm, "ConfirmButton", "CODE_ReasonLabel#");
+		Part<TutorialTarget>(confirm, "CancelButton");
 		Part<PanelAnchoredToGameObject>(confirm, "Buttons");
 		Widgets(BaseScreen(root, "ConfirmationDialog", typeof(ConfirmationScreen)), "Title#", "Message#");
 		Widgets(BaseScreen(root, "UnableToAffordDialog", typeof(UnableToAffordDialog), typeof(GoToGemsShopConfirmationScreen)), "Message#");
@@ -54,26 +55,49 @@ public static partial class GameHost
 			Widgets(slot, "ACTIVE/AnimNode/CostLabel#", "ACTIVE/Timer/TimeLabel#", "AVAILABLE", "AVAILABLECONTINUE", "AVAILABLETOBUY/Amount#", "UNAVAILABLE");
 			slot.AddComponent<BuyBuilderOnClick>();
 		}
-		// The shop's items; the top level's buttons open its pages.
+		// The shop, its buttons named as the tutorial finds them: the top level's open the pages, whose items buy a
+		// building, a builder or a silo fill; the towers by what they do.
 		GameObject shop = BaseScreen(root, "ShopTopLevel");
-		ShopPage(root, shop, "ShopResources", "FARM_METAL_LV0", "FARM_OIL_LV0", "SILO_METAL_LV0", "SILO_OIL_LV0");
-		ShopPage(root, shop, "ShopMilitary", "TANK_FACTORY_LV0", "GARRISON_LV0", "RESEARCH_LAB_LV0", "POWERUP_LAB_LV0");
-		ShopPage(root, shop, "ShopDefences", "ANTI_TANK_TOWER_LV0", "ROADBLOCK_LV0", "MINE_LV0", "DECORATION_LV0");
-		GameObject builder = At(root.transform.Find("ShopMilitary").gameObject, "Builder");
-		Widgets(builder, "AVAILABLE/GemsLabel#", "LOCKED/LockedLabel#", "TUTORIAL");
-		builder.AddComponent<BuyBuilderFromShopOnClick>();
+		ShopButton<PushScreenOnClick>(shop, "MilitaryButton").m_screenName = "ShopMilitary";
+		ShopButton<PushScreenOnClick>(shop, "ResourcesButton").m_screenName = "ShopResources";
+		ShopButton<PushScreenOnClick>(shop, "DefencesButton").m_screenName = "ShopDefences";
+		ShopButton<PushScreenOnClick>(shop, "JewelsButton").m_screenName = "ShopGems";
+		ShopButton<PopScreenOnClick>(shop, "BackButton");
+		ShopPage(root, "ShopMilitary", "TankFactory=TANK_FACTORY_LV0", "Garrison=GARRISON_LV0", "ResearchLab=RESEARCH_LAB_LV0", "PowerupLab=POWERUP_LAB_LV0");
+		ShopButton<BuyBuilderFromShopOnClick>(root.transform.Find("ShopMilitary").gameObject, "ConstructionTank");
+		ShopPage(root, "ShopResources", "MetalFactory=FARM_METAL_LV0", "OilFactory=FARM_OIL_LV0", "MetalStorage=SILO_METAL_LV0", "OilStorage=SILO_OIL_LV0");
+		ShopButton<FillSilosButton>(root.transform.Find("ShopResources").gameObject, "Fill_Up_Metal");
+		ShopButton<FillSilosButton>(root.transform.Find("ShopResources").gameObject, "Fill_Up_Oil");
+		ShopPage(root, "ShopDefences", "Turret=ANTI_TANK_TOWER_LV0", "MiniGun=ANTI_SCOUT_TOWER_LV0", "Howitzer=ANTI_ARTILLERY_TOWER_LV0", "Mine=MINE_LV0", "RoadBlock=ROADBLOCK_LV0");
+		ShopButton<TutorialTarget>(root.transform.Find("ShopDefences").gameObject, "ComingSoon");
 	}
 
-	static void ShopPage(GameObject root, GameObject shop, string name, params string[] buildings)
+	// A page's items ("Button=DEFID"), and its back and exit buttons.
+	static void ShopPage(GameObject root, string name, params string[] items)
 	{
-		Part<PushScreenOnClick>(shop, name).m_screenName = name;
 		GameObject page = BaseScreen(root, name);
-		foreach (string id in buildings)
+		foreach (string item in items)
 		{
-			GameObject item = At(page, id);
-			Widgets(item, "AVAILABLE/MetalLabel#", "AVAILABLE/OilLabel#", "LOCKED/LockedLabel#", "TUTORIAL");
-			item.AddComponent<BuyBuildingOnClick>().m_buildingID = id;
+			ShopButton<BuyBuildingOnClick>(page, item.Split('=')[0]).m_buildingID = item.Split('=')[1];
 		}
+		ShopButton<PopScreenOnClick>(page, "BackButton");
+		ShopButton<ReturnToScreenOnClick>(page, "ExitButton").m_screenName = "ViewBase";
+	}
+
+	// A button with the looks the tutorial switches between; an item also shows its price, or the level it waits for.
+	static T ShopButton<T>(GameObject page, string name) where T : Component
+	{
+		GameObject button = At(page, name);
+		Widgets(button, "AVAILABLE", "TUTORIAL");
+		if (typeof(T) == typeof(BuyBuildingOnClick) || typeof(T) == typeof(BuyBuilderFromShopOnClick))
+		{
+			Widgets(button, "AVAILABLE/MetalLabel#", "AVAILABLE/OilLabel#", "AVAILABLE/GemsLabel#", "LOCKED/LockedLabel#");
+		}
+		else if (typeof(T) != typeof(FillSilosButton) && typeof(T) != typeof(TutorialTarget))
+		{
+			button.AddComponent<TutorialTarget>();
+		}
+		return button.AddComponent<T>();
 	}
 
 	static void UpgradeScreen(GameObject root)

@@ -71,14 +71,14 @@ public class BaseActionTests : GameRun, IDisposable
 	private static void Shop(string page, string item)
 	{
 		Tap("ViewBase", "", "OnShopClicked");
-		Tap("ShopTopLevel", page);
-		Tap(page, item);
+		Tap("ShopTopLevel", page + "Button");
+		Tap("Shop" + page, item);
 	}
 
 	// Bought in the shop and put down where it was first shown.
-	private static void Place(string page, string defID)
+	private static void Place(string page, string item)
 	{
-		Shop(page, defID);
+		Shop(page, item);
 		Tap("ConfirmBuilding", "", "OnConfirmClicked");
 	}
 
@@ -100,7 +100,7 @@ public class BaseActionTests : GameRun, IDisposable
 		string text = held.GetOil() + " oil " + held.GetMetal() + " metal " + held.GetGems() + " gems level " + data.GetBaseLevel() + " builders " + data.GetBuildersOwned() + " damaged " + data.IsDamaged() + " losses " + data.GetBattleData().GetTotalLostOil() + " salvage " + data.GetBattleData().GetSalvage().Count;
 		foreach (BuildingInstance building in Buildings().m_buildings.OrderBy(b => b.ID))
 		{
-			text += ", " + building.ID + " " + building.m_defID + (building.IsUpgrading() ? " upgrading" : "") + (building.IsDamaged() ? " damaged" : "") + (building.IsBusyWithBuildingAction() ? " busy" : "");
+			text += ", " + building.ID + " " + building.m_defID + " at " + building.m_coords.Latitude.ToString("F5") + " " + building.m_coords.Longitude.ToString("F5") + (building.IsUpgrading() ? " upgrading" : "") + (building.IsDamaged() ? " damaged" : "") + (building.IsBusyWithBuildingAction() ? " busy" : "");
 		}
 		text += string.Concat(Buildings().m_constructions.Select(c => ", site " + c.m_instanceID + " " + c.m_defID));
 		text += string.Concat(Buildings().m_garrisons.Select(g => ", spawns " + (g.IsSpawnTypeSet() ? g.GetSpawnType().ToString() : "any")));
@@ -117,7 +117,6 @@ public class BaseActionTests : GameRun, IDisposable
 		string here = Base();
 		Start("phone");
 		RunUntil(() => InLocalBase() && Idle());
-		Console.WriteLine("AGREES " + here);
 		Assert.Equal(here, Base());
 	}
 
@@ -125,9 +124,9 @@ public class BaseActionTests : GameRun, IDisposable
 	public void ABuildingIsPlacedBuiltFinishedEarlyWithGemsAndUpgraded()
 	{
 		EnterNewBase("phone", "Ada");
-		Place("ShopMilitary", "TANK_FACTORY_LV0");
+		Place("Military", "TankFactory");
 		// With the only builder busy, the next building waits for it: paid to finish at once, a minute's work is a gem.
-		Shop("ShopMilitary", "GARRISON_LV0");
+		Shop("Military", "Garrison");
 		Tap("ConstructionTanks", "Builders/0");
 		Assert.Equal("TANK_FACTORY_LV0", Buildings().m_buildings.Last().m_defID);
 		Tap("ConfirmBuilding", "", "OnConfirmClicked");
@@ -143,7 +142,22 @@ public class BaseActionTests : GameRun, IDisposable
 		Click(farm);
 		Tap("ViewBase", "", "OnFinishButton");
 		Assert.Equal("FARM_METAL_LV1", farm.m_defID);
-		Resources(1500 - 300, 1500 - 100 - 100, 500 - 1 - 3);
+		// The other farm's upgrade is left to finish in its own time, and the garrison is moved along the road.
+		FarmInstance other = Buildings().m_farms[1];
+		Click(other);
+		Tap("ViewBase", "", "OnUpgradeButton");
+		Tap("UpgradeScreen", "", "OnUpgrade");
+		Later(5 * 60);
+		Assert.Equal("FARM_OIL_LV1", other.m_defID);
+		GarrisonInstance garrison = Buildings().m_garrisons[0];
+		MapCoord from = new MapCoord(garrison.m_coords);
+		Click(garrison);
+		Tap("ViewBase", "", "OnRepositionButton");
+		DraggableBuildingPlacer placer = BuildingsController.Instance().GetBuildingWithInstanceID(garrison.ID).GetComponent<DraggableBuildingPlacer>();
+		placer.LookForGoodLocationNearOrigin(placer.transform.position + new Vector3(40f, 0f, 0f), 10f, 50);
+		Tap("ConfirmBuilding", "", "OnConfirmClicked");
+		Assert.NotEqual((from.Latitude, from.Longitude), (garrison.m_coords.Latitude, garrison.m_coords.Longitude));
+		Resources(1500 - 300, 1500 - 100 - 100 - 300, 500 - 1 - 3);
 		AgreesWithTheServer();
 	}
 
@@ -152,7 +166,7 @@ public class BaseActionTests : GameRun, IDisposable
 	{
 		EnterNewBase("phone", "Bea");
 		FarmInstance oil = Buildings().m_farms.First(f => f.GetFarmType() == eResourceType.OIL);
-		// Five a minute: after an hour 300, after three more its 500 fill it, and the 2000 silo stops at 500 more.
+		// Five a minute: an hour brings 300; three more fill the farm's 500, of which the 2000-oil silo has room for 200.
 		Later(3600);
 		Click(oil);
 		Resources(1800, 1500, 500);
@@ -167,10 +181,10 @@ public class BaseActionTests : GameRun, IDisposable
 	public void TanksAreBuiltCollectedAndDefendTheGarrison()
 	{
 		EnterNewBase("phone", "Cal");
-		Place("ShopMilitary", "TANK_FACTORY_LV0");
+		Place("Military", "TankFactory");
 		Later(60);
 		Seen();
-		Place("ShopMilitary", "GARRISON_LV0");
+		Place("Military", "Garrison");
 		Later(60);
 		TankFactoryInstance factory = Buildings().m_tankFactories[0];
 		Click(factory);
@@ -195,7 +209,7 @@ public class BaseActionTests : GameRun, IDisposable
 		Tap("TankFactory", "", "OnBuild");
 		Tap("TankFactory", "", "OnCancel");
 		Assert.Equal(3, PlayerData.GetTankInventory().GetNumOfType(TankDefinition.TankType.Tank));
-		// The base's 10 and the garrison's 5 units of space take 12 more, and no 13th.
+		// The base's 10 units of space and the garrison's 5 hold 12 more beside the 3, and no 13th.
 		for (int i = 0; i < 13; i++)
 		{
 			Tap("TankFactory", "Units/Tank");
@@ -207,7 +221,8 @@ public class BaseActionTests : GameRun, IDisposable
 		AgreesWithTheServer();
 	}
 
-	// Base level 2 allows a second builder, a research lab and a powerup lab.
+	// The base's next level allows a second builder, a research lab and a powerup lab; the armour powerup costs 1000 oil
+	// there, and an hour more of it 8 gems.
 	[Fact]
 	public void AnUpgradedBaseGetsABuilderAResearchedVehicleAndAPowerup()
 	{
@@ -218,16 +233,16 @@ public class BaseActionTests : GameRun, IDisposable
 		Click(BuildingsController.Instance().m_base);
 		Tap("ViewBase", "", "OnFinishButton");
 		Assert.Equal(1, PlayerData.GetBaseData().GetBaseLevel());
-		Shop("ShopMilitary", "Builder");
+		Shop("Military", "ConstructionTank");
 		Tap("MessageDialog", "", "OnConfirm");
-		FEScreenManager.Instance().ReturnToScreen("ViewBase");
-		Place("ShopMilitary", "TANK_FACTORY_LV0");
+		Tap("ShopTopLevel", "BackButton");
+		Place("Military", "TankFactory");
 		Later(100 * 60);
 		Seen();
 		Buildings().m_farms.ForEach(Click);
 		Resources(2000, 900, 500 - 11 - 250);
-		Place("ShopMilitary", "RESEARCH_LAB_LV0");
-		Place("ShopMilitary", "POWERUP_LAB_LV0");
+		Place("Military", "ResearchLab");
+		Place("Military", "PowerupLab");
 		Later(15 * 60);
 		ResearchLabInstance lab = Buildings().m_researchLabs[0];
 		Click(lab);
@@ -294,7 +309,7 @@ public class BaseActionTests : GameRun, IDisposable
 		Later(30 * 60);
 		Assert.Equal(1, PlayerData.GetBaseData().GetBaseLevel());
 		// The lab's 800 metal is more than the 500 left.
-		Shop("ShopMilitary", "RESEARCH_LAB_LV0");
+		Shop("Military", "ResearchLab");
 		At("UnableToAffordDialog");
 		Assert.Empty(Buildings().m_constructions);
 		Resources(1500, 500, 500);
