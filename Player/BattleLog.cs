@@ -15,7 +15,7 @@ public class BattleLog : MonoBehaviour
 	private bool m_results;
 	private float m_elapsed;
 
-	// After the frame's coroutines, where missiles strike.
+	// Late in the frame, once missiles have struck.
 	private void LateUpdate()
 	{
 		BattleController battle = BattleController.Instance();

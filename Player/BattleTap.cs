@@ -1,8 +1,8 @@
 // Stand-in for the attacker's taps, from the home base: `attack PLAYER` (a tap on that player's base on the map), `quickmatch`
 // (the base menu's quick attack button) or `poi NAME` (a tap on the place of that name or id on the map, found as the map's
 // cache lists the places of the base's tile); then Attack on each target screen, a hold on the spawn point nearest the
-// target until the units run out, and back to the base from the results. With `retreat` the user leaves the battle before
-// sending a unit, and confirms.
+// target (the map's centre) with the unit type the panel chose until the units run out, and after a second on the results
+// back to the base. With `retreat` the user leaves the battle before sending a unit, and confirms.
 using System;
 using UnityEngine;
 
@@ -16,6 +16,7 @@ public class BattleTap : MonoBehaviour
 	private bool m_retreating;
 	private GetLocalPOIStatesLogic m_places;
 	private AttackerSpawner m_pressed;
+	private int m_reading;
 
 	public static void FromArgs(string[] args)
 	{
@@ -87,7 +88,7 @@ public class BattleTap : MonoBehaviour
 		{
 			Fight(screens);
 		}
-		else if (screens.IsAtScreen("AttackBaseResults"))
+		else if (screens.IsAtScreen("AttackBaseResults") && ++m_reading == 30)
 		{
 			Send(screens, "AttackBaseResults", "OnReturnToBase");
 		}
@@ -118,7 +119,7 @@ public class BattleTap : MonoBehaviour
 		}
 	}
 
-	// A finger held on the spawn point nearest the target, once the battle is set up; or the retreat button.
+	// A finger held on the spawn point nearest the target; or the retreat button.
 	private void Fight(FEScreenManager screens)
 	{
 		if (m_retreat)
@@ -130,7 +131,7 @@ public class BattleTap : MonoBehaviour
 			}
 			return;
 		}
-		if (m_pressed != null || BuildingsController.Instance().transform.childCount == 0)
+		if (m_pressed != null)
 		{
 			return;
 		}

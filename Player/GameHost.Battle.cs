@@ -44,26 +44,14 @@ public static partial class GameHost
 		}
 		foreach (eBuildingType type in Enum.GetValues(typeof(eBuildingType)))
 		{
-			foreach (string kind in new string[] { "Templates/", "CONSTRUCTION/" })
+			if (type != eBuildingType.NUM)
 			{
-				GameObject template = Resources.Load("Buildings/" + kind + type) as GameObject;
-				if (template != null)
-				{
-					template.layer = LayerManager.g_defenderLayer;
-				}
+				(Resources.Load("Buildings/Templates/" + type) as GameObject).layer = LayerManager.g_defenderLayer;
+				(Resources.Load("Buildings/CONSTRUCTION/" + type) as GameObject).layer = LayerManager.g_defenderLayer;
 			}
 		}
 		(Resources.Load("Buildings/Templates/BASE") as GameObject).layer = LayerManager.g_defenderLayer;
 		(Resources.Load("Buildings/Templates/POI") as GameObject).layer = LayerManager.g_defenderLayer;
-		// The wrecks an attacker leaves are picked up by a touch on them.
-		foreach (string name in new string[] { "OilSalvagePickup", "MetalSalvagePickup" })
-		{
-			GameObject pickup = Resources.Load("Buildings/Salvage/" + name) as GameObject;
-			if (pickup.GetComponent<Collider>() == null)
-			{
-				pickup.AddComponent<SphereCollider>().radius = 10f;
-			}
-		}
 	}
 
 	static void Weapon(ProjectileWeapon weapon)
@@ -230,7 +218,7 @@ public static partial class GameHost
 
 	// The battle's controllers under the map's root, so that they scroll with it, before the replay's part looks for them;
 	// each on an object of its own (the containers' children are theirs to destroy). The battle lasts the field's 120 s at
-	// every base and point level. The spawn points the AI paths put down are pressed to bring units in.
+	// every base and point level.
 	static void BattleMap(GameObject map)
 	{
 		RegisterBattleModels();
@@ -252,11 +240,6 @@ public static partial class GameHost
 				battle.m_poiBattleTimes = new float[] { 120f };
 			}
 			holder.SetActive(true);
-		}
-		GameObject spawner = MapAiPathGenerator.Instance().spawnerPrefab;
-		if (spawner.GetComponent<Collider>() == null)
-		{
-			spawner.AddComponent<SphereCollider>().radius = 15f;
 		}
 		new GameObject("BattleLog").AddComponent<BattleLog>();
 	}

@@ -13,7 +13,7 @@ public static class Program
 	{
 		GameHost.Register();
 		GameHost.Boot();
-		if (args.Length >= 3 && args[0] != "base")
+		if (args.Length >= 3 && System.Array.IndexOf(new string[] { "create", "login", "recover", "reset" }, args[0]) >= 0)
 		{
 			new GameObject("LoginTap").AddComponent<LoginTap>().m_args = args;
 		}
