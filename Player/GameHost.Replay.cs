@@ -1,8 +1,6 @@
 // The start's part for replays: the replay manager beside the game manager, the replay screen and the battle HUD with the
-// children they look up when they wake, the music table, and the battle's controllers in the map scene that the Replay state
-// calls on. The battle's parts are put in only where no other part of the start has put them.
+// children they look up when they wake, the music table, and the replay's log in the map scene.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -105,41 +103,10 @@ public static partial class GameHost
 		hud.SetActive(true);
 	}
 
-	// What the Replay state's base building and battle call on, under the map's root so that they
-	// scroll with it: each controller on an object of its own (the containers' children are theirs to
-	// destroy), unless the scene has it already.
+	// The battle's controllers, which the Replay state's base building and battle call on, come with the
+	// battle's part of the map (BattleMap).
 	static void ReplayMap()
 	{
-		GameObject map = MapController.Instance().gameObject;
-		List<GameObject> added = new List<GameObject>();
-		foreach (Type type in new Type[] { typeof(BattleRewardsController), typeof(AirstrikeController), typeof(IngamePoolManager), typeof(GameObjectPoolController),
-			typeof(UnitsContainer), typeof(SpawnPointsContainer), typeof(FramerateTracker), typeof(ThreatController), typeof(BattleController) })
-		{
-			if (Object.FindObjectOfType(type) == null)
-			{
-				GameObject holder = Child(map, type.Name);
-				holder.SetActive(false);
-				holder.AddComponent(type);
-				added.Add(holder);
-			}
-		}
-		// Inspector values: no pools made up front, and the tables of battle length by base and POI
-		// level holding the field's own 120 s.
-		foreach (GameObject holder in added)
-		{
-			GameObjectPoolController pools = holder.GetComponent<GameObjectPoolController>();
-			if (pools != null)
-			{
-				pools.m_poolsToCreate = new GameObjectPoolController.CreatePool[0];
-			}
-			BattleController battle = holder.GetComponent<BattleController>();
-			if (battle != null)
-			{
-				battle.m_baseBattleTimes = new float[] { 120f };
-				battle.m_poiBattleTimes = new float[] { 120f };
-			}
-			holder.SetActive(true);
-		}
 		new GameObject("ReplayLog").AddComponent<ReplayLog>();
 	}
 
