@@ -1,7 +1,7 @@
 // Stand-in for the attacker's taps, from the home base: `attack PLAYER` (a tap on that player's base on the map), `quickmatch`
 // (the base menu's quick attack button) or `poi NAME` (a tap on the place of that name or id on the map, found as the map's
 // cache lists the places of the base's tile); then Attack on each target screen, a hold on the spawn point nearest the
-// target (the map's centre) with the unit type the panel chose until the units run out, and after a second on the results
+// target (the map's centre) with the unit type the panel chose (an air unit's: on the map, at the target) until the units run out, and after a second on the results
 // back to the base. With `retreat` the user leaves the battle before sending a unit, and confirms.
 using System;
 using UnityEngine;
@@ -16,6 +16,7 @@ public class BattleTap : MonoBehaviour
 	private bool m_retreating;
 	private GetLocalPOIStatesLogic m_places;
 	private AttackerSpawner m_pressed;
+	private bool m_holding;
 	private int m_reading;
 
 	public static void FromArgs(string[] args)
@@ -131,6 +132,11 @@ public class BattleTap : MonoBehaviour
 			}
 			return;
 		}
+		if (BattleController.Instance().GetCurrentTankDefinition().m_type == TankDefinition.TankType.Air)
+		{
+			CallInAirstrike(screens.GetCurrentScreen().gameObject);
+			return;
+		}
 		if (m_pressed != null)
 		{
 			return;
@@ -146,6 +152,27 @@ public class BattleTap : MonoBehaviour
 		{
 			Debug.Log("BattleTap: " + BattleController.Instance().GetCurrentTankDefinition().ID + " chosen, the spawn point at " + m_pressed.transform.position + " held");
 			m_pressed.SendMessage("OnPress", true);
+		}
+	}
+
+	// An air unit is called in by a press held on the map with the pointer on the target, until the confirm marker's clip has
+	// run; then let go, and pressed again for the next.
+	private void CallInAirstrike(GameObject screen)
+	{
+		if (!m_holding)
+		{
+			m_holding = true;
+			Input.mousePosition = Camera.main.WorldToScreenPoint(Vector3.zero);
+			screen.SendMessage("OnPress", true);
+			if (ManualPathTargetUi.Instance().IsAirstrikeMarkerAnimating())
+			{
+				Debug.Log("BattleTap: " + BattleController.Instance().GetCurrentTankDefinition().ID + " chosen, the map held at " + Input.mousePosition + " for an airstrike");
+			}
+		}
+		else if (!ManualPathTargetUi.Instance().IsAirstrikeMarkerAnimating())
+		{
+			m_holding = false;
+			screen.SendMessage("OnPress", false);
 		}
 	}
 

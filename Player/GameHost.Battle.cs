@@ -33,10 +33,14 @@ public static partial class GameHost
 			Widgets(overlay, "Warning", "Shield");
 			overlay.AddComponent<UnitHealthOverlay>();
 		}
-		foreach (string name in new string[] { "LocationMarker", "TargetReticule", "ConfirmAirstrike" })
+		foreach (string name in new string[] { "LocationMarker", "TargetReticule" })
 		{
 			Part<Animation>(Template("UI/" + name), "Anim");
 		}
+		// The airstrike's confirm marker: its clip's last frame raises TriggerAirstrike, which the sender passes on.
+		AnimationClip confirm = new AnimationClip { length = 1f };
+		confirm.AddEvent(new AnimationEvent { time = 1f, functionName = "SendAnimationEvent", stringParameter = "TriggerAirstrike" });
+		Template("UI/ConfirmAirstrike", typeof(AnimationEventSender), typeof(Animation)).GetComponent<Animation>().AddClip(confirm, "ConfirmAirstrike");
 		Template("Buildings/Templates/POI", typeof(GOStateMachine), typeof(DraggableBuildingPlacer), typeof(PoiMapObject));
 		foreach (string path in new string[] { "Buildings/Templates/ANTI_TANK_TOWER", "Buildings/Templates/ANTI_SCOUT_TOWER", "Buildings/Templates/ANTI_ARTILLERY_TOWER" })
 		{
@@ -150,7 +154,12 @@ public static partial class GameHost
 		Screen(root, "AttackPoiResults", typeof(AttackPoiResultsScreen));
 
 		Transform hud = BattleHUDController.Instance().transform;
-		Child(hud.gameObject, "ManualPathTargetUi").AddComponent<ManualPathTargetUi>();
+		// The markers are placed through the camera above them (the UI's, which draws no layer here).
+		GameObject markers = Child(hud.gameObject, "ManualPathTargetUi");
+		Camera ui = markers.AddComponent<Camera>();
+		ui.orthographic = true;
+		ui.cullingMask = 0;
+		markers.AddComponent<ManualPathTargetUi>();
 		// The message of a star won plays its intro clip (a length, no curves) for each star.
 		hud.Find("Messages/StarWon").GetComponent<Animation>().AddClip(new AnimationClip { length = 1f }, "HUD_Star_IN1");
 	}

@@ -62,6 +62,9 @@ public static partial class GameHost
 		{
 			Child(camera, name);
 		}
+		// The tilted view of a base and its battles: from above the south, looking down at the map's centre.
+		camera.transform.Find("Tilted").localPosition = new Vector3(0f, 300f, -300f);
+		camera.transform.Find("Tilted").localRotation = Quaternion.Euler(45f, 0f, 0f);
 		camera.AddComponent<CameraUseChildrenAsKeyframes>();
 		new GameObject("MapLog").AddComponent<MapLog>();
 		return map;

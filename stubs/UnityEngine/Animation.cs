@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's legacy Animation, AnimationState and AnimationClip: clips registered by name, play state and time kept for real against Time.time; no pose is applied.
+// Stand-in for the Unity engine's legacy Animation, AnimationState, AnimationClip and AnimationEvent: clips registered by name, play state and time kept for real against Time.time, events sent as time passes them; no pose is applied.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,16 +10,34 @@ namespace UnityEngine
 		Loop = 2
 	}
 
+	public class AnimationEvent
+	{
+		public float time;
+		public string functionName;
+		public string stringParameter = "";
+	}
+
 	public class AnimationClip : Object
 	{
+		readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
+
 		// Clips carry no curves here, so the host that registers one gives its length.
 		public float length;
+
+		public AnimationEvent[] events { get { return m_events.ToArray(); } }
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			m_events.Add(evt);
+			m_events.Sort((a, b) => a.time.CompareTo(b.time));
+		}
 	}
 
 	public class AnimationState
 	{
 		readonly AnimationClip m_clip;
 		readonly string m_name;
+		readonly Animation m_owner;
 		bool m_enabled;
 		float m_time;
 		float m_stamp;
@@ -28,8 +46,9 @@ namespace UnityEngine
 		public float weight = 1f;
 		public WrapMode wrapMode;
 
-		internal AnimationState(AnimationClip clip, string name)
+		internal AnimationState(Animation owner, AnimationClip clip, string name)
 		{
+			m_owner = owner;
 			m_clip = clip;
 			m_name = name;
 		}
@@ -45,7 +64,7 @@ namespace UnityEngine
 		public float length { get { return m_clip.length; } }
 
 		// Time runs on from the last stamp while enabled; a Once state that reaches its end stops and
-		// rewinds, as the engine's does.
+		// rewinds, as the engine's does. The events passed on the way are then sent to the animated object.
 		internal void Advance()
 		{
 			if (!m_enabled)
@@ -53,12 +72,21 @@ namespace UnityEngine
 				return;
 			}
 			float now = Time.time;
+			float from = m_time;
 			m_time += (now - m_stamp) * m_speed;
 			m_stamp = now;
+			float to = m_time;
 			if (wrapMode != WrapMode.Loop && (m_speed >= 0f ? m_time >= length : m_time <= 0f))
 			{
 				m_enabled = false;
 				m_time = 0f;
+			}
+			foreach (AnimationEvent e in m_clip.events)
+			{
+				if ((from < to ? from < e.time && e.time <= to : to <= e.time && e.time < from) && m_owner.gameObject.activeInHierarchy)
+				{
+					m_owner.gameObject.SendMessage(e.functionName, e.stringParameter);
+				}
 			}
 		}
 
@@ -115,7 +143,7 @@ namespace UnityEngine
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			RemoveState(newName);
-			m_states.Add(new AnimationState(clip, newName));
+			m_states.Add(new AnimationState(this, clip, newName));
 			if (this.clip == null)
 			{
 				this.clip = clip;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Input: a headless player has no touches, mouse or keys, so nothing is ever pressed.
+// Stand-in for the Unity engine's Input: a headless player has no touches, mouse or keys, so nothing is ever pressed; the host may rest the pointer on a spot.
 using System;
 
 namespace UnityEngine
@@ -67,7 +67,7 @@ namespace UnityEngine
 		public static LocationService location { get; } = new LocationService();
 		public static int touchCount { get { return 0; } }
 		public static string inputString { get { return ""; } }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Vector3 mousePosition { get; set; }
 
 		public static Touch GetTouch(int index)
 		{

@@ -249,6 +249,7 @@ namespace UnityEngine
 			Resources.Clear();
 			PlayerPrefs.ClearCache();
 			Time.Reset();
+			Input.mousePosition = Vector3.zero;
 			s_fixedTime = 0.0;
 			s_quit = false;
 			Application.s_loadedLevelName = "";

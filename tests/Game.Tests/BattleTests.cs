@@ -71,6 +71,20 @@ public class BattleTests : GameRun
 		Assert.Equal((300, "ALICE"), (PlayerData.GetBattleData().GetTotalLostOil(), PlayerData.GetBattleData().GetQuickRevengePlayerID()));
 	}
 
+	// An air unit is called in with a press held on Bob's base: once the confirm marker's clip has run, the bomber flies over
+	// and its bombs damage the base's buildings; the strike is the unit spent.
+	[Fact]
+	public void AnAirstrikeIsCalledInAndItsBombsDamageTheBase()
+	{
+		AliceWithUnits("Air", 1);
+		BattleTap tap = new GameObject("BattleTap").AddComponent<BattleTap>();
+		tap.m_mode = "attack";
+		tap.m_target = "Bob";
+		RunUntil(() => AirstrikeController.Instance() != null && AirstrikeController.Instance().HasAirstrikeCompleted());
+		Assert.Contains(Object.FindObjectsOfType(typeof(Health)).Cast<Health>(), h => h.gameObject.layer == LayerManager.g_defenderLayer && h.GetHealth() < h.GetStartHealth());
+		Assert.Equal("AIR_LV0", Battle().GetUsedTanks().Keys.Single().ID);
+	}
+
 	// The server finds Bob, the only player who may be attacked; one tank alone takes the base but not the rest before the
 	// battle's two minutes run out.
 	[Fact]
