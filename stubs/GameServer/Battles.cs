@@ -26,10 +26,7 @@ internal class Battles
 	private PlayerStore m_players;
 	private Pois m_pois;
 	private ParamDefs m_defs;
-	private string m_paramsFile;
 	private string m_botsFile;
-	private Hashtable m_attackParams;
-	private DateTime m_stamp;
 	private Dictionary<ServerPlayer, Battle> m_battles = new Dictionary<ServerPlayer, Battle>();
 	private Random m_random = new Random();
 
@@ -38,7 +35,6 @@ internal class Battles
 		m_players = players;
 		m_pois = pois;
 		m_defs = new ParamDefs(Path.Combine(dataDir, "params"));
-		m_paramsFile = Path.Combine(dataDir, "params", "gameparams.json");
 		m_botsFile = Path.Combine(dataDir, "bots.json");
 	}
 
@@ -528,14 +524,7 @@ internal class Battles
 	// The game params' "attack" section, read again when the file changes.
 	private Hashtable AttackParams()
 	{
-		DateTime stamp = File.GetLastWriteTimeUtc(m_paramsFile);
-		if (m_attackParams == null || stamp != m_stamp)
-		{
-			Hashtable payload = MiniJSON.JsonDecode(File.ReadAllText(m_paramsFile).TrimStart('\uFEFF')) as Hashtable;
-			m_attackParams = (payload != null ? payload["attack"] as Hashtable : null) ?? new Hashtable();
-			m_stamp = stamp;
-		}
-		return m_attackParams;
+		return m_defs.Section("gameparams.json", "attack");
 	}
 
 	// LinearKeyValueGraph.GetValue: linear between the keys, flat beyond the ends.

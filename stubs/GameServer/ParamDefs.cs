@@ -47,7 +47,7 @@ internal class ParamDefs
 		return loaded;
 	}
 
-	private Hashtable Section(string file, string key)
+	public Hashtable Section(string file, string key)
 	{
 		return Load(file, null).m_payload[key] as Hashtable ?? new Hashtable();
 	}
