@@ -2,7 +2,6 @@
 // them and buy builders, the shops' items, and the dialogs that say what cannot be afforded, each with the children and
 // inspector values it looks up, and no art.
 using System;
-using System.Reflection;
 using UnityEngine;
 
 public static partial class GameHost
@@ -18,18 +17,6 @@ public static partial class GameHost
 		Template("Buildings/Salvage/MetalSalvagePickup", typeof(SalvagePickup));
 		// Where a farm's harvest pops up from, found when the farm wakes, before its widget is put on.
 		Widgets(Resources.Load("Buildings/Templates/FARM") as GameObject, "UI/UI_Farming", "UI/UI_Full");
-		// The sounds the base's objects play on a tap, from an empty catalogue (no sound); the manager is internal.
-		GameObject manager = Resources.Load("Prefabs/GameManagement") as GameObject;
-		Type sounds = typeof(PlayerData).Assembly.GetType("AudioManager2D");
-		if (manager.GetComponent(sounds) == null)
-		{
-			Component audio = manager.AddComponent(sounds);
-			foreach (string name in new string[] { "m_clipCatalogue", "m_mixes" })
-			{
-				FieldInfo field = sounds.GetField(name);
-				field.SetValue(audio, Array.CreateInstance(field.FieldType.GetElementType(), 0));
-			}
-		}
 	}
 
 	static void ActionScreens(GameObject root)
@@ -61,7 +48,7 @@ public static partial class GameHost
 		ShopButton<PushScreenOnClick>(shop, "MilitaryButton").m_screenName = "ShopMilitary";
 		ShopButton<PushScreenOnClick>(shop, "ResourcesButton").m_screenName = "ShopResources";
 		ShopButton<PushScreenOnClick>(shop, "DefencesButton").m_screenName = "ShopDefences";
-		ShopButton<PushScreenOnClick>(shop, "JewelsButton").m_screenName = "ShopGems";
+		ShopButton<GoToGemsShopConfirmationScreen>(shop, "JewelsButton").gameObject.AddComponent<UIButtonMessage>().functionName = "EnterGemsScreen";
 		ShopButton<PopScreenOnClick>(shop, "BackButton");
 		ShopPage(root, "ShopMilitary", "TankFactory=TANK_FACTORY_LV0", "Garrison=GARRISON_LV0", "ResearchLab=RESEARCH_LAB_LV0", "PowerupLab=POWERUP_LAB_LV0");
 		ShopButton<BuyBuilderFromShopOnClick>(root.transform.Find("ShopMilitary").gameObject, "ConstructionTank");

@@ -1,6 +1,5 @@
 // The start's part for replays: the replay manager beside the game manager, the replay screen and the battle HUD with the
-// children they look up when they wake, the music table, and the replay's log in the map scene.
-using System;
+// children they look up when they wake, and the replay's log in the map scene.
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -32,31 +31,6 @@ public static partial class GameHost
 		{
 			ReplayBattleHud();
 		}
-		if (Object.FindObjectOfType(REPLAY_MUSIC) == null)
-		{
-			ReplayMusic();
-		}
-	}
-
-	static readonly Type REPLAY_MUSIC = typeof(BattleController).Assembly.GetType("MusicManager");
-
-	// The music table by the ids the code plays, with no clips (no sound); MusicManager is internal to the game.
-	static void ReplayMusic()
-	{
-		GameObject music = new GameObject("MusicManager");
-		music.SetActive(false);
-		Component manager = music.AddComponent(REPLAY_MUSIC);
-		Type clip = REPLAY_MUSIC.GetNestedType("Clip");
-		string[] ids = { "ThemeMusic", "AmbientBaseMusic", "PreBattleMusic", "BattleMusic", "WinMusic", "LoseMusic" };
-		Array clips = Array.CreateInstance(clip, ids.Length);
-		for (int i = 0; i < ids.Length; i++)
-		{
-			object entry = Activator.CreateInstance(clip);
-			clip.GetField("m_id").SetValue(entry, ids[i]);
-			clips.SetValue(entry, i);
-		}
-		REPLAY_MUSIC.GetField("m_clips").SetValue(manager, clips);
-		music.SetActive(true);
 	}
 
 	// The HUD the battle screens take under them at their transition; it hides itself when it wakes.

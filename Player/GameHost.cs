@@ -10,6 +10,7 @@ public static partial class GameHost
 		PlayerLoop.RegisterPrefab("Prefabs/GameManagement", Prefab("GameManagement", typeof(ServerController), typeof(ServerTransactionController), typeof(GameStateController), typeof(TimeSequencer), typeof(TutorialController)));
 		PlayerLoop.RegisterPrefab("Prefabs/GameData", Prefab("GameData", typeof(TankStore), typeof(BuildingStore), typeof(GameParams), typeof(SegmentParams), typeof(GameTweaks), typeof(GameData)));
 		PlayerLoop.RegisterPrefab("Prefabs/PlayerData", Prefab("PlayerData", typeof(PlayerData)));
+		RegisterAudio();
 		RegisterReplays();
 		RegisterBase();
 		RegisterActions();
@@ -61,7 +62,12 @@ public static partial class GameHost
 		ReplayScreens(root);
 		BaseScreens(root);
 		ActionScreens(root);
+		ShopScreens(root);
+		AchievementScreens(root);
 		BattleScreens(root);
+		EventScreens(root);
+		LeaderboardScreens(root);
+		TutorialScreens(root);
 		root.SetActive(true);
 	}
 

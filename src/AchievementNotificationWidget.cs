@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 // Announces achievements as they unlock: moved under whichever screen is showing, it shows each pending
-// notification's name in turn (and logs it).
+// notification's name in turn (and logs it) for as long as it stays there.
 public class AchievementNotificationWidget : MonoBehaviour
 {
 	public string m_inAnimation = string.Empty;
@@ -47,17 +47,25 @@ public class AchievementNotificationWidget : MonoBehaviour
 		}
 	}
 
+	// Runs while the widget is under a screen, so that levels unlocked there are shown as they come; the screen is told
+	// of each (ViewBaseScreen lights its button for unclaimed achievements).
 	private IEnumerator ShowNotifications()
 	{
-		AchievementData achievements = PlayerData.GetAchievements();
-		while (achievements.HasPendingNotifications())
+		while (true)
 		{
+			AchievementData achievements = PlayerData.GetAchievements();
+			if (achievements == null || !achievements.HasPendingNotifications())
+			{
+				yield return 0;
+				continue;
+			}
 			string achievementName = AchievementParams.GetAchievementName(achievements.GetNotification());
 			Debug.Log("Achievement unlocked: " + achievementName);
 			if (m_label != null)
 			{
 				m_label.text = achievementName;
 			}
+			SendMessageUpwards("OnAchievementUnlocked", SendMessageOptions.DontRequireReceiver);
 			GameObjectUtils.EnableChildren(transform, true, false);
 			yield return StartCoroutine(PlayAnimation(m_inAnimation));
 			yield return new WaitForSeconds(m_showTime);

@@ -36,8 +36,7 @@ public class AchievementOverviewWidget : MonoBehaviour
 		m_type = type;
 		AchievementParams achParams = GameParams.Instance().m_achievementParams;
 		AchievementData achievements = PlayerData.GetAchievements();
-		// The levels linked to ids; GetLevelCount gives the array's fixed length, with empty slots.
-		int levelCount = achParams.GetIds(type).Count;
+		int levelCount = achParams.GetLevelCount(type);
 		int claimed = achievements.GetClaimedLevels(type);
 		int unlocked = achievements.GetUnlockedLevels(type);
 		m_claimable = claimed < unlocked;

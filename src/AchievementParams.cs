@@ -291,7 +291,7 @@ public class AchievementParams
 	
 	public int GetLevelCount(AchievementType type)
 	{
-		return GetAchievement(type).levels.Length;
+		return GetIds(type).Count;
 	}
 	
 	public int GetDisplayOrder(AchievementType type, int level)

@@ -11,6 +11,7 @@ public class EventGlobalWarScreen : MonoBehaviour
 	private List<EventGlobalWarListItem> m_rows = new List<EventGlobalWarListItem>();
 	private GetRegionEventDataLogic m_shown;
 	private int m_shownSeconds = -1;
+	private bool m_asked;
 
 	private void Awake()
 	{
@@ -25,12 +26,16 @@ public class EventGlobalWarScreen : MonoBehaviour
 	{
 		m_shown = null;
 		m_shownSeconds = -1;
-		PlayerLeaderboardCache.Instance().GetEventLeaderboard(OnStandingsReceived);
+		m_asked = false;
 	}
 
+	// Standings may come after the screen has gone with its scene (a sign-in again after a failed transaction).
 	private void OnStandingsReceived(TransactionLogic logic)
 	{
-		Show(logic as GetRegionEventDataLogic);
+		if (this != null)
+		{
+			Show(logic as GetRegionEventDataLogic);
+		}
 	}
 
 	// The row of a player found immune when attacked is out of date; fresh standings are fetched.
@@ -41,6 +46,13 @@ public class EventGlobalWarScreen : MonoBehaviour
 
 	private void Update()
 	{
+		// Asked once the requests before are answered: standings sent before a claim of the rewards has arrived would
+		// have them ready again.
+		if (!m_asked && !ServerTransactionController.Instance().IsBusy())
+		{
+			m_asked = true;
+			PlayerLeaderboardCache.Instance().GetEventLeaderboard(OnStandingsReceived);
+		}
 		GetRegionEventDataLogic latest = PlayerLeaderboardCache.Instance().GetCachedEventLeaderboard();
 		if (m_shown != null && latest != null && latest != m_shown)
 		{

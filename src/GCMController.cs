@@ -1,14 +1,13 @@
+using P31;
 using UnityEngine;
 
 /// <summary>
-/// Push messaging. A registration id comes only from the device's push service, which the desktop
-/// has none of, so here there is no id and nothing is registered with the server.
+/// Push messaging: the device registers with its push service (GCM, through its plug-in), and the registration id the
+/// service gives is sent to the server for the signed-in player.
 /// </summary>
 public class GCMController
 {
 	private static GCMController g_instance = null;
-
-	private string m_registrationID = null;
 
 	public static GCMController Instance()
 	{
@@ -19,13 +18,14 @@ public class GCMController
 		return g_instance;
 	}
 
+	// The token is taken now, so the id goes to the player signed in when this is called.
 	public void SetGcmIdToServer()
 	{
-		if (string.IsNullOrEmpty(m_registrationID))
+		string token = PlayerData.GetPlayerToken();
+		PushMessaging.Register(delegate(string id)
 		{
-			Debug.Log("No push registration id on this device; nothing sent");
-			return;
-		}
-		new SendGCMEventLogic(SendGCMEventLogic.eGcmEvent.REGISTER, m_registrationID, PlayerData.GetPlayerToken()).Submit();
+			Debug.Log("Push registration id " + id);
+			new SendGCMEventLogic(SendGCMEventLogic.eGcmEvent.REGISTER, id, token).Submit();
+		});
 	}
 }

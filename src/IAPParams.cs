@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// The gem sale the server runs for the player's segment: when it runs and which gem packs (store
-/// product IDs) are on sale.
+/// The gem packs (store product IDs) sold to the player's segment, and the gem sale the server runs for it: when it
+/// runs and which packs are on sale.
 /// </summary>
 [Serializable]
 public class IAPParams
@@ -14,11 +14,20 @@ public class IAPParams
 
 	private string[] m_saleItems = new string[0];
 
+	// Every gem pack's store product ID, which the store is asked about.
+	private string[] m_packs = new string[0];
+
 	public void Serialise(HashTableSerialiser serialiser)
 	{
 		serialiser.Serialise("saleStart", ref m_saleStart);
 		serialiser.Serialise("saleEnd", ref m_saleEnd);
 		m_saleItems = serialiser.SerialiseArray("saleItems", m_saleItems, typeof(string), null, null) as string[];
+		m_packs = serialiser.SerialiseArray("packs", m_packs, typeof(string), null, null) as string[];
+	}
+
+	public string[] GetPacks()
+	{
+		return m_packs;
 	}
 
 	public bool IsSaleActive()

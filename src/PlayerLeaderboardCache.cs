@@ -21,7 +21,7 @@ public class PlayerLeaderboardCache
 
 	private static PlayerLeaderboardCache g_instance = null;
 
-	private bool m_registered = false;
+	private ServerTransactionController m_registeredWith = null;
 	private Dictionary<string, Entry> m_leaderboards = new Dictionary<string, Entry>();
 	private Dictionary<string, Entry> m_childLeaderboards = new Dictionary<string, Entry>();
 	private Dictionary<string, LeaderboardMetadata> m_metadata = new Dictionary<string, LeaderboardMetadata>();
@@ -36,11 +36,12 @@ public class PlayerLeaderboardCache
 			g_instance = new PlayerLeaderboardCache();
 		}
 		// The server sends the player's ranks unasked (see IsRankOutOfDate), so the handler is
-		// registered as soon as the transaction controller exists.
-		if (!g_instance.m_registered && ServerTransactionController.Instance() != null)
+		// registered as soon as the transaction controller exists, and again with a new one.
+		ServerTransactionController controller = ServerTransactionController.Instance();
+		if (controller != null && (object)g_instance.m_registeredWith != controller)
 		{
-			ServerTransactionController.Instance().RegisterResponse("setPlayerRanks", g_instance.SetPlayerRanks);
-			g_instance.m_registered = true;
+			controller.RegisterResponse("setPlayerRanks", g_instance.SetPlayerRanks);
+			g_instance.m_registeredWith = controller;
 		}
 		return g_instance;
 	}

@@ -21,4 +21,26 @@ public class PlayerRivalCache
 	{
 		m_rivalData = null;
 	}
+
+	/// <summary>
+	/// True when the list was fetched before and the callback had it at once; otherwise it is fetched, and the callback
+	/// follows either way, so the screen can fall back on the rivals the base's data brought.
+	/// </summary>
+	public bool GetRivalData(TransactionLogic.TransactionFinishedFunc callback)
+	{
+		if (m_rivalData != null)
+		{
+			callback(m_rivalData);
+			return true;
+		}
+		new GetRivalDataLogic().Submit(delegate(TransactionLogic logic)
+		{
+			if (logic.HasSucceded())
+			{
+				m_rivalData = (GetRivalDataLogic)logic;
+			}
+			callback(logic);
+		});
+		return false;
+	}
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The "ShopGems" screen: one button per gem pack (GemsPackIAP below it); only the packs the store
-// offers are shown, or with saleOnly only those of them on sale now.
+// offers are shown, with the store's title and price, or with saleOnly only those of them on sale now.
 public class ShopGemsScreen : MonoBehaviour
 {
 	private List<string> m_availableProducts = new List<string>();
@@ -18,6 +18,7 @@ public class ShopGemsScreen : MonoBehaviour
 	private void OnTransitionToScreenStarted()
 	{
 		IAPParams iapParams = SegmentParams.Instance().m_iapParams;
+		ProductCatalogue catalogue = PurchaseController.Instance().GetCatalogue();
 		foreach (GemsPackIAP pack in GetComponentsInChildren<GemsPackIAP>(true))
 		{
 			bool shown = m_availableProducts.Contains(pack.m_productId);
@@ -26,6 +27,8 @@ public class ShopGemsScreen : MonoBehaviour
 				shown = shown && iapParams.IsSaleActive() && iapParams.IsSaleItem(pack.m_productId);
 			}
 			pack.gameObject.SetActive(shown);
+			GameObjectUtils.GetChildComponent<UILabel>(pack.transform, "Title").text = catalogue.GetTitle(pack.m_productId);
+			GameObjectUtils.GetChildComponent<UILabel>(pack.transform, "Price").text = catalogue.GetPrice(pack.m_productId);
 		}
 	}
 

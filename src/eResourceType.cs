@@ -1,8 +1,8 @@
 // NUM doubles as "no resource type" for buildings that are neither farms nor silos.
 public enum eResourceType
 {
-	METAL,
 	OIL,
+	METAL,
 	GEMS,
 	NUM
 }

@@ -56,7 +56,9 @@ internal class Bases
 		BaseRecord record = new BaseRecord(player, m_defs);
 		double lon = BaseRecord.Dbl(data, "lon", double.NaN);
 		double lat = BaseRecord.Dbl(data, "lat", double.NaN);
-		if (record.IsCreated)
+		// The tutorial's base, played in before its place is chosen (phase ChooseBase), moves there whole.
+		bool moving = record.IsCreated && GameServer.Str(BaseRecord.Table(player.m_data, "tutorialSteps"), "CurrentPhase") == "ChooseBase";
+		if (record.IsCreated && !moving)
 		{
 			BaseRecord.Refuse("BASE_ALREADY_CREATED");
 		}
@@ -70,6 +72,15 @@ internal class Bases
 			if (other != player && lonlat != null && lonlat.Count >= 2 && Distance(lon, lat, Convert.ToDouble(lonlat[0]), Convert.ToDouble(lonlat[1])) < MIN_BASE_DISTANCE)
 			{
 				BaseRecord.Refuse("TOO_CLOSE_TO_OTHER_BASE");
+			}
+		}
+		if (moving)
+		{
+			ArrayList from = (ArrayList)player.m_data["lonlat"];
+			foreach (Hashtable instance in record.Instances)
+			{
+				instance["lon"] = BaseRecord.Dbl(instance, "lon", 0.0) + lon - Convert.ToDouble(from[0]);
+				instance["lat"] = BaseRecord.Dbl(instance, "lat", 0.0) + lat - Convert.ToDouble(from[1]);
 			}
 		}
 		Hashtable newBase = File.Exists(m_newBaseFile) ? MiniJSON.JsonDecode(File.ReadAllText(m_newBaseFile)) as Hashtable : null;

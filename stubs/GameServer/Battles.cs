@@ -29,6 +29,8 @@ internal class Battles
 	private string m_botsFile;
 	private Dictionary<ServerPlayer, Battle> m_battles = new Dictionary<ServerPlayer, Battle>();
 	private Random m_random = new Random();
+	// Told of battles between players, for the scores of region events.
+	public RegionEvents m_events;
 
 	public Battles(PlayerStore players, Pois pois, string dataDir)
 	{
@@ -260,6 +262,10 @@ internal class Battles
 		reply["medalsWon"] = medals;
 		reply["medalsLost"] = medalsLost;
 		reply["stars"] = stars;
+		if (defender != null && m_events != null)
+		{
+			m_events.OnBattle(player, defender, stars, reply);
+		}
 		return reply;
 	}
 

@@ -43,12 +43,16 @@ public class GameServer
 	private ParamFiles m_params;
 	private MapService m_map;
 	private Replays m_replays;
+	private RegionEvents m_events;
+	private Reports m_reports;
 
 	// keepState false keeps the players in memory only; otherwise they live in state/players.json.
-	public GameServer(int port, string dataDir, bool keepState = true)
+	// tutorial false leaves out tutorial.json (the steps that start the lessons and the base they are played in): new players
+	// are then old profiles, which skip the lessons and choose their base at once.
+	public GameServer(int port, string dataDir, bool keepState = true, bool tutorial = true)
 	{
 		m_port = port;
-		m_players = new PlayerStore(keepState ? Path.Combine(dataDir, "state", "players.json") : null, Path.Combine(dataDir, "newplayer.json"));
+		m_players = new PlayerStore(keepState ? Path.Combine(dataDir, "state", "players.json") : null, Path.Combine(dataDir, "newplayer.json"), tutorial ? Path.Combine(dataDir, "tutorial.json") : null);
 		m_params = new ParamFiles(Path.Combine(dataDir, "params"), keepState ? Path.Combine(dataDir, "state", "params") : null);
 
 		Accounts accounts = new Accounts(m_players, m_params);
@@ -91,6 +95,7 @@ public class GameServer
 		Register("repairBaseDamage", true, actions.RepairBaseDamage);
 		Register("claimSalvage", true, actions.ClaimSalvage);
 		Register("setTutorialStep", true, actions.SetTutorialStep);
+		Register("claimAchievement", true, new Achievements(defs).ClaimAchievement);
 
 		m_map = new MapService(Path.Combine(dataDir, "map"));
 		Pois pois = new Pois(m_map.m_extract, m_players, keepState ? Path.Combine(dataDir, "state", "pois.json") : null);
@@ -102,6 +107,14 @@ public class GameServer
 		Travel travel = new Travel(Path.Combine(dataDir, "map", "cities.json"), m_players);
 		Register("getTravelData", true, travel.GetTravelData);
 		Register("buyTravelTicket", true, travel.BuyTravelTicket);
+		Leaderboards leaderboards = new Leaderboards(Path.Combine(dataDir, "map", "cities.json"), m_players, pois, m_map.m_extract);
+		Register("getLeaderboard", true, leaderboards.GetLeaderboard);
+		Register("getChildLeaderboards", true, leaderboards.GetChildLeaderboards);
+		Register("getPlayersScores", false, leaderboards.GetPlayersScores);
+		Register("getPOILeaderboard", false, leaderboards.GetPOILeaderboard);
+		Register("getPlayerPOIScores", false, leaderboards.GetPlayerPOIScores);
+		Register("createBase", true, leaderboards.PlacingBase(m_handlers["createBase"].m_handler));
+		Register("checkDamageState", true, leaderboards.SendingRanks(m_handlers["checkDamageState"].m_handler));
 
 		Battles battles = new Battles(m_players, pois, dataDir);
 		Register("getAttackData", true, battles.GetAttackData);
@@ -115,7 +128,17 @@ public class GameServer
 		Register("destroyTanks", true, battles.DestroyTanks);
 		Register("finishBattle", true, battles.FinishBattle);
 		Register("cancelBattle", true, battles.CancelBattle);
+		battles.m_events = m_events = new RegionEvents(m_players, Path.Combine(dataDir, "events.json"), "http://127.0.0.1:" + port + "/");
+		Register("getRegionEventMetaData", true, m_events.GetRegionEventMetaData);
+		Register("getRegionEventData", true, m_events.GetRegionEventData);
+		Register("claimRegionEventRewards", true, m_events.ClaimRegionEventRewards);
+		Register("clearMessage", true, Messages.ClearMessage);
 		m_replays = new Replays(keepState ? Path.Combine(dataDir, "state", "replays") : null);
+		m_reports = new Reports(keepState ? Path.Combine(dataDir, "state", "reports.json") : null);
+		Register("createPendingPurchase", true, m_reports.CreatePendingPurchase);
+		Register("sendGCMEvent", true, m_reports.SendGCMEvent);
+		Register("setFacebookID", true, m_reports.SetFacebookID);
+		Register("recordHack", true, m_reports.RecordHack);
 	}
 
 	private void Register(string id, bool needsPlayer, Handler handler)
@@ -126,7 +149,9 @@ public class GameServer
 	public static void Main()
 	{
 		string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
-		GameServer server = new GameServer(string.IsNullOrEmpty(port) ? DEFAULT_PORT : int.Parse(port), DefaultDataDir());
+		// GAME_SERVER_TUTORIAL=off: new players skip the lessons, as accounts made before the tutorial did.
+		bool tutorial = Environment.GetEnvironmentVariable("GAME_SERVER_TUTORIAL") != "off";
+		GameServer server = new GameServer(string.IsNullOrEmpty(port) ? DEFAULT_PORT : int.Parse(port), DefaultDataDir(), true, tutorial);
 		server.Start();
 		Console.WriteLine("Game server at http://127.0.0.1:" + server.m_port + "/ with data in " + DefaultDataDir());
 		Thread.Sleep(Timeout.Infinite);
@@ -182,6 +207,15 @@ public class GameServer
 		}
 	}
 
+	// What the server has recorded of a player's reports: pending purchases, push id, Facebook id, hacks (tests).
+	public Hashtable Reported(string playerID)
+	{
+		lock (m_lock)
+		{
+			return m_reports.For(m_players.FindByID(playerID));
+		}
+	}
+
 	// A player's units of a type in the store, as built and collected ones leave them (tests of battles).
 	public void SetUnits(string playerID, string type, int num)
 	{
@@ -214,7 +248,7 @@ public class GameServer
 		{
 			HttpListenerRequest request = context.Request;
 			string path = request.Url.AbsolutePath;
-			if (request.HttpMethod == "GET" && m_map.Answer(context))
+			if (request.HttpMethod == "GET" && (m_map.Answer(context) || m_events.Answer(context)))
 			{
 				return;
 			}
@@ -296,6 +330,7 @@ public class GameServer
 						return player.m_lastReply;
 					}
 				}
+				m_events.Update();
 				ArrayList responses = new ArrayList();
 				reply["data"] = entry.m_handler(data, player, responses);
 				reply["responses"] = responses;

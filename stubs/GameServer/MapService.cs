@@ -82,7 +82,7 @@ internal class MapService
 	}
 
 	// A square RGB PNG of one colour: zlib-deflated rows, each behind filter byte 0.
-	private static byte[] Png(int size, byte r, byte g, byte b)
+	internal static byte[] Png(int size, byte r, byte g, byte b)
 	{
 		int stride = 1 + size * 3;
 		byte[] rows = new byte[size * stride];

@@ -8,13 +8,15 @@ internal class PlayerStore
 {
 	private string m_file;		// null: kept in memory only
 	private string m_newPlayerFile;
+	private string m_tutorialFile;
 	private List<ServerPlayer> m_players = new List<ServerPlayer>();
 	private int m_lastDbID;
 
-	public PlayerStore(string file, string newPlayerFile)
+	public PlayerStore(string file, string newPlayerFile, string tutorialFile)
 	{
 		m_file = file;
 		m_newPlayerFile = newPlayerFile;
+		m_tutorialFile = tutorialFile;
 		if (file != null && File.Exists(file))
 		{
 			foreach (object ht in (ArrayList)MiniJSON.JsonDecode(File.ReadAllText(file)))
@@ -50,13 +52,20 @@ internal class PlayerStore
 		return string.IsNullOrEmpty(token) ? null : m_players.Find(a => a.m_token == token);
 	}
 
-	// A guest: no name yet, the data of newplayer.json (read each time, so edits apply at once).
+	// A guest: no name yet, the data of newplayer.json and then tutorial.json's (read each time, so edits apply at once).
 	public ServerPlayer Create(string passwordHash)
 	{
 		ServerPlayer player = new ServerPlayer();
 		player.m_dbID = (++m_lastDbID).ToString();
 		player.m_passwordHash = passwordHash;
 		player.m_data = (Hashtable)MiniJSON.JsonDecode(File.ReadAllText(m_newPlayerFile));
+		if (m_tutorialFile != null)
+		{
+			foreach (DictionaryEntry entry in (Hashtable)MiniJSON.JsonDecode(File.ReadAllText(m_tutorialFile)))
+			{
+				player.m_data[entry.Key] = entry.Value;
+			}
+		}
 		m_players.Add(player);
 		return player;
 	}

@@ -5,8 +5,16 @@ namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
-		// Clips hold no samples here, so they last no time.
-		public float length { get { return 0f; } }
+		float m_length;
+
+		// Samples are never made or read, so a clip is only its name and how long it lasts (a blank placeholder none).
+		public float length { get { return m_length; } }
+
+		// How the start makes the blank clips that stand in for the game's recordings.
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip { name = name, m_length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+		}
 	}
 
 	public class AudioSource : Behaviour
@@ -77,10 +85,12 @@ namespace UnityEngine
 				Advance();
 				return m_time;
 			}
+			// Within the clip; a position worked out from a clip of no length (NaN) is its start.
 			set
 			{
 				Advance();
-				m_time = Math.Max(value, 0f);
+				float length = m_clip != null ? m_clip.length : 0f;
+				m_time = value > 0f ? Math.Min(value, length) : 0f;
 			}
 		}
 

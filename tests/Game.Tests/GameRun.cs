@@ -21,13 +21,14 @@ public abstract class GameRun : IDisposable
 	protected readonly server::GameServer m_server;
 	protected readonly string m_dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
 
-	protected GameRun()
+	// Without tutorial, new accounts get no tutorial steps and go from their creation to ChooseBase.
+	protected GameRun(bool tutorial = false)
 	{
 		int port = FreePort();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port + "/");
 		Environment.SetEnvironmentVariable("GAME_MAP_URL", "http://127.0.0.1:" + port + "/");
 		Environment.SetEnvironmentVariable("GAME_REPLAY_URL", "http://127.0.0.1:" + port + "/replays/");
-		m_server = new server::GameServer(port, ServerData(), false);
+		m_server = new server::GameServer(port, ServerData(), false, tutorial);
 		m_server.Start();
 	}
 
