@@ -9,27 +9,8 @@ namespace Game.Tests;
 using Assert = Xunit.Assert;
 
 // Achievements raised by the base's actions and claimed on their screen, against the server stand-in.
-public class AchievementTests : GameRun, IDisposable
+public class AchievementTests : GameRun
 {
-	public new void Dispose()
-	{
-		server::GameServer.s_clockAhead = 0;
-		base.Dispose();
-	}
-
-	private static void Later(double seconds)
-	{
-		server::GameServer.s_clockAhead += seconds;
-		ServerTime.Instance().SetServerTime(server::GameServer.Now());
-		PlayerLoop.Step();
-		RunUntil(Idle);
-	}
-
-	private static bool Idle()
-	{
-		return InLocalBase() && !ServerTransactionController.Instance().IsBusy() && !FEScreenManager.Instance().IsTransitioning();
-	}
-
 	private static Transform Tap(string screen, string button, string message = "OnClick")
 	{
 		RunUntil(() => Idle() && FEScreenManager.Instance().IsAtScreen(screen));

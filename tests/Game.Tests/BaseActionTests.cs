@@ -10,28 +10,8 @@ using Assert = Xunit.Assert;
 
 // A new player's base actions, tapped on the base's screens and map objects, against the server stand-in; each test ends
 // with the next start reading back from the server the base it left.
-public class BaseActionTests : GameRun, IDisposable
+public class BaseActionTests : GameRun
 {
-	public new void Dispose()
-	{
-		server::GameServer.s_clockAhead = 0;
-		base.Dispose();
-	}
-
-	// Time passes: the server's clock goes on, and the game's follows it.
-	private static void Later(double seconds)
-	{
-		server::GameServer.s_clockAhead += seconds;
-		ServerTime.Instance().SetServerTime(server::GameServer.Now());
-		PlayerLoop.Step();
-		RunUntil(Idle);
-	}
-
-	private static bool Idle()
-	{
-		return !ServerTransactionController.Instance().IsBusy() && !FEScreenManager.Instance().IsTransitioning() && !GameStateController.Instance().IsStateSwitchInProgress();
-	}
-
 	private static void At(string screen)
 	{
 		RunUntil(() => Idle() && FEScreenManager.Instance().IsAtScreen(screen));

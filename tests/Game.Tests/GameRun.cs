@@ -35,6 +35,7 @@ public abstract class GameRun : IDisposable
 	public void Dispose()
 	{
 		m_server.Stop();
+		server::GameServer.s_clockAhead = 0;
 		PlayerLoop.Reset();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
 		if (Directory.Exists(m_dir))
@@ -124,5 +125,19 @@ public abstract class GameRun : IDisposable
 		tap.m_latitude = latitude;
 		tap.m_longitude = longitude;
 		return tap;
+	}
+
+	// Time passes: the server's clock goes on, and the game's follows it.
+	protected static void Later(double seconds)
+	{
+		server::GameServer.s_clockAhead += seconds;
+		ServerTime.Instance().SetServerTime(server::GameServer.Now());
+		PlayerLoop.Step();
+		RunUntil(Idle);
+	}
+
+	protected static bool Idle()
+	{
+		return !ServerTransactionController.Instance().IsBusy() && !FEScreenManager.Instance().IsTransitioning() && !GameStateController.Instance().IsStateSwitchInProgress();
 	}
 }

@@ -12,14 +12,8 @@ using Assert = Xunit.Assert;
 // The war of the server's events.json from the start: players whose bases are in its area join its two teams, a battle
 // between them scores, the standings come in on the war's screen, and after its end the winners' rewards are collected
 // through the results and the server's message is read (Player's EventTap).
-public class RegionEventTests : GameRun, IDisposable
+public class RegionEventTests : GameRun
 {
-	public new void Dispose()
-	{
-		server::GameServer.s_clockAhead = 0;
-		base.Dispose();
-	}
-
 	// Ben joins first (team 0), Ann second (team 1); Ann, with three tanks, signs in again, is shown the new war and its
 	// standings, and takes Ben's base: three stars of 10 points each.
 	void AnnBeatsBen()
