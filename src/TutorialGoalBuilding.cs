@@ -1,7 +1,8 @@
 /// <summary>
 /// Reached once the player owns at least count finished buildings of the type at the level or
 /// above. Given only a level, the building is the base itself: reached once the base has been
-/// placed and is at that level or above.
+/// placed and is at that level or above (the tutorial's own base counts only once the player has
+/// chosen its place, that is, not while choosing).
 /// </summary>
 public class TutorialGoalBuilding : TutorialGoal
 {
@@ -27,7 +28,7 @@ public class TutorialGoalBuilding : TutorialGoal
 	{
 		if (m_isBase)
 		{
-			return PlayerData.GetBaseData().IsBaseCreated() && PlayerData.GetBaseData().GetBaseLevel() >= m_level;
+			return PlayerData.GetBaseData().IsBaseCreated() && PlayerData.GetBaseData().GetBaseLevel() >= m_level && GameStateController.Instance().GetTargetState() != GameStateController.eState.ChooseBase;
 		}
 		int num = 0;
 		foreach (BuildingInstance building in PlayerData.GetBuildingInventory().m_buildings)
