@@ -40,7 +40,7 @@ public class ReplayLog : MonoBehaviour
 			}
 			else
 			{
-				Debug.Log("Replay: " + (m_mode == ReplayManager.eMode.RECORD ? "recording stopped at " + battle.GetTimeElapsed() + " s of battle" : "playback stopped"));
+				Debug.Log("Replay: " + (m_mode == ReplayManager.eMode.RECORD ? "recording stopped" : "playback stopped"));
 			}
 			m_mode = replays.Mode;
 		}

@@ -31,6 +31,12 @@ public class Bomber : MonoBehaviour
 
 	public void Launch(Vector3 target)
 	{
+		// One bomber serves each unit type (as the replay's DropBomb finds it): a strike still flying out when the next is
+		// launched has ended, and counts as its spent unit.
+		if (m_flying)
+		{
+			AirstrikeController.Instance().BomberFinished();
+		}
 		Vector3 dir = m_flyDirection.normalized;
 		// A bomb keeps the bomber's speed as it falls, so the middle one is released that far short
 		// of the target.

@@ -71,16 +71,17 @@ public class BattleTests : GameRun
 		Assert.Equal((300, "ALICE"), (PlayerData.GetBattleData().GetTotalLostOil(), PlayerData.GetBattleData().GetQuickRevengePlayerID()));
 	}
 
-	// An air unit is called in with a press held on Bob's base: once the confirm marker's clip has run, the bomber flies over
-	// and its bombs damage the base's buildings; the strike is the unit spent.
+	// Two air units are called in with presses held on Bob's base: once the confirm marker's clip has run, the bomber flies
+	// over and its bombs damage the base's buildings; each strike is a unit spent.
 	[Fact]
 	public void AnAirstrikeIsCalledInAndItsBombsDamageTheBase()
 	{
-		AliceWithUnits("Air", 1);
+		AliceWithUnits("Air", 2);
 		BattleTap tap = new GameObject("BattleTap").AddComponent<BattleTap>();
 		tap.m_mode = "attack";
 		tap.m_target = "Bob";
-		RunUntil(() => AirstrikeController.Instance() != null && AirstrikeController.Instance().HasAirstrikeCompleted());
+		// The battle ends once both strikes are over, well before its time limit.
+		RunUntil(() => Battle() != null && Battle().HasSpentAnyAttackers() && Battle().IsBattleFinished());
 		Assert.Contains(Object.FindObjectsOfType(typeof(Health)).Cast<Health>(), h => h.gameObject.layer == LayerManager.g_defenderLayer && h.GetHealth() < h.GetStartHealth());
 		Assert.Equal("AIR_LV0", Battle().GetUsedTanks().Keys.Single().ID);
 	}
