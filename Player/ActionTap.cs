@@ -18,7 +18,7 @@ public class ActionTap : MonoBehaviour
 		// The metal farm upgraded and finished at once for gems.
 		"@FARM_METAL_LV0", "ViewBase:OnUpgradeButton", "UpgradeScreen:OnUpgrade", "@FARM_METAL_LV0", "ViewBase:OnFinishButton",
 		// A tank built and collected into the garrison; by then the oil farm has farmed long enough to be collected.
-		"@TANK_FACTORY_LV0", "ViewBase:OnBuildingActionButton", "TankFactory/Units/Tank", "TankFactory:OnBuild", "TankFactory:OnBackButton", "~62", "@TANK_FACTORY_LV0",
+		"@TANK_FACTORY_LV0", "ViewBase:OnBuildingActionButton", "TankFactory/UnitSelection/0", "TankFactory:OnBuild", "TankFactory:OnBackButton", "~62", "@TANK_FACTORY_LV0",
 		"@FARM_OIL_LV0",
 		// The base upgraded and finished at once, a second builder bought, and a research lab too dear for what is left.
 		"@BASE", "ViewBase:OnUpgradeButton", "UpgradeScreen:OnUpgrade", "@BASE", "ViewBase:OnFinishButton",

@@ -119,14 +119,14 @@ public static partial class GameHost
 		upgrade.timeCostLabel = screen.transform.Find("Time").GetComponent<UILabel>();
 	}
 
-	// The factory's screen with a unit button for each type.
+	// The factory's screen with a unit button for each type, numbered as the tutorial points at them.
 	static void TankFactoryScreen(GameObject root)
 	{
 		GameObject screen = BaseScreen(root, "TankFactory", typeof(TankFactoryScreen));
 		Widgets(screen, "BuildButton", "BUSY", "PayButton", "CollectButton", "QueueLabel#", "OilRequired#", "MetalRequired#", "BuildTime#", "SpaceLabel#", "TimeToFinish#", "GemsToFinish#");
 		foreach (TankDefinition.TankType type in Enum.GetValues(typeof(TankDefinition.TankType)))
 		{
-			GameObject unit = At(screen, "Units/" + type);
+			GameObject unit = At(screen, "UnitSelection/" + (int)type);
 			Widgets(unit, "NameLabel#", "OilLabel#", "MetalLabel#");
 			Part<UISprite>(unit, "TankIcon");
 			unit.AddComponent<BuyTankOnClick>().m_tankType = type;

@@ -1,6 +1,6 @@
 // The start's part for the tutorial: the intro screen with the clip it plays before the first battle, the results screen's
 // return buttons the lessons wait on and point at, and a TutorialTarget on each object the lessons switch by name
-// on the screens the start sets up.
+// on the screens the start sets up; the buttons their arrows point at send their screen's handler when clicked.
 using UnityEngine;
 
 public static partial class GameHost
@@ -28,6 +28,18 @@ public static partial class GameHost
 			if (target.GetComponent<TutorialTarget>() == null)
 			{
 				target.AddComponent<TutorialTarget>();
+			}
+		}
+		foreach (string button in new string[] { "ViewBase/Shop=OnShopClicked", "ViewBase/ContextMenu/FinishButton=OnFinishButton", "ViewBase/AttackButton=OnAttackMenuClicked",
+			"ViewBase/2_QuickMatch=OnRandomAttackButton", "ViewBase/3_RivalList=OnRivalListButton", "TankFactory/BuildButton=OnBuild", "TankFactory/PayButton=OnPayToComplete",
+			"TankFactory/BackButton/Button=OnBackButton", "TargetBaseOverview/AttackButton=OnAttackClicked", "AttackBaseResults/ReturnToBaseCentre=OnReturnToBase" })
+		{
+			string[] path = button.Split('=', '/');
+			if (root.transform.Find(path[0]) != null)
+			{
+				UIButtonMessage message = At(root, button.Split('=')[0]).AddComponent<UIButtonMessage>();
+				message.target = root.transform.Find(path[0]).gameObject;
+				message.functionName = path[path.Length - 1];
 			}
 		}
 	}

@@ -1,8 +1,10 @@
-// Stand-in for the user's taps in the tutorial (`tutorial`): a tap on each lesson's message once it has been read, and where a
-// lesson waits on the user, the press it points at: in the first battle a hold on the spawn point nearest the target, on its
-// results the return to the base.
+// Stand-in for the user's taps in the tutorial (`tutorial`): a tap on each lesson's message once it has been read, landing on
+// what its arrow points at (a button, a building, a farm's icon); in a shop the one item the lesson leaves usable, a placed
+// building confirmed, a clicked building's action taken, the unit button pressed for the units the lesson asks; in a battle a
+// hold on the spawn point nearest the target.
 using System;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 public class TutorialTap : MonoBehaviour
@@ -12,6 +14,8 @@ public class TutorialTap : MonoBehaviour
 	private string m_top;
 	private float m_since;
 	private bool m_pressed;
+	private Transform m_target;
+	private bool m_building;
 
 	public static void FromArgs(string[] args)
 	{
@@ -31,44 +35,51 @@ public class TutorialTap : MonoBehaviour
 			m_top = null;
 			return;
 		}
-		// The user reads what a screen shows before tapping.
-		string top = screens.GetCurrentScreen().name;
+		// A reminder kept up while its screen is shown lets taps through to that screen (the last of its receivers).
+		FEScreen current = screens.GetCurrentScreen();
+		TutorialMessageScreen overlay = current.GetComponent<TutorialMessageScreen>();
+		FEScreen.ExternalInputReceiver[] through = current.m_externalInputReceivers;
+		string top = overlay != null && overlay.IsPersistant() ? through[through.Length - 1].m_roots[0].name : current.name;
+		m_pressed &= screens.IsScreenOnStack("AttackEnemyBase");
+		if (m_target != null && overlay == null)
+		{
+			// The tap that closed the message lands on what its arrow points at.
+			Debug.Log("TutorialTap: " + Path(m_target) + " pressed (lesson " + Steps() + ")");
+			BuildingMapObject building = m_target.GetComponentInParent<BuildingMapObject>();
+			// A unit button as often as the lesson's count of units asks.
+			int times = m_target.GetComponent<BuyTankOnClick>() == null ? 1 : TutorialController.Instance().GetNumTanksToBuild() - PlayerData.GetTankInventory().GetTotalNumOfTanks()
+				- int.Parse(screens.FindScreen("TankFactory").transform.Find("QueueLabel").GetComponent<UILabel>().text);
+			for (int i = 0; i < times; i++)
+			{
+				(building != null ? building.transform : m_target).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			}
+			m_building = building != null;
+			m_target = null;
+			return;
+		}
 		if (top != m_top)
 		{
 			m_top = top;
 			m_since = Time.realtimeSinceStartup;
 		}
+		// The user reads what a screen shows before tapping.
 		if (Time.realtimeSinceStartup - m_since < READ)
 		{
 			return;
 		}
+		Transform screen = screens.FindScreen(top).transform;
 		if (top == "TutorialOverlay")
 		{
-			// A reminder kept up while its screen is shown lets taps through to that screen, and does not close on one.
-			TutorialMessageScreen overlay = screens.FindScreenComponent<TutorialMessageScreen>(top);
-			if (overlay.IsPersistant())
-			{
-				return;
-			}
-			UILabel text = null;
-			foreach (Transform corner in screens.GetCurrentScreen().transform)
-			{
-				text = (corner.gameObject.activeSelf && text == null) ? corner.GetComponentInChildren<UILabel>() : text;
-			}
+			UILabel text = current.GetComponentsInChildren<UILabel>(true).FirstOrDefault(l => l.gameObject.activeInHierarchy);
 			Debug.Log("TutorialTap: message \"" + (text != null ? text.text : string.Empty) + "\" tapped (lesson " + Steps() + ")");
+			// In a battle only the spawn point is held, below; elsewhere the tap goes to the arrow's target.
+			m_target = through.Length == 1 && !screens.IsScreenOnStack("AttackEnemyBase") ? through[0].m_roots[0] : null;
 			overlay.CloseScreen();
 			m_top = null;
 		}
 		else if (top == "AttackEnemyBase" && !m_pressed && !BattleController.Instance().IsBattleFinished())
 		{
-			AttackerSpawner nearest = null;
-			foreach (AttackerSpawner spawner in AttackerSpawner.GetInstances())
-			{
-				if (nearest == null || spawner.transform.position.sqrMagnitude < nearest.transform.position.sqrMagnitude)
-				{
-					nearest = spawner;
-				}
-			}
+			AttackerSpawner nearest = AttackerSpawner.GetInstances().OrderBy(s => s.transform.position.sqrMagnitude).FirstOrDefault();
 			if (nearest != null)
 			{
 				m_pressed = true;
@@ -76,12 +87,47 @@ public class TutorialTap : MonoBehaviour
 				nearest.SendMessage("OnPress", true);
 			}
 		}
-		else if (top == "AttackBaseResults" && m_pressed)
+		else if (!TutorialController.Instance().IsInLesson())
 		{
-			m_pressed = false;
-			Debug.Log("TutorialTap: OnReturnToBase on AttackBaseResults (lesson " + Steps() + ")");
-			screens.FindScreen(top).SendMessage("OnReturnToBase");
+			return;
 		}
+		else if (top == "ViewBase" && m_building)
+		{
+			// The building clicked shows its menu; its action (e.g. the factory's units) is what the lesson is after.
+			m_building = false;
+			Press(screen, "OnBuildingActionButton");
+		}
+		else if (top.StartsWith("Shop"))
+		{
+			// The lessons leave one item of a shop page usable and put the others in their TUTORIAL look.
+			Transform item = screen.Cast<Transform>().FirstOrDefault(b => b.localScale != Vector3.zero && Shown(b, "AVAILABLE") && !Shown(b, "TUTORIAL"));
+			if (item != null)
+			{
+				Press(item, "OnClick");
+			}
+		}
+		else if (top == "ConfirmBuilding")
+		{
+			Press(screen, "OnConfirmClicked");
+		}
+	}
+
+	private void Press(Transform at, string message)
+	{
+		Debug.Log("TutorialTap: " + Path(at) + " " + message + " (lesson " + Steps() + ")");
+		at.SendMessage(message);
+		m_top = null;
+	}
+
+	private static bool Shown(Transform button, string look)
+	{
+		Transform child = button.Find(look);
+		return child != null && child.gameObject.activeSelf;
+	}
+
+	private static string Path(Transform at)
+	{
+		return at.parent == null || at.parent.GetComponent<FEScreenManager>() != null || at.parent.GetComponent<BuildingsController>() != null ? at.name : Path(at.parent) + "/" + at.name;
 	}
 
 	private static string Steps()

@@ -70,8 +70,8 @@ public class AchievementTests : GameRun
 		}
 		Click(BuildingsController.Instance().GetBuildingWithInstanceID(PlayerData.GetBuildingInventory().m_tankFactories[0].ID));
 		Tap("ViewBase", "", "OnBuildingActionButton");
-		Tap("TankFactory", "Units/Tank");
-		Tap("TankFactory", "Units/Tank");
+		Tap("TankFactory", "UnitSelection/0");
+		Tap("TankFactory", "UnitSelection/0");
 		Tap("TankFactory", "", "OnBuild");
 		Tap("TankFactory", "", "OnBackButton");
 		Later(120);

@@ -169,8 +169,8 @@ public class BaseActionTests : GameRun
 		TankFactoryInstance factory = Buildings().m_tankFactories[0];
 		Click(factory);
 		Tap("ViewBase", "", "OnBuildingActionButton");
-		Tap("TankFactory", "Units/Tank");
-		Tap("TankFactory", "Units/Tank");
+		Tap("TankFactory", "UnitSelection/0");
+		Tap("TankFactory", "UnitSelection/0");
 		Tap("TankFactory", "", "OnBuild");
 		Tap("TankFactory", "", "OnBackButton");
 		// Two tanks take two minutes; a click on the factory then collects them into the garrison.
@@ -182,17 +182,17 @@ public class BaseActionTests : GameRun
 		// One more finished at once for a gem, and one stopped for its price back.
 		Click(factory);
 		Tap("ViewBase", "", "OnBuildingActionButton");
-		Tap("TankFactory", "Units/Tank");
+		Tap("TankFactory", "UnitSelection/0");
 		Tap("TankFactory", "", "OnBuild");
 		Tap("TankFactory", "", "OnPayToComplete");
-		Tap("TankFactory", "Units/Tank");
+		Tap("TankFactory", "UnitSelection/0");
 		Tap("TankFactory", "", "OnBuild");
 		Tap("TankFactory", "", "OnCancel");
 		Assert.Equal(3, PlayerData.GetTankInventory().GetNumOfType(TankDefinition.TankType.Tank));
 		// The base's 10 units of space and the garrison's 5 hold 12 more beside the 3, and no 13th.
 		for (int i = 0; i < 13; i++)
 		{
-			Tap("TankFactory", "Units/Tank");
+			Tap("TankFactory", "UnitSelection/0");
 		}
 		At("MessageDialog");
 		Tap("MessageDialog", "", "OnConfirm");

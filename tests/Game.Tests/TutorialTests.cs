@@ -41,7 +41,8 @@ public class TutorialTests : GameRun
 	}
 
 	// The intro's battle is won against the server's first bot, the lesson after it saves the player in the base's phase, and
-	// a second start goes to the base and on to the next lesson that applies (the turret; no damage to repair, no salvage).
+	// a second start goes to the base and on to the next lesson that applies (the turret; no damage to repair, no salvage), which
+	// the user's presses build.
 	[Fact]
 	public void ANewAccountPlaysTheFirstLessonsAndResumesAtTheSavedStep()
 	{
@@ -62,5 +63,8 @@ public class TutorialTests : GameRun
 		Start("device");
 		RunUntil(InLocalBase);
 		Assert.Equal(4, System.Convert.ToInt32(Steps()["CurrentLesson"]));
+		// The turret bought in the shop the arrow points at, placed, and finished from its menu.
+		new GameObject("TutorialTap").AddComponent<TutorialTap>();
+		Until(() => PlayerData.GetBuildingInventory().m_antiTankTowers.Count == 1);
 	}
 }
