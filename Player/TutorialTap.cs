@@ -1,7 +1,7 @@
 // Stand-in for the user's taps in the tutorial (`tutorial`): a tap on each lesson's message once it has been read, landing on
 // what its arrow points at (a button, a building, a farm's icon); in a shop the one item the lesson leaves usable, a placed
 // building confirmed, a clicked building's action taken, the unit button pressed for the units the lesson asks; in a battle a
-// hold on the spawn point nearest the target.
+// hold on the spawn point nearest the target while the panel has units to send, pressed again after reinforcements.
 using System;
 using System.Collections;
 using System.Linq;
@@ -13,7 +13,7 @@ public class TutorialTap : MonoBehaviour
 
 	private string m_top;
 	private float m_since;
-	private bool m_pressed;
+	private AttackerSpawner m_held;
 	private Transform m_target;
 	private bool m_building;
 
@@ -40,7 +40,14 @@ public class TutorialTap : MonoBehaviour
 		TutorialMessageScreen overlay = current.GetComponent<TutorialMessageScreen>();
 		FEScreen.ExternalInputReceiver[] through = current.m_externalInputReceivers;
 		string top = overlay != null && overlay.IsPersistant() ? through[through.Length - 1].m_roots[0].name : current.name;
-		m_pressed &= screens.IsScreenOnStack("AttackEnemyBase");
+		// The finger is lifted once the spawn point takes no more (the chosen type spent, or the active units at their limit; the
+		// point drops the hold then) and pressed again when the panel has units to send: the tutorial's reinforcements.
+		bool sending = screens.IsScreenOnStack("AttackEnemyBase") && Sending();
+		if (m_held != null && !sending)
+		{
+			m_held.SendMessage("OnPress", false);
+		}
+		m_held = sending ? m_held : null;
 		if (m_target != null && overlay == null)
 		{
 			// The tap that closed the message lands on what its arrow points at.
@@ -77,12 +84,12 @@ public class TutorialTap : MonoBehaviour
 			overlay.CloseScreen();
 			m_top = null;
 		}
-		else if (top == "AttackEnemyBase" && !m_pressed && !BattleController.Instance().IsBattleFinished())
+		else if (top == "AttackEnemyBase" && m_held == null && sending && !BattleController.Instance().IsBattleFinished())
 		{
 			AttackerSpawner nearest = AttackerSpawner.GetInstances().OrderBy(s => s.transform.position.sqrMagnitude).FirstOrDefault();
 			if (nearest != null)
 			{
-				m_pressed = true;
+				m_held = nearest;
 				Debug.Log("TutorialTap: the spawn point at " + nearest.transform.position + " held");
 				nearest.SendMessage("OnPress", true);
 			}
@@ -117,6 +124,12 @@ public class TutorialTap : MonoBehaviour
 		Debug.Log("TutorialTap: " + Path(at) + " " + message + " (lesson " + Steps() + ")");
 		at.SendMessage(message);
 		m_top = null;
+	}
+
+	private static bool Sending()
+	{
+		BattleController battle = BattleController.Instance();
+		return battle.GetCurrentTankDefinition() != null && battle.m_attackTankPanel.HasTanksOfCurrentType() && !battle.IsAtActiveUnitLimit();
 	}
 
 	private static bool Shown(Transform button, string look)
