@@ -70,18 +70,25 @@ public class ActionTap : MonoBehaviour
 		}
 		else
 		{
-			Transform at = screens.FindScreen(screen).transform;
-			if (step.Contains(':'))
-			{
-				at.SendMessage(step.Substring(screen.Length + 1));
-			}
-			else
-			{
-				at.Find(step.Substring(screen.Length + 1)).SendMessage("OnClick");
-			}
+			Send(screens, step);
 		}
 		Debug.Log("ActionTap: " + step + (step[0] == '~' ? " seconds" : "") + "; " + Describe());
 		m_step++;
+	}
+
+	// "Screen:Handler" calls the screen's own handler, "Screen/Button" sends the button its OnClick.
+	public static void Send(FEScreenManager screens, string step)
+	{
+		string screen = step.Split(':', '/')[0];
+		Transform at = screens.FindScreen(screen).transform;
+		if (step.Contains(':'))
+		{
+			at.SendMessage(step.Substring(screen.Length + 1));
+		}
+		else
+		{
+			at.Find(step.Substring(screen.Length + 1)).SendMessage("OnClick");
+		}
 	}
 
 	private static string Describe()

@@ -66,15 +66,7 @@ public class ShopTap : MonoBehaviour
 		}
 		else
 		{
-			Transform at = screens.FindScreen(screen).transform;
-			if (step.Contains(':'))
-			{
-				at.SendMessage(step.Substring(screen.Length + 1));
-			}
-			else
-			{
-				at.Find(step.Substring(screen.Length + 1)).SendMessage("OnClick");
-			}
+			ActionTap.Send(screens, step);
 			Debug.Log("ShopTap: " + step);
 		}
 		m_steps.RemoveAt(0);

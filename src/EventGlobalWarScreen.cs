@@ -68,6 +68,16 @@ public class EventGlobalWarScreen : MonoBehaviour
 		}
 	}
 
+	// The event's name and its two teams, the player's own as home (also on EventGlobalWarStart).
+	public static void SetTeams(UIDataDictionary dict, RegionEventMetaData meta, int homeIndex, int awayIndex)
+	{
+		dict.Set("event_name", meta.m_eventName);
+		dict.Set("home_flag", meta.GetTeamFlag(homeIndex));
+		dict.Set("away_flag", meta.GetTeamFlag(awayIndex));
+		dict.Set("home_name", meta.GetTeamName(homeIndex));
+		dict.Set("away_name", meta.GetTeamName(awayIndex));
+	}
+
 	private void Show(GetRegionEventDataLogic standings)
 	{
 		if (standings == null)
@@ -83,11 +93,7 @@ public class EventGlobalWarScreen : MonoBehaviour
 		UIDataDictionary dict = GetComponent<UIDataDictionary>();
 		if (dict != null && meta != null)
 		{
-			dict.Set("event_name", meta.m_eventName);
-			dict.Set("home_flag", meta.GetTeamFlag(homeIndex));
-			dict.Set("away_flag", meta.GetTeamFlag(awayIndex));
-			dict.Set("home_name", meta.GetTeamName(homeIndex));
-			dict.Set("away_name", meta.GetTeamName(awayIndex));
+			SetTeams(dict, meta, homeIndex, awayIndex);
 			dict.Set("home_score", standings.GetTeamScore(homeIndex));
 			dict.Set("away_score", standings.GetTeamScore(awayIndex));
 			dict.UpdateWidgets();

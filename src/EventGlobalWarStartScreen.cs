@@ -11,15 +11,10 @@ public class EventGlobalWarStartScreen : MonoBehaviour
 		RegionEventData eventData = PlayerData.GetRegionEventData();
 		RegionEventMetaData meta = eventData.GetMetaData();
 		int homeIndex = eventData.GetTeamIndex();
-		int awayIndex = homeIndex == 0 ? 1 : 0;
 		UIDataDictionary dict = GetComponent<UIDataDictionary>();
 		if (dict != null && meta != null)
 		{
-			dict.Set("event_name", meta.m_eventName);
-			dict.Set("home_flag", meta.GetTeamFlag(homeIndex));
-			dict.Set("away_flag", meta.GetTeamFlag(awayIndex));
-			dict.Set("home_name", meta.GetTeamName(homeIndex));
-			dict.Set("away_name", meta.GetTeamName(awayIndex));
+			EventGlobalWarScreen.SetTeams(dict, meta, homeIndex, homeIndex == 0 ? 1 : 0);
 			dict.Set("time_left", TimeString.FormatSecondsAsTime(Mathf.Max(0, (int)eventData.GetTimeRemaining())));
 			dict.UpdateWidgets();
 		}
