@@ -9,7 +9,7 @@ public class CheckDamageStateLogic : TransactionLogic
 {
 	public enum eResult
 	{
-		DAMAGED,
+		STRONG,
 		NOT_DAMAGED,
 		ERROR
 	}
@@ -54,7 +54,7 @@ public class CheckDamageStateLogic : TransactionLogic
 		// The status string must exactly match an eResult name; anything else makes Enum.Parse
 		// throw.
 		m_result = (eResult)(int)Enum.Parse(typeof(eResult), hashtable["status"] as string);
-		if (m_result == eResult.DAMAGED)
+		if (m_result == eResult.STRONG)
 		{
 			if (GameTweaks.Instance().m_clearTransactionsIfDamaged)
 			{

@@ -750,7 +750,7 @@ public class GameStateController : MonoBehaviour
 		// Results that arrive after the pending check was dropped, or that failed, are ignored.
 		if (m_checkDamageStateLogic != null && logic.HasSucceded() == true)
 		{
-			if (m_checkDamageStateLogic.GetResult() == CheckDamageStateLogic.eResult.DAMAGED)
+			if (m_checkDamageStateLogic.GetResult() == CheckDamageStateLogic.eResult.STRONG)
 			{
 				// When the tweak is off, pending transactions are cleared before the home base is
 				// reloaded.
@@ -758,7 +758,7 @@ public class GameStateController : MonoBehaviour
 					ServerTransactionController.Instance().ClearTransactions();
 				}
 
-				// A DAMAGED result rebuilds the home base through a full switch.
+				// A STRONG result rebuilds the home base through a full switch.
 				SwitchToState(eState.LocalBase);
 			}
 			m_checkDamageStateLogic	= null;

@@ -114,7 +114,7 @@ internal class Bases
 	}
 
 	//------------------------------------------------------------------
-	// checkDamageState {versions, getRanks} -> {status: DAMAGED/NOT_DAMAGED, baseData: {PLAYER + medalsCache}}
+	// checkDamageState {versions, getRanks} -> {status: STRONG/NOT_DAMAGED, baseData: {PLAYER + medalsCache}}
 
 	public Hashtable CheckDamageState(Hashtable data, ServerPlayer player, ArrayList responses)
 	{
@@ -123,7 +123,7 @@ internal class Bases
 		Hashtable baseData = player.GetPlayerData();
 		baseData["medalsCache"] = player.m_medals;
 		Hashtable reply = new Hashtable();
-		reply["status"] = record.IsDamaged() ? "DAMAGED" : "NOT_DAMAGED";
+		reply["status"] = record.IsDamaged() ? "STRONG" : "NOT_DAMAGED";
 		reply["baseData"] = baseData;
 		return reply;
 	}

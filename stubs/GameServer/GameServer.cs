@@ -225,6 +225,21 @@ public class GameServer
 		}
 	}
 
+	// A player's base as a won attack leaves it: every building damaged (tests of an attack while its owner is at the base).
+	public void SetDamaged(string playerID)
+	{
+		lock (m_lock)
+		{
+			ServerPlayer player = m_players.FindByID(playerID);
+			foreach (Hashtable building in new BaseRecord(player, null).Instances)
+			{
+				building["damaged"] = true;
+			}
+			player.m_data["baseDamaged"] = true;
+			player.m_data["damagedTime"] = Now();
+		}
+	}
+
 	private void Listen()
 	{
 		while (true)

@@ -71,6 +71,20 @@ public class BattleTests : GameRun
 		Assert.Equal((300, "ALICE"), (PlayerData.GetBattleData().GetTotalLostOil(), PlayerData.GetBattleData().GetQuickRevengePlayerID()));
 	}
 
+	// Bob's base is beaten while he is at it: back in the foreground, the game asks the server and reloads the home base
+	// with the damage.
+	[Fact]
+	public void ABaseAttackedWhileItsOwnerIsAwayIsReloadedOnResume()
+	{
+		EnterNewBase("bob", "Bob");
+		m_server.SetDamaged("BOB");
+		GameStateController.Instance().SendMessage("OnApplicationPause", false);
+		RunUntil(() => GameStateController.Instance().IsStateSwitchInProgress());
+		RunUntil(InLocalBase);
+		Assert.True(PlayerData.GetBaseData().IsDamaged());
+		Assert.All(BuildingsController.Instance().m_buildings, b => Assert.True(b.GetBuildingInstance().IsDamaged()));
+	}
+
 	// Two air units are called in with presses held on Bob's base: once the confirm marker's clip has run, the bomber flies
 	// over and its bombs damage the base's buildings; each strike is a unit spent.
 	[Fact]
