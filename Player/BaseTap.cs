@@ -32,7 +32,8 @@ public class BaseTap : MonoBehaviour
 		{
 			return;
 		}
-		if (game.GetTargetState() == GameStateController.eState.LocalBase)
+		// A new player's tutorial plays at a base of its own until the lesson that chooses the place.
+		if (game.GetTargetState() == GameStateController.eState.LocalBase && (m_confirmed || !TutorialController.Instance().IsInLesson()))
 		{
 			Destroy(this);
 			return;

@@ -19,15 +19,19 @@ public static partial class GameHost
 				Widgets(Template("Buildings/CONSTRUCTION/" + type, typeof(GOStateMachine), typeof(ConstructionMapObject)), "UI/TimeLabel#");
 			}
 		}
-		// A farm's widget brings its progress bar, and its particles the label that counts the harvest up.
+		// A farm's widget brings its progress bar and the icon that collects the harvest, and its particles the label that
+		// counts the harvest up.
 		foreach (string resource in new string[] { "OIL", "METAL" })
 		{
 			GameObject widget = Template("Buildings/Widgets/FarmingWidget_" + resource);
 			Widgets(widget, "UI_Farming/Slider", "UI_Full");
 			widget.transform.Find("UI_Farming/Slider").gameObject.AddComponent<UISlider>();
+			Part<UIButtonMessage>(widget, "UI_Farming/FarmingIcon").functionName = "OnCollectClicked";
 			GameObject particles = Template("Buildings/Widgets/FarmPopParticles_" + resource);
 			Child(particles, "FarmedAmountLabel").AddComponent<UILabelNumberTicker>();
 		}
+		// The model whose part the collect-oil lesson's arrow finds by name, to point at its farm's icon; no art.
+		Child(Template("Buildings/FARM/FARM_OIL_LV4"), "FARM_OIL_LV4");
 	}
 
 	static Type MapObjectOf(eBuildingType type)

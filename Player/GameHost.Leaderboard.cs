@@ -39,7 +39,12 @@ public static partial class GameHost
 			row + "CODE_RivalType/CODE_RivalTypeShadow#");
 		Part<PlayerFlag>(rivals, row + "Flag");
 		Part<SimpleStateMachine>(rivals, row + "CODE_RivalType/Level");
-		rivals.transform.Find("Rivals/RivalItem").gameObject.AddComponent(typeof(BattleData).Assembly.GetType("RivalListItem"));
+		GameObject item = rivals.transform.Find("Rivals/RivalItem").gameObject;
+		item.AddComponent(typeof(BattleData).Assembly.GetType("RivalListItem"));
+		// The row's attack button, which the rivals lesson's arrow points at.
+		UIButtonMessage attack = Part<UIButtonMessage>(rivals, row + "AttackButton");
+		attack.target = item;
+		attack.functionName = "OnAttackClicked";
 		if (rivals.GetComponent<RivalsListScreen>() == null)
 		{
 			rivals.AddComponent<RivalsListScreen>();

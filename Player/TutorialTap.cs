@@ -1,7 +1,8 @@
 // Stand-in for the user's taps in the tutorial (`tutorial`): a tap on each lesson's message once it has been read, landing on
 // what its arrow points at (a button, a building, a farm's icon); in a shop the one item the lesson leaves usable, a placed
-// building confirmed, a clicked building's action taken, the unit button pressed for the units the lesson asks; in a battle a
-// hold on the spawn point nearest the target while the panel has units to send, pressed again after reinforcements.
+// building confirmed, a new unit's screen passed, a clicked building's action taken, the unit button pressed for the units
+// the lesson asks; in a battle a hold on the spawn point nearest the target while the panel has units to send, pressed
+// again after reinforcements.
 using System;
 using System.Collections;
 using System.Linq;
@@ -35,6 +36,13 @@ public class TutorialTap : MonoBehaviour
 			m_top = null;
 			return;
 		}
+		// The lessons end with the epilogue; the hints that may come later are the user's own to read.
+		if (TutorialController.Instance().IsFinished())
+		{
+			Debug.Log("TutorialTap: the tutorial is over (lesson " + Steps() + ")");
+			Destroy(this);
+			return;
+		}
 		// A reminder kept up while its screen is shown lets taps through to that screen (the last of its receivers).
 		FEScreen current = screens.GetCurrentScreen();
 		TutorialMessageScreen overlay = current.GetComponent<TutorialMessageScreen>();
@@ -52,7 +60,8 @@ public class TutorialTap : MonoBehaviour
 		{
 			// The tap that closed the message lands on what its arrow points at.
 			Debug.Log("TutorialTap: " + Path(m_target) + " pressed (lesson " + Steps() + ")");
-			BuildingMapObject building = m_target.GetComponentInParent<BuildingMapObject>();
+			// A building's own button (a farm's icon) takes the tap itself.
+			BuildingMapObject building = m_target.GetComponent<UIButtonMessage>() == null ? m_target.GetComponentInParent<BuildingMapObject>() : null;
 			// A unit button as often as the lesson's count of units asks.
 			int times = m_target.GetComponent<BuyTankOnClick>() == null ? 1 : TutorialController.Instance().GetNumTanksToBuild() - PlayerData.GetTankInventory().GetTotalNumOfTanks()
 				- int.Parse(screens.FindScreen("TankFactory").transform.Find("QueueLabel").GetComponent<UILabel>().text);
@@ -116,6 +125,10 @@ public class TutorialTap : MonoBehaviour
 		else if (top == "ConfirmBuilding")
 		{
 			Press(screen, "OnConfirmClicked");
+		}
+		else if (top == "UnitUnlock")
+		{
+			Press(screen, "OnNextClicked");
 		}
 	}
 

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The "RivalsList" screen: the players this one has fought, latest battle first, one row each copied from the
-// "RivalItem" template (RivalListItem). The base's data brings the rivals; the screen asks for their current
+// The "RivalsList" screen: the players this one has fought, latest battle first, one row each: the "RivalItem" template
+// (RivalListItem) itself, then copies of it, so that the first row is the one a tutorial's arrow finds. The base's data brings the rivals; the screen asks for their current
 // levels, flags and shields (GetRivalDataLogic) through the rivals cache and shows the list again when they come.
 public class RivalsListScreen : MonoBehaviour
 {
@@ -29,7 +29,7 @@ public class RivalsListScreen : MonoBehaviour
 		List<BattleData.Rival> rivals = PlayerData.GetBattleData().GetRivals();
 		while (m_rows.Count < rivals.Count)
 		{
-			GameObject row = GameObjectUtils.InstanitateUnderParent(m_template.transform.parent, m_template);
+			GameObject row = m_rows.Count == 0 ? m_template : GameObjectUtils.InstanitateUnderParent(m_template.transform.parent, m_template);
 			row.name = m_rows.Count.ToString();
 			// Active before it is filled, so that the row has looked up its widgets.
 			row.SetActive(true);

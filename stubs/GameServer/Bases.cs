@@ -56,7 +56,7 @@ internal class Bases
 		BaseRecord record = new BaseRecord(player, m_defs);
 		double lon = BaseRecord.Dbl(data, "lon", double.NaN);
 		double lat = BaseRecord.Dbl(data, "lat", double.NaN);
-		// The tutorial's base, played in before its place is chosen (phase ChooseBase), moves there whole.
+		// The tutorial's ready-made base, played in before a place is chosen (phase ChooseBase), gives way to a new base there.
 		bool moving = record.IsCreated && GameServer.Str(BaseRecord.Table(player.m_data, "tutorialSteps"), "CurrentPhase") == "ChooseBase";
 		if (record.IsCreated && !moving)
 		{
@@ -76,12 +76,10 @@ internal class Bases
 		}
 		if (moving)
 		{
-			ArrayList from = (ArrayList)player.m_data["lonlat"];
-			foreach (Hashtable instance in record.Instances)
-			{
-				instance["lon"] = BaseRecord.Dbl(instance, "lon", 0.0) + lon - Convert.ToDouble(from[0]);
-				instance["lat"] = BaseRecord.Dbl(instance, "lat", 0.0) + lat - Convert.ToDouble(from[1]);
-			}
+			// Of level 0 and empty: the lessons after the placement build its tank factory, oil farm and oil silo.
+			record.Instances.Clear();
+			record.Constructions.Clear();
+			player.m_data["baseLevel"] = 0;
 		}
 		Hashtable newBase = File.Exists(m_newBaseFile) ? MiniJSON.JsonDecode(File.ReadAllText(m_newBaseFile)) as Hashtable : null;
 		player.m_data["lonlat"] = new ArrayList { lon, lat };
@@ -91,7 +89,7 @@ internal class Bases
 		}
 		// The starting buildings, placed around the base by their offsets in metres.
 		ArrayList instances = record.Instances;
-		if (instances.Count == 0 && newBase != null && newBase["buildings"] is ArrayList)
+		if (!moving && instances.Count == 0 && newBase != null && newBase["buildings"] is ArrayList)
 		{
 			foreach (Hashtable entry in (ArrayList)newBase["buildings"])
 			{

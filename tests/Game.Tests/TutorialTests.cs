@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -40,11 +41,19 @@ public class TutorialTests : GameRun
 		return System.Array.Exists(screens.FindScreen("TutorialOverlay").GetComponentsInChildren<UILabel>(true), l => l.gameObject.activeInHierarchy && l.text == text);
 	}
 
+	static int Lesson()
+	{
+		return System.Convert.ToInt32(Steps()["CurrentLesson"]);
+	}
+
 	// The intro's battle is won against the server's first bot, the lesson after it saves the player in the base's phase, and
-	// a second start goes to the base and on to the next lesson that applies (the turret; no damage to repair, no salvage), which
-	// the user's presses build.
+	// a second start goes to the base and on to the next lesson that applies (the turret; no damage to repair, no salvage).
+	// From there the user's presses play the lessons at the tutorial's base: the turret, the tanks, the first quick match, the
+	// oil collected from the filled farm, the third garrison, more tanks and the rivals' battle; a start at the base's
+	// placement resumes there, and the base created at the chosen place gets its tank factory, oil farm and oil silo up to
+	// the epilogue, after which a start goes to the base with no lesson.
 	[Fact]
-	public void ANewAccountPlaysTheFirstLessonsAndResumesAtTheSavedStep()
+	public void ANewAccountPlaysTheTutorialToItsEpilogueResumingAtTheSavedSteps()
 	{
 		Start("device");
 		Tap("OnCreateAccountClicked", "Tutee", "Secret");
@@ -54,7 +63,7 @@ public class TutorialTests : GameRun
 		Until(() => Showing("TEXT_Tutorial_Revenge_Intro1"));
 		Until(() => FEScreenManager.Instance().IsAtScreen("AttackBaseResults") && BattleController.Instance().IsBaseDestroyed());
 		Until(InLocalBase);
-		Assert.Equal(("Base", 2), (Steps()["CurrentPhase"], System.Convert.ToInt32(Steps()["CurrentLesson"])));
+		Assert.Equal(("Base", 2), (Steps()["CurrentPhase"], Lesson()));
 
 		Start("device");
 		RunUntil(InLocalBase);
@@ -62,9 +71,28 @@ public class TutorialTests : GameRun
 		Until(() => Showing("TEXT_Tutorial_Turret_Intro1"));
 		Start("device");
 		RunUntil(InLocalBase);
-		Assert.Equal(4, System.Convert.ToInt32(Steps()["CurrentLesson"]));
-		// The turret bought in the shop the arrow points at, placed, and finished from its menu.
+		Assert.Equal(4, Lesson());
 		new GameObject("TutorialTap").AddComponent<TutorialTap>();
-		Until(() => PlayerData.GetBuildingInventory().m_antiTankTowers.Count == 1);
+		Until(() => Lesson() == 9);
+		Assert.True(PlayerData.GetResourceInventory().GetOil() >= 27000);
+		Until(() => Lesson() == 11);
+		Assert.Equal(3, PlayerData.GetBuildingInventory().m_buildings.FindAll(b => b.m_type == eBuildingType.GARRISON).Count);
+		Until(() => InChooseBase() && FEScreenManager.Instance().IsAtScreen("WelcomeChooseLocation"));
+
+		Start("device");
+		RunUntil(() => InChooseBase() && FEScreenManager.Instance().IsAtScreen("WelcomeChooseLocation"));
+		Assert.Equal(("ChooseBase", 13), (Steps()["CurrentPhase"], Lesson()));
+		new GameObject("TutorialTap").AddComponent<TutorialTap>();
+		ChooseSpot(50.8216f, -0.1475f);
+		Until(() => Lesson() == 1000 && Steps()["TutorialFinished"] != null);
+		Assert.Equal(50.8216f, PlayerData.GetBaseData().GetLocationCoords().Latitude, 0.001f);
+		// The silo, left building, is finished in its time.
+		Later(60);
+		Assert.Equal(new[] { "FARM_OIL_LV0", "SILO_OIL_LV0", "TANK_FACTORY_LV0" }, PlayerData.GetBuildingInventory().m_buildings.ConvertAll(b => b.m_defID).OrderBy(id => id));
+
+		Start("device");
+		RunUntil(InLocalBase);
+		Assert.True(TutorialController.Instance().IsFinished());
+		Assert.Equal(1000, Lesson());
 	}
 }
