@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The "RivalsList" screen: the players this one has fought, latest battle first, one row each: the "RivalItem" template
-// (RivalListItem) itself, then copies of it, so that the first row is the one a tutorial's arrow finds. The base's data brings the rivals; the screen asks for their current
-// levels, flags and shields (GetRivalDataLogic) through the rivals cache and shows the list again when they come.
+// (RivalListItem) itself, then copies of it, so that the first row is the one a tutorial's arrow finds. The base's data
+// brings the rivals; the screen asks for their current levels, flags and shields (GetRivalDataLogic) through the rivals
+// cache and shows the list again when they come.
 public class RivalsListScreen : MonoBehaviour
 {
 	private GameObject m_template;

@@ -57,8 +57,8 @@ internal class Bases
 		double lon = BaseRecord.Dbl(data, "lon", double.NaN);
 		double lat = BaseRecord.Dbl(data, "lat", double.NaN);
 		// The tutorial's ready-made base, played in before a place is chosen (phase ChooseBase), gives way to a new base there.
-		bool moving = record.IsCreated && GameServer.Str(BaseRecord.Table(player.m_data, "tutorialSteps"), "CurrentPhase") == "ChooseBase";
-		if (record.IsCreated && !moving)
+		bool replacing = record.IsCreated && GameServer.Str(BaseRecord.Table(player.m_data, "tutorialSteps"), "CurrentPhase") == "ChooseBase";
+		if (record.IsCreated && !replacing)
 		{
 			BaseRecord.Refuse("BASE_ALREADY_CREATED");
 		}
@@ -74,7 +74,7 @@ internal class Bases
 				BaseRecord.Refuse("TOO_CLOSE_TO_OTHER_BASE");
 			}
 		}
-		if (moving)
+		if (replacing)
 		{
 			// Of level 0 and empty: the lessons after the placement build its tank factory, oil farm and oil silo.
 			record.Instances.Clear();
@@ -89,7 +89,7 @@ internal class Bases
 		}
 		// The starting buildings, placed around the base by their offsets in metres.
 		ArrayList instances = record.Instances;
-		if (!moving && instances.Count == 0 && newBase != null && newBase["buildings"] is ArrayList)
+		if (!replacing && instances.Count == 0 && newBase != null && newBase["buildings"] is ArrayList)
 		{
 			foreach (Hashtable entry in (ArrayList)newBase["buildings"])
 			{
