@@ -1,3 +1,5 @@
+extern alias server;
+
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -105,6 +107,9 @@ public class BattleTests : GameRun
 	[Fact]
 	public void AQuickMatchIsFoughtUntilTheTimeRunsOut()
 	{
+		// The spawn points left are drawn by the hour (AttackEnemyBaseScreen.OnAIBuilt): the match is fought in an hour
+		// (2026-12-14 04:10 UTC) whose nearest point sends the tank along a road that passes no building on its way.
+		server::GameServer.s_clockAhead = 1797221400 - (System.DateTime.UtcNow - System.DateTime.UnixEpoch).TotalSeconds;
 		AliceWithUnits("Tank", 1);
 		Attack("quickmatch");
 		Assert.Equal("BOB", Battle().m_defenderName);
