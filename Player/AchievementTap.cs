@@ -18,7 +18,7 @@ public class AchievementTap : MonoBehaviour
 		GameStateController game = GameStateController.Instance();
 		FEScreenManager screens = FEScreenManager.Instance();
 		if (game == null || game.GetTargetState() != GameStateController.eState.LocalBase || game.IsStateSwitchInProgress() || screens.IsTransitioning()
-			|| ServerTransactionController.Instance().IsBusy())
+			|| ServerTransactionController.Instance().IsBusy() || TutorialController.Instance().IsInLesson())
 		{
 			return;
 		}

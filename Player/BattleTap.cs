@@ -38,7 +38,8 @@ public class BattleTap : MonoBehaviour
 	{
 		FEScreenManager screens = FEScreenManager.Instance();
 		GameStateController game = GameStateController.Instance();
-		if (screens == null || game == null || screens.IsTransitioning() || game.IsStateSwitchInProgress() || ServerTransactionController.Instance().IsBusy())
+		if (screens == null || game == null || screens.IsTransitioning() || game.IsStateSwitchInProgress() || ServerTransactionController.Instance().IsBusy()
+			|| TutorialController.Instance().IsInLesson())
 		{
 			return;
 		}

@@ -24,7 +24,8 @@ public class EventTap : MonoBehaviour
 	{
 		FEScreenManager screens = FEScreenManager.Instance();
 		GameStateController game = GameStateController.Instance();
-		if (screens == null || game == null || screens.GetCurrentScreen() == null || screens.IsTransitioning() || game.IsStateSwitchInProgress() || ServerTransactionController.Instance().IsBusy())
+		if (screens == null || game == null || screens.GetCurrentScreen() == null || screens.IsTransitioning() || game.IsStateSwitchInProgress() || ServerTransactionController.Instance().IsBusy()
+			|| TutorialController.Instance().IsInLesson())
 		{
 			m_frames = 0;
 			return;

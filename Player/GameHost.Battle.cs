@@ -219,7 +219,7 @@ public static partial class GameHost
 		machine.m_states = new GOStateMachine.State[states.Length];
 		for (int i = 0; i < states.Length; i++)
 		{
-			machine.m_states[i] = new GOStateMachine.State { m_name = states[i], m_objects = new GameObject[] { At(results, "States/" + states[i]) } };
+			machine.m_states[i] = new GOStateMachine.State { m_name = states[i], m_objects = new GameObject[] { At(results, "View_" + states[i]) } };
 		}
 		results.AddComponent<PlayCharacterSequenceOnTransitionIn>();
 		results.AddComponent<AttackBaseResultsScreen>();

@@ -28,7 +28,8 @@ public class LeaderboardTap : MonoBehaviour
 	{
 		FEScreenManager screens = FEScreenManager.Instance();
 		GameStateController game = GameStateController.Instance();
-		if (screens == null || game == null || screens.IsTransitioning() || game.IsStateSwitchInProgress() || ServerTransactionController.Instance().IsBusy())
+		if (screens == null || game == null || screens.IsTransitioning() || game.IsStateSwitchInProgress() || ServerTransactionController.Instance().IsBusy()
+			|| TutorialController.Instance().IsInLesson())
 		{
 			m_shown = 0;
 			return;

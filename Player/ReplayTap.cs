@@ -8,6 +8,9 @@ public class ReplayTap : MonoBehaviour
 {
 	public string m_attacker;
 
+	private string m_top;
+	private float m_since;
+
 	public static void FromArgs(string[] args)
 	{
 		int at = Array.IndexOf(args, "replay");
@@ -21,7 +24,19 @@ public class ReplayTap : MonoBehaviour
 	{
 		GameStateController game = GameStateController.Instance();
 		FEScreenManager screens = FEScreenManager.Instance();
-		if (game == null || game.GetTargetState() != GameStateController.eState.LocalBase || game.IsStateSwitchInProgress() || screens.IsTransitioning())
+		if (game == null || game.GetTargetState() != GameStateController.eState.LocalBase || game.IsStateSwitchInProgress() || screens.IsTransitioning()
+			|| screens.IsScreenOnStack("TutorialOverlay"))
+		{
+			m_top = null;
+			return;
+		}
+		// The user looks at the screen on top for a second first: the tutorial's messages about the attack come before it.
+		if (screens.GetCurrentScreen().name != m_top)
+		{
+			m_top = screens.GetCurrentScreen().name;
+			m_since = Time.realtimeSinceStartup;
+		}
+		if (Time.realtimeSinceStartup - m_since < 1f)
 		{
 			return;
 		}

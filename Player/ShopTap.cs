@@ -39,7 +39,7 @@ public class ShopTap : MonoBehaviour
 		GameStateController game = GameStateController.Instance();
 		FEScreenManager screens = FEScreenManager.Instance();
 		if (game == null || game.GetTargetState() != GameStateController.eState.LocalBase || game.IsStateSwitchInProgress() || screens.IsTransitioning()
-			|| ServerTransactionController.Instance().IsBusy() || Time.realtimeSinceStartup < m_waitUntil)
+			|| ServerTransactionController.Instance().IsBusy() || Time.realtimeSinceStartup < m_waitUntil || TutorialController.Instance().IsInLesson())
 		{
 			return;
 		}

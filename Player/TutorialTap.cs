@@ -17,6 +17,9 @@ public class TutorialTap : MonoBehaviour
 	private AttackerSpawner m_held;
 	private Transform m_target;
 	private bool m_building;
+	private bool m_away;
+	// The way back to the base from the screens a hint's press leads to (in ActionTap's "Screen:Handler"/"Screen/Button" form).
+	private static readonly string[] BACK = { "LeaderboardPlayers:OnHqClicked", "ShopTopLevel/BackButton", "TargetBaseOverview:OnCancelClicked" };
 
 	public static void FromArgs(string[] args)
 	{
@@ -36,13 +39,8 @@ public class TutorialTap : MonoBehaviour
 			m_top = null;
 			return;
 		}
-		// The lessons end with the epilogue; the hints that may come later are the user's own to read.
-		if (TutorialController.Instance().IsFinished())
-		{
-			Debug.Log("TutorialTap: the tutorial is over (lesson " + Steps() + ")");
-			Destroy(this);
-			return;
-		}
+		// After the epilogue the contextual hints are read as they come; the battles are then the user's own.
+		bool finished = TutorialController.Instance().IsFinished();
 		// A reminder kept up while its screen is shown lets taps through to that screen (the last of its receivers).
 		FEScreen current = screens.GetCurrentScreen();
 		TutorialMessageScreen overlay = current.GetComponent<TutorialMessageScreen>();
@@ -50,7 +48,7 @@ public class TutorialTap : MonoBehaviour
 		string top = overlay != null && overlay.IsPersistant() ? through[through.Length - 1].m_roots[0].name : current.name;
 		// The finger is lifted once the spawn point takes no more (the chosen type spent, or the active units at their limit; the
 		// point drops the hold then) and pressed again when the panel has units to send: the tutorial's reinforcements.
-		bool sending = screens.IsScreenOnStack("AttackEnemyBase") && Sending();
+		bool sending = !finished && screens.IsScreenOnStack("AttackEnemyBase") && Sending();
 		if (m_held != null && !sending)
 		{
 			m_held.SendMessage("OnPress", false);
@@ -70,6 +68,7 @@ public class TutorialTap : MonoBehaviour
 				(building != null ? building.transform : m_target).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			}
 			m_building = building != null;
+			m_away = finished;
 			m_target = null;
 			return;
 		}
@@ -78,8 +77,8 @@ public class TutorialTap : MonoBehaviour
 			m_top = top;
 			m_since = Time.realtimeSinceStartup;
 		}
-		// The user reads what a screen shows before tapping.
-		if (Time.realtimeSinceStartup - m_since < READ)
+		// The user reads what a screen shows before tapping, and a message takes taps once its time to be read is over.
+		if (Time.realtimeSinceStartup - m_since < READ || (overlay != null && through.Length == 0))
 		{
 			return;
 		}
@@ -105,7 +104,15 @@ public class TutorialTap : MonoBehaviour
 		}
 		else if (!TutorialController.Instance().IsInLesson())
 		{
-			return;
+			// A hint that took the player to another screen ends there; the way back to the base is that screen's.
+			string back = m_away ? BACK.FirstOrDefault(b => b.Split(':', '/')[0] == top) : null;
+			if (back != null)
+			{
+				Debug.Log("TutorialTap: " + back + " back to the base (lesson " + Steps() + ")");
+				ActionTap.Send(screens, back);
+				m_top = null;
+			}
+			m_away &= top != "ViewBase";
 		}
 		else if (top == "ViewBase" && m_building)
 		{

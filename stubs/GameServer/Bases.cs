@@ -80,6 +80,8 @@ internal class Bases
 			record.Instances.Clear();
 			record.Constructions.Clear();
 			player.m_data["baseLevel"] = 0;
+			// So do the rivals of its lessons (the bot of the revenge battle).
+			BaseRecord.Table(BaseRecord.Table(player.m_data, "battle"), "rivals").Clear();
 		}
 		Hashtable newBase = File.Exists(m_newBaseFile) ? MiniJSON.JsonDecode(File.ReadAllText(m_newBaseFile)) as Hashtable : null;
 		player.m_data["lonlat"] = new ArrayList { lon, lat };

@@ -94,5 +94,7 @@ public class TutorialTests : GameRun
 		RunUntil(InLocalBase);
 		Assert.True(TutorialController.Instance().IsFinished());
 		Assert.Equal(1000, Lesson());
+		new GameObject("TutorialTap").AddComponent<TutorialTap>();
+		Until(() => Steps()["Contextual_Leaderboard"] != null && InLocalBase() && FEScreenManager.Instance().IsAtScreen("ViewBase"));
 	}
 }
