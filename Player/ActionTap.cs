@@ -8,26 +8,32 @@ using UnityEngine;
 public class ActionTap : MonoBehaviour
 {
 	// "Screen:Handler", "Screen/Button" (its OnClick), "@DEFID" or "@BASE" (a click on the base's building), "~seconds" (a
-	// wait).
+	// wait); "DEFID?step" is taken only when the base held a DEFID as the round began, "!DEFID?step" only when it held none (a
+	// base that came through the tutorial has its tank factory and no metal farm).
 	private static readonly string[] STEPS =
 	{
 		// A tank factory placed, and finished at once for gems when the garrison after it finds no free builder.
-		"ViewBase:OnShopClicked", "ShopTopLevel/MilitaryButton", "ShopMilitary/TankFactory", "ConfirmBuilding:OnConfirmClicked",
-		"ViewBase:OnShopClicked", "ShopTopLevel/MilitaryButton", "ShopMilitary/Garrison", "ConstructionTanks/Builders/0", "ConfirmBuilding:OnConfirmClicked",
-		"UnitUnlock:OnNextClicked", "UnitUnlock:OnNextClicked", "~62",
+		"!TANK_FACTORY_LV0?ViewBase:OnShopClicked", "!TANK_FACTORY_LV0?ShopTopLevel/MilitaryButton", "!TANK_FACTORY_LV0?ShopMilitary/TankFactory",
+		"!TANK_FACTORY_LV0?ConfirmBuilding:OnConfirmClicked",
+		"ViewBase:OnShopClicked", "ShopTopLevel/MilitaryButton", "ShopMilitary/Garrison", "!TANK_FACTORY_LV0?ConstructionTanks/Builders/0", "ConfirmBuilding:OnConfirmClicked",
+		"!TANK_FACTORY_LV0?UnitUnlock:OnNextClicked", "!TANK_FACTORY_LV0?UnitUnlock:OnNextClicked", "~62",
 		// The metal farm upgraded and finished at once for gems.
-		"@FARM_METAL_LV0", "ViewBase:OnUpgradeButton", "UpgradeScreen:OnUpgrade", "@FARM_METAL_LV0", "ViewBase:OnFinishButton",
+		"FARM_METAL_LV0?@FARM_METAL_LV0", "FARM_METAL_LV0?ViewBase:OnUpgradeButton", "FARM_METAL_LV0?UpgradeScreen:OnUpgrade", "FARM_METAL_LV0?@FARM_METAL_LV0",
+		"FARM_METAL_LV0?ViewBase:OnFinishButton",
 		// A tank built and collected into the garrison; by then the oil farm has farmed long enough to be collected.
 		"@TANK_FACTORY_LV0", "ViewBase:OnBuildingActionButton", "TankFactory/UnitSelection/0", "TankFactory:OnBuild", "TankFactory:OnBackButton", "~62", "@TANK_FACTORY_LV0",
 		"@FARM_OIL_LV0",
-		// The base upgraded and finished at once, a second builder bought, and a research lab too dear for what is left.
+		// The base upgraded and finished at once, a second builder bought, and a research lab: too dear for what a new base has
+		// left, placed by the better stocked base of the tutorial.
 		"@BASE", "ViewBase:OnUpgradeButton", "UpgradeScreen:OnUpgrade", "@BASE", "ViewBase:OnFinishButton",
 		"ViewBase:OnShopClicked", "ShopTopLevel/MilitaryButton", "ShopMilitary/ConstructionTank", "MessageDialog:OnConfirm", "ShopTopLevel/BackButton",
-		"ViewBase:OnShopClicked", "ShopTopLevel/MilitaryButton", "ShopMilitary/ResearchLab", "UnableToAffordDialog:OnCancel", "ShopMilitary/BackButton", "ShopTopLevel/BackButton",
+		"ViewBase:OnShopClicked", "ShopTopLevel/MilitaryButton", "ShopMilitary/ResearchLab", "!TANK_FACTORY_LV0?UnableToAffordDialog:OnCancel",
+		"!TANK_FACTORY_LV0?ShopMilitary/BackButton", "!TANK_FACTORY_LV0?ShopTopLevel/BackButton", "TANK_FACTORY_LV0?ConfirmBuilding:OnConfirmClicked",
 	};
 
 	private int m_step;
 	private float m_waitUntil;
+	private string[] m_held;
 
 	public static void FromArgs(string[] args)
 	{
@@ -52,7 +58,18 @@ public class ActionTap : MonoBehaviour
 			Application.Quit();
 			return;
 		}
+		m_held = m_held ?? PlayerData.GetBuildingInventory().m_buildings.Select(b => b.m_defID).ToArray();
 		string step = STEPS[m_step];
+		if (step.Contains('?'))
+		{
+			string building = step.Substring(0, step.IndexOf('?'));
+			step = step.Substring(building.Length + 1);
+			if (m_held.Contains(building.TrimStart('!')) == building.StartsWith("!"))
+			{
+				m_step++;
+				return;
+			}
+		}
 		string screen = step.Split(':', '/')[0];
 		if (step[0] == '~')
 		{

@@ -14,8 +14,8 @@ public static partial class GameHost
 		screen.m_animationRoot = clip;
 		screen.m_animationName = "TutorialIntro";
 		Widgets(root.transform.Find("AttackBaseResults").gameObject, "ReturnToBase", "ReturnToBaseCentre");
-		foreach (string path in new string[] { "ViewBase/ConstructionTank", "ViewBase/2_QuickMatch", "ViewBase/0_Map", "ViewBase/3_RivalList", "ViewBase/QuickAction", "ViewBase/BottomLeft",
-			"ViewBase/Shop", "AttackEnemyBase/BottomLeftButton", "AttackEnemyBase/Time", "AttackBaseResults/BottomLeft", "AttackBaseResults/ReturnToBaseCentre",
+		foreach (string path in new string[] { "ViewBase/ConstructionTank", "ViewBase/2_QuickMatch", "ViewBase/0_Map", "ViewBase/3_RivalList", "ViewBase/BottomLeft",
+			"ViewBase/QuickAction", "ViewBase/Shop", "AttackEnemyBase/BottomLeftButton", "AttackEnemyBase/Time", "AttackBaseResults/BottomLeft", "AttackBaseResults/ReturnToBaseCentre",
 			"TargetBaseOverview/BottomLeft", "ShopGems/BackButton", "RivalsList/ReplayButton", "SettingsScreen/ResetPassword", "CommonBase/AddGemsButton",
 			"CommonBase/ConstructionQuick", "CommonBase/Gems/CurrentLabel", "CommonBase/Gems/InfiniteGems" })
 		{
@@ -31,8 +31,9 @@ public static partial class GameHost
 			}
 		}
 		foreach (string button in new string[] { "ViewBase/Shop=OnShopClicked", "ViewBase/ContextMenu/FinishButton=OnFinishButton", "ViewBase/AttackButton=OnAttackMenuClicked",
-			"ViewBase/2_QuickMatch=OnRandomAttackButton", "ViewBase/0_Map=OnAttackMapButton", "ViewBase/QuickAction/Retaliate=OnRetaliateButton", "ViewBase/3_RivalList=OnRivalListButton", "TankFactory/BuildButton=OnBuild", "TankFactory/PayButton=OnPayToComplete",
-			"TankFactory/BackButton/Button=OnBackButton", "TargetBaseOverview/AttackButton=OnAttackClicked", "AttackBaseResults/ReturnToBaseCentre=OnReturnToBase" })
+			"ViewBase/2_QuickMatch=OnRandomAttackButton", "ViewBase/0_Map=OnAttackMapButton", "ViewBase/3_RivalList=OnRivalListButton", "TankFactory/BuildButton=OnBuild",
+			"TankFactory/PayButton=OnPayToComplete", "TankFactory/BackButton/Button=OnBackButton", "TargetBaseOverview/AttackButton=OnAttackClicked",
+			"AttackBaseResults/ReturnToBaseCentre=OnReturnToBase" })
 		{
 			string[] path = button.Split('=', '/');
 			if (root.transform.Find(path[0]) != null)

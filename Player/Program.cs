@@ -9,7 +9,7 @@ public static class Program
 	// and at the home base, the replay button of an attacker's row among the rivals: replay ATTACKER; or an attack:
 	// attack PLAYER, quickmatch or poi NAME (BattleTap.cs), with retreat to leave the battle at once; or a round of the
 	// base's actions: actions (ActionTap.cs); or the claims of the achievements reached: achievements (AchievementTap.cs); for a new account, the tutorial's
-	// messages and the presses its lessons point at: tutorial (TutorialTap.cs).
+	// messages and the presses its lessons (and then its contextual hints) point at: tutorial (TutorialTap.cs).
 	// Also the leaderboards down to the player's city, and the rivals list: leaderboard, rivals (LeaderboardTap.cs).
 	// The gems shop's purchase of a pack: shop PACK; the Facebook screen's login: facebook (ShopTap.cs).
 	// The region event's screens, from its standings to its rewards: war; the server's message read: read (EventTap.cs).

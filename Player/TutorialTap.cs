@@ -2,7 +2,8 @@
 // what its arrow points at (a button, a building, a farm's icon); in a shop the one item the lesson leaves usable, a placed
 // building confirmed, a new unit's screen passed, a clicked building's action taken, the unit button pressed for the units
 // the lesson asks; in a battle a hold on the spawn point nearest the target while the panel has units to send, pressed
-// again after reinforcements.
+// again after reinforcements. After the epilogue it reads the contextual hints alike, and goes back to the base from the
+// screen a hint's press leads to.
 using System;
 using System.Collections;
 using System.Linq;
@@ -19,7 +20,7 @@ public class TutorialTap : MonoBehaviour
 	private bool m_building;
 	private bool m_away;
 	// The way back to the base from the screens a hint's press leads to (in ActionTap's "Screen:Handler"/"Screen/Button" form).
-	private static readonly string[] BACK = { "LeaderboardPlayers:OnHqClicked", "ShopTopLevel/BackButton", "TargetBaseOverview:OnCancelClicked" };
+	private static readonly string[] BACK = { "LeaderboardPlayers:OnHqClicked", "ShopTopLevel/BackButton" };
 
 	public static void FromArgs(string[] args)
 	{

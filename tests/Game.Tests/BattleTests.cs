@@ -149,6 +149,24 @@ public class BattleTests : GameRun
 		Holds(1500, 1500, 0, 2);
 	}
 
+	// Alice, past the tutorial, calls in one air unit, which does not take Bob's base: the results' defeat view brings the
+	// tutorial's first-loss hint, which the tutorial's tap reads while the battle's tap waits, and its step is saved.
+	[Fact]
+	public void AFirstLostBattleAfterTheTutorialBringsItsHint()
+	{
+		AliceWithUnits("Air", 1);
+		SetTutorialStepLogic finished = new SetTutorialStepLogic(new System.Collections.Hashtable { { "TutorialVersion", 1 }, { "CurrentLesson", 1000 },
+			{ "TutorialFinished", 1 }, { "Contextual_Leaderboard", 1 } });
+		finished.Submit();
+		RunUntil(finished.IsFinished);
+		Start("alice");
+		RunUntil(InLocalBase);
+		new GameObject("TutorialTap").AddComponent<TutorialTap>();
+		Attack("attack", "Bob");
+		Assert.False(Battle().IsBaseDestroyed());
+		Assert.Equal(1, PlayerData.GetBaseData().GetTutorialSteps()["Contextual_FirstLoss"]);
+	}
+
 	// With no units the attack is refused on the device before anything is asked of the server.
 	[Fact]
 	public void AnAttackWithoutUnitsIsRefused()

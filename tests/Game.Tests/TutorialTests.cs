@@ -51,7 +51,7 @@ public class TutorialTests : GameRun
 	// From there the user's presses play the lessons at the tutorial's base: the turret, the tanks, the first quick match, the
 	// oil collected from the filled farm, the third garrison, more tanks and the rivals' battle; a start at the base's
 	// placement resumes there, and the base created at the chosen place gets its tank factory, oil farm and oil silo up to
-	// the epilogue, after which a start goes to the base with no lesson.
+	// the epilogue, after which a start goes to the base with no lesson but the contextual hints.
 	[Fact]
 	public void ANewAccountPlaysTheTutorialToItsEpilogueResumingAtTheSavedSteps()
 	{
@@ -94,7 +94,12 @@ public class TutorialTests : GameRun
 		RunUntil(InLocalBase);
 		Assert.True(TutorialController.Instance().IsFinished());
 		Assert.Equal(1000, Lesson());
+		// The ready-made base's rival went with it; then the leaderboard hint is read (its arrows press the attack menu and the
+		// map button), back to the base, before the leaderboards' tap given beside it walks them.
+		Assert.Empty(PlayerData.GetBattleData().GetRivals());
 		new GameObject("TutorialTap").AddComponent<TutorialTap>();
-		Until(() => Steps()["Contextual_Leaderboard"] != null && InLocalBase() && FEScreenManager.Instance().IsAtScreen("ViewBase"));
+		LeaderboardTap leaderboard = new GameObject("LeaderboardTap").AddComponent<LeaderboardTap>();
+		leaderboard.m_leaderboard = true;
+		Until(() => Steps()["Contextual_Leaderboard"] != null && leaderboard == null && InLocalBase() && FEScreenManager.Instance().IsAtScreen("ViewBase"));
 	}
 }
