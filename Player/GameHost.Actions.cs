@@ -27,8 +27,6 @@ public static partial class GameHost
 		Part<PanelAnchoredToGameObject>(confirm, "Buttons");
 		Widgets(BaseScreen(root, "ConfirmationDialog", typeof(ConfirmationScreen)), "Title#", "Message#");
 		Widgets(BaseScreen(root, "UnableToAffordDialog", typeof(UnableToAffordDialog), typeof(GoToGemsShopConfirmationScreen)), "Message#");
-		// No script of the game's files goes with the repair screen's button.
-		Widgets(BaseScreen(root, "RepairBase"), "RepairButton");
 		UpgradeScreen(root);
 		TankFactoryScreen(root);
 		ResearchLabScreen(root);

@@ -22,11 +22,6 @@ public static partial class GameHost
 		Child(replay, "Flag").AddComponent<PlayerFlag>();
 		ReplayLabels(Child(replay, "CODE_MedalsWon"), "CODE_MedalLabel");
 		ReplayLabels(Child(replay, "CODE_MedalsLost"), "CODE_MedalLabel");
-		// HomeScreen pushes it for attacks on the base not yet seen; the tutorial points at its ReplayButton.
-		if (root.transform.Find("YouHaveBeenAttackedV2") == null)
-		{
-			Child(Screen(root, "YouHaveBeenAttackedV2"), "ReplayButton");
-		}
 		if (Object.FindObjectOfType<BattleHUDController>() == null)
 		{
 			ReplayBattleHud();

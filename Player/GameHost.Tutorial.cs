@@ -30,18 +30,9 @@ public static partial class GameHost
 				target.AddComponent<TutorialTarget>();
 			}
 		}
-		foreach (string button in new string[] { "ViewBase/Shop=OnShopClicked", "ViewBase/ContextMenu/FinishButton=OnFinishButton", "ViewBase/AttackButton=OnAttackMenuClicked",
-			"ViewBase/2_QuickMatch=OnRandomAttackButton", "ViewBase/0_Map=OnAttackMapButton", "ViewBase/3_RivalList=OnRivalListButton", "TankFactory/BuildButton=OnBuild",
-			"TankFactory/PayButton=OnPayToComplete", "TankFactory/BackButton/Button=OnBackButton", "TargetBaseOverview/AttackButton=OnAttackClicked",
-			"AttackBaseResults/ReturnToBaseCentre=OnReturnToBase" })
-		{
-			string[] path = button.Split('=', '/');
-			if (root.transform.Find(path[0]) != null)
-			{
-				UIButtonMessage message = At(root, button.Split('=')[0]).AddComponent<UIButtonMessage>();
-				message.target = root.transform.Find(path[0]).gameObject;
-				message.functionName = path[path.Length - 1];
-			}
-		}
+		Buttons(root, "ViewBase/Shop=OnShopClicked", "ViewBase/ContextMenu/FinishButton=OnFinishButton", "ViewBase/AttackButton=OnAttackMenuClicked",
+			"ViewBase/2_QuickMatch=OnRandomAttackButton", "ViewBase/0_Map=OnAttackMapButton", "ViewBase/3_RivalList=OnRivalListButton", "ViewBase/QuickAction/Retaliate=OnRetaliateButton",
+			"TankFactory/BuildButton=OnBuild", "TankFactory/PayButton=OnPayToComplete", "TankFactory/BackButton/Button=OnBackButton", "TargetBaseOverview/AttackButton=OnAttackClicked",
+			"AttackBaseResults/ReturnToBaseCentre=OnReturnToBase");
 	}
 }

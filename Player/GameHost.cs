@@ -63,6 +63,7 @@ public static partial class GameHost
 		BaseScreens(root);
 		ActionScreens(root);
 		ShopScreens(root);
+		NoticeScreens(root);
 		AchievementScreens(root);
 		BattleScreens(root);
 		EventScreens(root);
@@ -89,6 +90,21 @@ public static partial class GameHost
 			screen.AddComponent(type);
 		}
 		return screen;
+	}
+
+	// Buttons ("Screen/Path=Handler") that send their screen's handler when clicked, on the screens the start has.
+	static void Buttons(GameObject root, params string[] buttons)
+	{
+		foreach (string button in buttons)
+		{
+			string[] path = button.Split('=', '/');
+			if (root.transform.Find(path[0]) != null)
+			{
+				UIButtonMessage message = At(root, button.Split('=')[0]).AddComponent<UIButtonMessage>();
+				message.target = root.transform.Find(path[0]).gameObject;
+				message.functionName = path[path.Length - 1];
+			}
+		}
 	}
 
 	static GameObject Child(GameObject parent, string name)

@@ -13,6 +13,7 @@ public static class Program
 	// Also the leaderboards down to the player's city, and the rivals list: leaderboard, rivals (LeaderboardTap.cs).
 	// The gems shop's purchase of a pack: shop PACK; the Facebook screen's login: facebook (ShopTap.cs).
 	// The region event's screens, from its standings to its rewards: war; the server's message read: read (EventTap.cs).
+	// Before the base, the notices of an attack, a repair, a level-up and a gem sale are passed (NoticeTap.cs).
 	public static void Main(string[] args)
 	{
 		GameHost.Register();
@@ -30,6 +31,7 @@ public static class Program
 		ShopTap.FromArgs(args);
 		AchievementTap.FromArgs(args);
 		TutorialTap.FromArgs(args);
+		new GameObject("NoticeTap").AddComponent<NoticeTap>();
 		PlayerLoop.Run(1f / 30f);
 	}
 }

@@ -1,6 +1,7 @@
-// Stand-in for the defender's tap on the replay button of an attacker's row in the rivals list: `replay ATTACKER` anywhere
-// in the command line. Once the home base is up, the row (RivalListItem, with the children it looks up) is filled from the
-// player's rival entry for the attacker, as the list does, and sent the button's message.
+// Stand-in for the defender's tap on a replay button: `replay ATTACKER` anywhere in the command line. Once the home base is
+// up, the attacked screen's ReplayButton when that screen is shown, otherwise that of the attacker's row in the rivals
+// list (RivalListItem, with the children it looks up), filled from the player's rival entry for the attacker as the list
+// does; also a replay another has started (the tutorial's arrow). At the replay's end its exit goes back to the base.
 using System;
 using UnityEngine;
 
@@ -24,6 +25,18 @@ public class ReplayTap : MonoBehaviour
 	{
 		GameStateController game = GameStateController.Instance();
 		FEScreenManager screens = FEScreenManager.Instance();
+		if (game != null && game.GetTargetState() == GameStateController.eState.Replay)
+		{
+			// Watched to its end, and left for the base.
+			Component replay = screens.FindScreenComponent<ReplayAttackScreen>("ReplayScreen");
+			if (!game.IsStateSwitchInProgress() && !screens.IsTransitioning() && replay.GetComponent<GOStateMachine>().IsTargetState("ReplayEnd"))
+			{
+				Debug.Log("ReplayTap: OnExit at the replay's end");
+				replay.SendMessage("OnExit");
+				Destroy(this);
+			}
+			return;
+		}
 		if (game == null || game.GetTargetState() != GameStateController.eState.LocalBase || game.IsStateSwitchInProgress() || screens.IsTransitioning()
 			|| screens.IsScreenOnStack("TutorialOverlay"))
 		{
@@ -36,20 +49,29 @@ public class ReplayTap : MonoBehaviour
 			m_top = screens.GetCurrentScreen().name;
 			m_since = Time.realtimeSinceStartup;
 		}
-		if (Time.realtimeSinceStartup - m_since < 1f)
+		if (Time.realtimeSinceStartup - m_since < 1f || m_attacker == null)
 		{
 			return;
 		}
-		Destroy(this);
-		BattleData.Rival rival = PlayerData.GetBattleData().FindRivalData(m_attacker);
+		// Kept until the replay's end; meanwhile the attacked screen is not left (NoticeTap).
+		string attacker = m_attacker;
+		m_attacker = null;
+		if (screens.IsAtScreen("YouHaveBeenAttackedV2"))
+		{
+			Debug.Log("ReplayTap: ReplayButton on the attacked screen");
+			screens.GetCurrentScreen().transform.Find("ReplayButton").SendMessage("OnClick");
+			return;
+		}
+		BattleData.Rival rival = PlayerData.GetBattleData().FindRivalData(attacker);
 		if (rival == null || !rival.m_replayAvailable)
 		{
-			Debug.Log("ReplayTap: " + PlayerData.GetPlayerID() + " is offered no replay of an attack by " + m_attacker);
+			Debug.Log("ReplayTap: " + PlayerData.GetPlayerID() + " is offered no replay of an attack by " + attacker);
+			Destroy(this);
 			return;
 		}
 		GameObject row = Row();
 		row.SendMessage("Init", rival);
-		Debug.Log("ReplayTap: OnReplayClicked on the rivals list row of " + m_attacker + " (" + rival.m_numDefends + " defends)");
+		Debug.Log("ReplayTap: OnReplayClicked on the rivals list row of " + attacker + " (" + rival.m_numDefends + " defends)");
 		row.SendMessage("OnReplayClicked");
 	}
 

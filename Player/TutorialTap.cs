@@ -20,7 +20,7 @@ public class TutorialTap : MonoBehaviour
 	private bool m_building;
 	private bool m_away;
 	// The way back to the base from the screens a hint's press leads to (in ActionTap's "Screen:Handler"/"Screen/Button" form).
-	private static readonly string[] BACK = { "LeaderboardPlayers:OnHqClicked", "ShopTopLevel/BackButton" };
+	private static readonly string[] BACK = { "LeaderboardPlayers:OnHqClicked", "ShopTopLevel/BackButton", "TargetBaseOverview:OnCancelClicked" };
 
 	public static void FromArgs(string[] args)
 	{

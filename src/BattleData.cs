@@ -266,6 +266,11 @@ public class BattleData
 		return m_losses.Exists((Loss l) => !l.m_viewed);
 	}
 
+	public void SetLossesViewed()
+	{
+		m_losses.ForEach((Loss l) => l.m_viewed = true);
+	}
+
 	public int GetTotalLostOil()
 	{
 		int total = 0;

@@ -28,6 +28,17 @@ public class PlayerPointsData
 		return m_level;
 	}
 
+	public int GetLevelToClaim()
+	{
+		return m_claimedLevel + 1;
+	}
+
+	// The reward of the level to claim; null when it has none.
+	public ItemCost GetReward()
+	{
+		return m_rewards.Length > 0 ? m_rewards[0] : null;
+	}
+
 	public bool HasLevelUpToClaim()
 	{
 		return m_claimedLevel < m_level;

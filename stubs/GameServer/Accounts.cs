@@ -72,7 +72,7 @@ internal class Accounts
 		reply["token"] = player.m_token;
 		reply["dbID"] = player.m_dbID;
 		reply["medals"] = player.m_medals;
-		reply["playerData"] = player.GetPlayerData();
+		reply["playerData"] = player.GetOwnData();
 		return reply;
 	}
 

@@ -109,7 +109,7 @@ internal class Bases
 		player.m_medals = 0;
 		Console.WriteLine("createBase: " + (player.m_playerID.Length > 0 ? player.m_playerID : "guest " + player.m_dbID) + " at " + lat + ", " + lon + " with " + instances.Count + " buildings");
 		Hashtable reply = new Hashtable();
-		reply["playerData"] = player.GetPlayerData();
+		reply["playerData"] = player.GetOwnData();
 		return reply;
 	}
 
@@ -120,7 +120,8 @@ internal class Bases
 	{
 		BaseRecord record = new BaseRecord(player, m_defs);
 		m_params.AddChanged(data, responses);
-		Hashtable baseData = player.GetPlayerData();
+		// The game reads the base back only when it is damaged.
+		Hashtable baseData = record.IsDamaged() ? player.GetOwnData() : player.GetPlayerData();
 		baseData["medalsCache"] = player.m_medals;
 		Hashtable reply = new Hashtable();
 		reply["status"] = record.IsDamaged() ? "STRONG" : "NOT_DAMAGED";

@@ -240,6 +240,18 @@ public class GameServer
 		}
 	}
 
+	// A player's level as points would raise it, with the rewards of the levels to claim (tests of the level-up).
+	public void SetPoints(string playerID, int level, int claimedLevel, params Hashtable[] rewards)
+	{
+		lock (m_lock)
+		{
+			Hashtable points = BaseRecord.Table(m_players.FindByID(playerID).m_data, "points");
+			points["level"] = level;
+			points["claimedLevel"] = claimedLevel;
+			points["rewards"] = new ArrayList(rewards);
+		}
+	}
+
 	private void Listen()
 	{
 		while (true)

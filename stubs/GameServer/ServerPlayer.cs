@@ -33,6 +33,26 @@ internal class ServerPlayer
 		return ht;
 	}
 
+	// The PLAYER table as its own player is sent it: no request says that a loss was seen, so a loss goes as unviewed only
+	// the first time.
+	public Hashtable GetOwnData()
+	{
+		Hashtable ht = GetPlayerData();
+		Hashtable battle = m_data["battle"] as Hashtable;
+		if (battle != null && battle["losses"] is ArrayList losses)
+		{
+			ArrayList sent = new ArrayList();
+			foreach (Hashtable loss in losses)
+			{
+				sent.Add(loss.Clone());
+				loss["viewed"] = true;
+			}
+			ht["battle"] = battle.Clone();
+			((Hashtable)ht["battle"])["losses"] = sent;
+		}
+		return ht;
+	}
+
 	public Hashtable Write()
 	{
 		Hashtable ht = new Hashtable();

@@ -1,5 +1,6 @@
 extern alias server;
 using System;
+using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -266,17 +267,35 @@ public class BaseActionTests : GameRun
 		Start("phone");
 		RunUntil(() => InLocalBase() && Idle());
 		Assert.True(Buildings().FindBuilding(farm).IsDamaged());
-		// The report of the attack read, the repair screen comes up: a fifth of what the base held was lost.
-		At("YouHaveBeenAttackedV2");
-		FEScreenManager.Instance().PopScreen();
-		At("RepairBase");
-		new RepairBaseDamageLogic().Submit();
-		FEScreenManager.Instance().PopScreen();
+		// The report of the attack read and left, the repair screen comes up: a fifth of what the base held was lost.
+		Assert.Equal("FAY", FEScreenManager.Instance().FindScreen("YouHaveBeenAttackedV2").transform.Find("CODE_PlayerName").GetComponent<UILabel>().text);
+		Tap("YouHaveBeenAttackedV2", "CloseButton");
+		Tap("RepairBase", "RepairButton");
+		At("ViewBase");
 		Resources(1200, 1200, 500);
 		Click(SalvageController.Instance().GetComponentInChildren<SalvagePickup>());
 		RunUntil(() => !SalvageController.Instance().IsClaiming() && Idle());
 		Resources(1200 + 40, 1200 + 10, 500);
 		AgreesWithTheServer();
+		// The attack was seen: the next start goes to the base.
+		At("ViewBase");
+	}
+
+	// Two levels waiting, each claimed on its own screen with its reward, and the base follows.
+	[Fact]
+	public void LevelsReachedAreClaimedWithTheirRewards()
+	{
+		EnterNewBase("phone", "Lia");
+		m_server.SetPoints("LIA", 3, 1, new Hashtable { { "gems", 5 } }, new Hashtable { { "oil", 100 } });
+		Start("phone");
+		RunUntil(InLocalBase);
+		Tap("LevelUp", "ClaimButton");
+		Assert.Equal("3", FEScreenManager.Instance().FindScreen("LevelUp").transform.Find("CODE_Level").GetComponent<UILabel>().text);
+		Tap("LevelUp", "ClaimButton");
+		At("ViewBase");
+		Resources(1500 + 100, 1500, 500 + 5);
+		AgreesWithTheServer();
+		At("ViewBase");
 	}
 
 	[Fact]
