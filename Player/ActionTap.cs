@@ -31,6 +31,8 @@ public class ActionTap : MonoBehaviour
 		"!TANK_FACTORY_LV0?ShopMilitary/BackButton", "!TANK_FACTORY_LV0?ShopTopLevel/BackButton", "TANK_FACTORY_LV0?ConfirmBuilding:OnConfirmClicked",
 	};
 
+	private static readonly string[] REFUSED = { "UnableToAffordDialog", "MessageDialog", "ShopTopLevel", "ShopMilitary" };
+
 	private int m_step;
 	private float m_waitUntil;
 	private string[] m_held;
@@ -77,6 +79,22 @@ public class ActionTap : MonoBehaviour
 		}
 		else if (!screens.IsAtScreen(step[0] == '@' ? "ViewBase" : screen))
 		{
+			// What the base cannot afford or hold is refused with a dialog, which leaves it (or the shop, once its message is
+			// read) where the next step looks for another screen: the dialog is closed and the base's screen returned to, and
+			// the steps that went on from the refused one are passed over.
+			string top = screens.GetCurrentScreen().name;
+			if (Array.IndexOf(REFUSED, top) >= 0)
+			{
+				Debug.Log("ActionTap: " + step + " not reached from " + top + Said(screens, top) + "; back to ViewBase");
+				if (top.EndsWith("Dialog"))
+				{
+					Send(screens, top + (top == "MessageDialog" ? ":OnConfirm" : ":OnCancel"));
+				}
+				screens.ReturnToScreen("ViewBase");
+				while (++m_step < STEPS.Length && !AtBase(STEPS[m_step]))
+				{
+				}
+			}
 			return;
 		}
 		else if (step[0] == '@')
@@ -84,13 +102,32 @@ public class ActionTap : MonoBehaviour
 			BuildingsController buildings = BuildingsController.Instance();
 			Component building = step == "@BASE" ? buildings.m_base : buildings.m_buildings.First(b => b.GetBuildingInstance().m_defID == step.Substring(1));
 			building.SendMessage("OnClick");
+			// A farm with its harvest ready collects it on the first click and is selected on the next.
+			if (building.GetComponent<FarmMapObject>() != null && BuildingMapObject.activeBuilding != building)
+			{
+				Debug.Log("ActionTap: " + step + " collected, clicked again; " + Describe());
+				return;
+			}
 		}
 		else
 		{
 			Send(screens, step);
 		}
-		Debug.Log("ActionTap: " + step + (step[0] == '~' ? " seconds" : "") + "; " + Describe());
+		Debug.Log("ActionTap: " + step + (step[0] == '~' ? " seconds" : "") + Said(screens, screen) + "; " + Describe());
 		m_step++;
+	}
+
+	// What the dialog of what cannot be afforded says (MessageDialog logs its own text).
+	private static string Said(FEScreenManager screens, string screen)
+	{
+		return screen == "UnableToAffordDialog" ? " (" + screens.FindScreen(screen).transform.Find("Message").GetComponent<UILabel>().text + ")" : string.Empty;
+	}
+
+	// A step taken from the base's screen: a click on a building, one of the screen's handlers, or a wait.
+	private static bool AtBase(string step)
+	{
+		step = step.Substring(step.IndexOf('?') + 1);
+		return step[0] == '@' || step[0] == '~' || step.StartsWith("ViewBase:");
 	}
 
 	// "Screen:Handler" calls the screen's own handler, "Screen/Button" sends the button its OnClick.
