@@ -81,7 +81,7 @@ public class ActionTap : MonoBehaviour
 		{
 			// What the base cannot afford or hold is refused with a dialog, which leaves it (or the shop, once its message is
 			// read) where the next step looks for another screen: the dialog is closed and the base's screen returned to, and
-			// the steps that went on from the refused one are passed over.
+			// the steps that went on from the refused one are passed over. (A hint may leave the shop open as well.)
 			string top = screens.GetCurrentScreen().name;
 			if (Array.IndexOf(REFUSED, top) >= 0)
 			{
@@ -91,7 +91,7 @@ public class ActionTap : MonoBehaviour
 					Send(screens, top + (top == "MessageDialog" ? ":OnConfirm" : ":OnCancel"));
 				}
 				screens.ReturnToScreen("ViewBase");
-				while (++m_step < STEPS.Length && !AtBase(STEPS[m_step]))
+				while (!AtBase(STEPS[m_step]) && ++m_step < STEPS.Length)
 				{
 				}
 			}

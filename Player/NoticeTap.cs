@@ -70,10 +70,14 @@ public class NoticeTap : MonoBehaviour
 			}
 			return;
 		}
+		if (shown == null || (button == null && m_pressed == top))
+		{
+			return;
+		}
+		Debug.Log("NoticeTap: " + top + ": " + shown + "; " + (button ?? "ReplayButton, by the replay tap,") + " pressed; " + Held());
+		m_pressed = top;
 		if (button != null)
 		{
-			Debug.Log("NoticeTap: " + top + ": " + shown + "; " + button + " pressed; " + Held());
-			m_pressed = top;
 			m_top = null;
 			screen.Find(button).SendMessage("OnClick");
 		}
