@@ -120,11 +120,12 @@ internal class Bases
 	{
 		BaseRecord record = new BaseRecord(player, m_defs);
 		m_params.AddChanged(data, responses);
+		bool damaged = record.IsDamaged();
 		// The game reads the base back only when it is damaged.
-		Hashtable baseData = record.IsDamaged() ? player.GetOwnData() : player.GetPlayerData();
+		Hashtable baseData = damaged ? player.GetOwnData() : player.GetPlayerData();
 		baseData["medalsCache"] = player.m_medals;
 		Hashtable reply = new Hashtable();
-		reply["status"] = record.IsDamaged() ? "STRONG" : "NOT_DAMAGED";
+		reply["status"] = damaged ? "STRONG" : "NOT_DAMAGED";
 		reply["baseData"] = baseData;
 		return reply;
 	}

@@ -47,8 +47,9 @@ internal class ServerPlayer
 				sent.Add(loss.Clone());
 				loss["viewed"] = true;
 			}
-			ht["battle"] = battle.Clone();
-			((Hashtable)ht["battle"])["losses"] = sent;
+			Hashtable sentBattle = (Hashtable)battle.Clone();
+			sentBattle["losses"] = sent;
+			ht["battle"] = sentBattle;
 		}
 		return ht;
 	}
