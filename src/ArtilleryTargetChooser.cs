@@ -128,7 +128,7 @@ public class ArtilleryTargetChooser : MonoBehaviour
 		m_priorityTargetChooser.AddPriorityFunc( PriorityTargetChooser.PriorityType.TargetObject, (a) =>
 		{
 			return (a.m_type == BattleTarget.Type.Turret ||
-			        a.m_type == BattleTarget.Type.None) &&
+			        a.m_type == BattleTarget.Type.Tank) &&
 				a.m_armourType == BattleTarget.eArmorType.Tank;
 		});
 		m_priorityTargetChooser.AddPriorityFunc( PriorityTargetChooser.PriorityType.TargetObject, (a) =>
