@@ -245,6 +245,7 @@ class AudioManager2D : MonoBehaviour
 			// previous owner's ID match nothing.
 			if(lowestScoreVal < priority)
 			{
+				PauseProxySource(lowestScore);
 				lowestScore.m_id = m_nextProxyID;
 				++m_nextProxyID;
 				return lowestScore;
