@@ -241,9 +241,9 @@ public class AutoBuildingPlacer : System.IDisposable
 			m_go.transform.position = oldPos;
 			m_go.transform.rotation = oldQuat;
 
-			// On overlap the transform is restored and the previous state is returned as it
-			// stands, so a stale Success from an earlier call yields true.
-			return m_placementState == DraggableBuildingPlacer.PlacementState.Success;
+			// On overlap the transform is restored and the previous state is left as it
+			// stands, but the location is never reported as placeable.
+			return false;
 		}
 
 		m_placementState = DraggableBuildingPlacer.PlacementState.Success;
