@@ -241,6 +241,10 @@ public class BattleController : MonoBehaviour
 		// DoSpawnAttacker, so replays do not add them. If SpawnTank returns null, tank is null at
 		// this point.
 		GameObject tank = DoSpawnAttacker(parameters);
+		if (tank == null)
+		{
+			return null;
+		}
 		PowerupData.Powerup powerup = PlayerData.GetPowerupData().GetPowerup(ePowerupType.ARMOUR);
 		if (powerup != null)
 		{
