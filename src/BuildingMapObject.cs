@@ -145,7 +145,12 @@ public class BuildingMapObject : MonoBehaviour
         
         GameObject go = Instantiate(prefab) as GameObject;
 
+        List<Transform> children = new List<Transform>();
         foreach(Transform child in go.transform)
+        {
+            children.Add(child);
+        }
+        foreach(Transform child in children)
         {
             GameObjectUtils.MoveAndReplaceChildGameObjects(transform, child.name,child);
         }
