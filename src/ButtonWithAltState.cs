@@ -47,7 +47,7 @@ public class ButtonWithAltState : MonoBehaviour
 
 			if (tc != null)
 			{
-				tc.color = mColor;
+				tc.color = mActivated ? idleActivated : idleDeactivated;
 				tc.enabled = false;
 			}
 		}
