@@ -225,7 +225,7 @@ public class ConstructionTanksScreen : MonoBehaviour
             {
                 builderButton.SetFree(m_callback != null);
             }
-            else if (i < (ownedBuilders + 1))
+            else if (i < (ownedBuilders + 1) && i < PlayerData.GetBaseData().GetBuildersUnlocked())
             {
                 builderButton.SetAvailableForPurchase(gemParams.m_builderTankGemsCost[i]);
             }
