@@ -9,7 +9,7 @@ public class EnableOnPlatforms : MonoBehaviour
 
 	void Awake()
 	{
-		m_shouldBeEnabled = m_enableOnAndroid;
+		m_shouldBeEnabled = Application.platform == RuntimePlatform.IPhonePlayer ? m_enableOnIOS : m_enableOnAndroid;
 	}
 
 	void OnEnable()
