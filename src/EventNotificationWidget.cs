@@ -19,6 +19,8 @@ public class EventNotificationWidget : MonoBehaviour
     private UILabel m_score_ourTeamShadowLabel;
     private UILabel m_score_theirTeamLabel;
     private UILabel m_score_theirTeamShadowLabel;
+    private UILabel m_score_ourTeamScoreLabel;
+    private UILabel m_score_theirTeamScoreLabel;
 
     private UILabel m_ourTeamScoreLabel;
     private UILabel m_theirTeamScoreLabel;
@@ -52,6 +54,8 @@ public class EventNotificationWidget : MonoBehaviour
         m_score_ourTeamShadowLabel = GameObjectUtils.GetChildComponent<UILabel>(scoreState, "CODE_HomeNameShadow");
         m_score_theirTeamLabel = GameObjectUtils.GetChildComponent<UILabel>(scoreState, "CODE_AwayName");
         m_score_theirTeamShadowLabel = GameObjectUtils.GetChildComponent<UILabel>(scoreState, "CODE_AwayNameShadow");
+        m_score_ourTeamScoreLabel = GameObjectUtils.GetChildComponent<UILabel>(scoreState, "CODE_HomeScore");
+        m_score_theirTeamScoreLabel = GameObjectUtils.GetChildComponent<UILabel>(scoreState, "CODE_AwayScore");
 
         Transform timeState = m_state.GetStateObject("TimeUpdate").transform;
         m_time_ourTeamLabel = GameObjectUtils.GetChildComponent<UILabel>(timeState, "CODE_HomeName");
@@ -60,8 +64,7 @@ public class EventNotificationWidget : MonoBehaviour
         m_time_theirTeamShadowLabel = GameObjectUtils.GetChildComponent<UILabel>(timeState, "CODE_AwayNameShadow");
         m_timeLabel = GameObjectUtils.GetChildComponent<UILabel>(timeState, "CODE_TimeLabel");
 
-        // Both score labels come only from the TimeUpdate layout, yet the score callback writes to
-        // them too.
+        // These score labels come from the TimeUpdate layout; the ScoreUpdate layout has its own.
         m_ourTeamScoreLabel = GameObjectUtils.GetChildComponent<UILabel>(timeState, "CODE_HomeScore");
         m_theirTeamScoreLabel = GameObjectUtils.GetChildComponent<UILabel>(timeState, "CODE_AwayScore");
     }
@@ -111,8 +114,8 @@ public class EventNotificationWidget : MonoBehaviour
             this.m_score_theirTeamLabel.text = theirTeamName;
             this.m_score_theirTeamShadowLabel.text = theirTeamName;
 
-            this.m_ourTeamScoreLabel.text = string.Empty + ourTeamScore;
-            this.m_theirTeamScoreLabel.text = string.Empty + theirTeamScore;
+            this.m_score_ourTeamScoreLabel.text = string.Empty + ourTeamScore;
+            this.m_score_theirTeamScoreLabel.text = string.Empty + theirTeamScore;
         };
 
         if (base.gameObject.activeInHierarchy)
@@ -192,6 +195,12 @@ public class EventNotificationWidget : MonoBehaviour
             {
                 lastInputTime = Time.time;
             }
+        }
+
+        if (!this.m_showing)
+        {
+            this.m_screen.BroadcastMessage("OnNotificationShow");
+            this.m_showing = true;
         }
 
         formatNotificationCallback();
