@@ -65,7 +65,13 @@ public class FarmMapObject : MonoBehaviour
 
 			// The prefab's children are moved onto this building and the emptied prefab root is
 			// destroyed right after.
-			foreach (Transform child in widgetModel.transform) 
+			List<Transform> widgetChildren = new List<Transform>();
+			foreach (Transform child in widgetModel.transform)
+			{
+				widgetChildren.Add(child);
+			}
+
+			foreach (Transform child in widgetChildren) 
 			{
 				GameObjectUtils.MoveAndReplaceChildGameObjects(this.transform, child.name, child.transform);
 			}
