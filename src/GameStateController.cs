@@ -752,9 +752,9 @@ public class GameStateController : MonoBehaviour
 		{
 			if (m_checkDamageStateLogic.GetResult() == CheckDamageStateLogic.eResult.STRONG)
 			{
-				// When the tweak is off, pending transactions are cleared before the home base is
+				// When the tweak is on, pending transactions are cleared before the home base is
 				// reloaded.
-				if(!GameTweaks.Instance().m_clearTransactionsIfDamaged) {
+				if(GameTweaks.Instance().m_clearTransactionsIfDamaged) {
 					ServerTransactionController.Instance().ClearTransactions();
 				}
 
