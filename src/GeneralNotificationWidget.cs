@@ -76,6 +76,12 @@ public class GeneralNotificationWidget : MonoBehaviour
             }
         }
 
+        if (!m_showing)
+        {
+            m_screen.BroadcastMessage("OnNotificationShow");
+            m_showing = true;
+        }
+
         m_label.text = message;
 
         GameObjectUtils.EnableChildren(base.transform, true, false);
