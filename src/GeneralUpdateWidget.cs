@@ -284,15 +284,15 @@ internal class GeneralUpdateWidget : MonoBehaviour
         // country before global.
         if (PlayerData.GetMedals() > 5)
         {
-            if (this.CheckLeaderboard(newStats, eLeaderboardLevel.CITY, messageParams.m_cityRankJump, messageParams.m_cityRankFall))
+            if (this.CheckLeaderboard(newStats, eLeaderboardLevel.CITY, messageParams.m_cityRankFall, messageParams.m_cityRankJump))
             {
                 return true;
             }
-            if (this.CheckLeaderboard(newStats, eLeaderboardLevel.COUNTRY, messageParams.m_countryRankJump, messageParams.m_countryRankFall))
+            if (this.CheckLeaderboard(newStats, eLeaderboardLevel.COUNTRY, messageParams.m_countryRankFall, messageParams.m_countryRankJump))
             {
                 return true;
             }
-            if (this.CheckLeaderboard(newStats, eLeaderboardLevel.GLOBAL, messageParams.m_globalRankJump, messageParams.m_globalRankFall))
+            if (this.CheckLeaderboard(newStats, eLeaderboardLevel.GLOBAL, messageParams.m_globalRankFall, messageParams.m_globalRankJump))
             {
                 return true;
             }
