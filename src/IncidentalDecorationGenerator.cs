@@ -540,18 +540,20 @@ public class IncidentalDecorationGenerator : MonoBehaviour
     void AddDecoration()
     {
         int decoSizeIndex = -1;
+        List<int> fittingIndices = new List<int>();
         SurveySquare square = m_bestSquare;
         if(square == null)
             return;
 
-        // This counts the size lists that fit, not the index of a particular list. It assumes the
-        // decorations array is sorted by ascending width with nothing skipped, so the count also
-        // ends up as the index of the largest entry that fits.
+        // This counts the size lists that fit and records their indices. It assumes the
+        // decorations array is sorted by ascending width, so the last recorded index is the
+        // largest entry that fits.
         for(int i = 0; i < decorations.Length; i++)
         {
             if(square.maxSize >= decorations[i].width && decorations[i].remainingCount > 0)
             {
                 decoSizeIndex++;
+                fittingIndices.Add(i);
             }
         }
 
@@ -561,7 +563,7 @@ public class IncidentalDecorationGenerator : MonoBehaviour
 
             // Half the time, when random sizing is on, a smaller fitting size is used instead of
             // the largest one.
-            int ind = (pickRandomDecorationSize && Random.value < 0.5f) ? Random.Range(0, decoSizeIndex+1): decoSizeIndex;
+            int ind = fittingIndices[(pickRandomDecorationSize && Random.value < 0.5f) ? Random.Range(0, decoSizeIndex+1): decoSizeIndex];
             decorations[ind].remainingCount--;
             DecorationPrefab[] prefabs = decorations[ind].prefabs;
 
