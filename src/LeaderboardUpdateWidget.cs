@@ -61,7 +61,7 @@ internal class LeaderboardUpdateWidget : MonoBehaviour
             }
             // If a level has no rank, the next level is tried 5 s later rather than after the full
             // gap.
-            this.m_nextChange = Time.time + 5f;
+            this.m_nextChange = Time.time + (this.m_showing ? 20f : 5f);
         }
     }
 
