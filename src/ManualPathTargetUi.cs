@@ -221,7 +221,7 @@ public class ManualPathTargetUi : MonoBehaviour
 	
 	public void ShowAirstrikeMarker()
 	{
-		// Stays true until the animation sends TriggerAirstrike.
+		// Stays true until the animation sends TriggerAirstrike or the marker is cancelled.
 		m_waitForAnim = true;
 		m_airstrikeConfirm.SetActive(true);
 		worldPosInFrontendCamera  = m_frontendCamera.ScreenToWorldPoint(FEScreenManagerInput.Instance().GetActionPosition());
@@ -232,8 +232,8 @@ public class ManualPathTargetUi : MonoBehaviour
 	
 	public void CancelAirstrikeMarker()
 	{
-		// Does not reset m_waitForAnim, so a cancelled marker still reports animating until
-		// TriggerAirstrike arrives.
+		// Resets m_waitForAnim, since a hidden marker never sends TriggerAirstrike.
+		m_waitForAnim = false;
 		m_airstrikeConfirm.SetActive(false);
 	}
 	
