@@ -565,7 +565,7 @@ public class MapAiPathGenerator : MonoBehaviour
             return this.pointDictionary[node];
         }
         Vector3 nodePos = this.GetNodePos(node);
-        bool flag = this.m_poiVectors.IsNodeInsidePlayArea(node);
+        bool flag = (this.m_poiVectors != null) ? this.m_poiVectors.IsNodeInsidePlayArea(node) : this.m_playAreaBox.Contains(base.transform.TransformPoint(nodePos));
         NavPoint item = NavPointManager.Instance().CreateNavPoint(node.ToString());
         item.transform.parent = base.transform;
         item.transform.localRotation = Quaternion.identity;
