@@ -114,6 +114,17 @@ public class MapBounds
             // Divides by the latitude difference; the outside point is beyond a latitude edge
             // here, so this is non-zero while coordInside lies within the bounds.
             Vector2 deltaCoordAdjustedLon = deltaCoord * ( _lat - coordInside.Latitude ) / ( coordOutside.Latitude - coordInside.Latitude );
+            float _lon = Mathf.Clamp( coordOutside.Longitude, m_coordMin.Longitude, m_coordMax.Longitude );
+            if ( _lon != coordOutside.Longitude )
+            {
+                // Also beyond a longitude edge: use whichever edge the segment reaches first
+                float lonFraction = ( _lon - coordInside.Longitude ) / ( coordOutside.Longitude - coordInside.Longitude );
+                float latFraction = ( _lat - coordInside.Latitude ) / ( coordOutside.Latitude - coordInside.Latitude );
+                if ( lonFraction < latFraction )
+                {
+                    deltaCoordAdjustedLon = deltaCoord * lonFraction;
+                }
+            }
             MapCoord ret = (MapCoord)( (Vector2)coordInside + deltaCoordAdjustedLon );
 
             return ret;
