@@ -178,9 +178,9 @@ public class MapController : MonoBehaviour
     // Parameter is in world coords
     public void Scroll( Vector3 worldDelta )
     {
-        // This converts worldDelta as a point, not a direction, so the transform's own position
-        // affects the result.
-        Vector3 localTransform = transform.InverseTransformPoint( worldDelta );
+        // This converts worldDelta as a vector, so the transform's own position does not affect
+        // the result.
+        Vector3 localTransform = transform.InverseTransformVector( worldDelta );
         Scroll( localTransform.x, localTransform.y );
     }
 
@@ -423,7 +423,7 @@ public class MapController : MonoBehaviour
                 BuildAI();
             }
         }
-        else
+        else if ( m_poi != null )
         {
             // On failure the request is sent again with no limit or delay, so a POI whose data
             // never arrives keeps retrying.

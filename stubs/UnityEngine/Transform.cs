@@ -68,6 +68,11 @@ namespace UnityEngine
 			return new Vector3(Divide(p.x, m_localScale.x), Divide(p.y, m_localScale.y), Divide(p.z, m_localScale.z));
 		}
 
+		public Vector3 InverseTransformVector(Vector3 vector)
+		{
+			return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
+		}
+
 		static float Divide(float a, float b)
 		{
 			return b != 0f ? a / b : 0f;
