@@ -111,10 +111,10 @@ public class MapCoord
 
     public static MapCoord FindCornerNW( MapCoord coord1, MapCoord coord2 )
     {
-        // The wrap into positive ranges is used only to pick an order; the returned values are the
-        // unwrapped originals.
-        MapCoord wrapCoord1 = coord1.Wrap( 0f, 360f, 0f, 180f );
-        MapCoord wrapCoord2 = coord2.Wrap( 0f, 360f, 0f, 180f );
+        // The setters fold the wrapped values back into +-90/+-180, so the order is that of the plain
+        // values; the returned values are the originals.
+        MapCoord wrapCoord1 = coord1.Wrap( 0f, 180f, 0f, 360f );
+        MapCoord wrapCoord2 = coord2.Wrap( 0f, 180f, 0f, 360f );
 
         return new MapCoord
         {
@@ -125,8 +125,8 @@ public class MapCoord
 
     public static MapCoord FindCornerSE( MapCoord coord1, MapCoord coord2 )
     {
-        MapCoord wrapCoord1 = coord1.Wrap( 0f, 360f, 0f, 180f );
-        MapCoord wrapCoord2 = coord2.Wrap( 0f, 360f, 0f, 180f );
+        MapCoord wrapCoord1 = coord1.Wrap( 0f, 180f, 0f, 360f );
+        MapCoord wrapCoord2 = coord2.Wrap( 0f, 180f, 0f, 360f );
         return new MapCoord
         {
             Latitude = ( wrapCoord1.Latitude > wrapCoord2.Latitude ? coord1.Latitude : coord2.Latitude ),
