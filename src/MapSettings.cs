@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 
 public class MapSettings 
 {
@@ -39,12 +40,11 @@ public class MapSettings
 		MapCoord topLeft = MapUtils.GetLonLat(xtile, ytile + 1, zoom);
 		MapCoord bottomRight = MapUtils.GetLonLat(xtile + 1, ytile, zoom);
 		url = url.Replace("{TYPES}", GetWayTypes());
-		// ToString uses the current culture, so a culture with a decimal comma would write commas
-		// into the bbox values.
-		url = url.Replace("{MINLON}", topLeft.Longitude.ToString());
-		url = url.Replace("{MINLAT}", topLeft.Latitude.ToString());
-		url = url.Replace("{MAXLON}", bottomRight.Longitude.ToString());
-		url = url.Replace("{MAXLAT}", bottomRight.Latitude.ToString());
+		// ToString uses the invariant culture, so the bbox values always use a decimal point.
+		url = url.Replace("{MINLON}", topLeft.Longitude.ToString(CultureInfo.InvariantCulture));
+		url = url.Replace("{MINLAT}", topLeft.Latitude.ToString(CultureInfo.InvariantCulture));
+		url = url.Replace("{MAXLON}", bottomRight.Longitude.ToString(CultureInfo.InvariantCulture));
+		url = url.Replace("{MAXLAT}", bottomRight.Latitude.ToString(CultureInfo.InvariantCulture));
 		return url;
 	}
 
