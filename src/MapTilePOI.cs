@@ -325,9 +325,8 @@ public class MapTilePOI : MapTileData
 					writer.Write(desc.Key);
 					writer.Write(desc.Value.coord.Latitude);
 					writer.Write(desc.Value.coord.Longitude);
-					// BinaryWriter throws on a null string, so every POI needs a non-null name
-					// before it is saved.
-					writer.Write(desc.Value.name);
+					// BinaryWriter throws on a null string, so a missing name is saved as empty.
+					writer.Write(desc.Value.name ?? string.Empty);
 					writer.Write((byte)desc.Value.kind);
 				}
 			}
