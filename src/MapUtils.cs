@@ -161,9 +161,9 @@ public class MapUtils
 			}
 		}
 		
-		// When i is 18 the integer zoom is returned; otherwise a fractional zoom is estimated from
+		// When i is 18 or 0 the integer zoom is returned; otherwise a fractional zoom is estimated from
 		// the tile spread, e.g. spread 0.5 at zoom 10 gives 11.
-		if(i<18) // Something was found, check for float value between int zoom levels
+		if(i<18 && i>=1) // Something was found, check for float value between int zoom levels
 		{
 			float maxDiff = Mathf.Max( Mathf.Abs(xtile2-xtile1), Mathf.Abs(ytile2-ytile1) );
 			if(maxDiff > 0.0f)
