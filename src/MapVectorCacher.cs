@@ -5,7 +5,7 @@ using DalvoVik.OSM;
 
 /// <summary>
 /// Queues vector tiles at zoom 13, fetches them one at a time, and keeps them in memory keyed by
-/// "x_y". Tiles are never removed from the cache.
+/// "x_y". A tile still invalid when a lookup times out is removed so it can be fetched again.
 /// </summary>
 public class MapVectorCacher : MonoBehaviour
 {
@@ -148,6 +148,11 @@ public class MapVectorCacher : MonoBehaviour
 					{
 						vectors.Add(tile);
 					}
+					else
+					{
+						// Drop the invalid tile so a later request fetches it again.
+						m_tiles.Remove(tileId);
+					}
 				}
 			}
 		}
@@ -171,7 +176,7 @@ public class MapVectorCacher : MonoBehaviour
 			{
 				MapTileVectors vectorTile = new MapTileVectors(tile.x, tile.y, CACHE_ZOOM_LEVEL);
 				// The tile is stored before its download finishes. A failed download leaves it
-				// invalid and it is never requested again.
+				// invalid until a timed out lookup drops it so it can be requested again.
 				m_tiles[ tileId ] = vectorTile;
 				if(vectorTile.IsValid() == false)
 				{
