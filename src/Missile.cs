@@ -169,6 +169,9 @@ public class Missile : MonoBehaviour
 		if(!enabled)
 			return;
 		
+		if(m_exploded)
+			return;
+		
 		int layer = col.gameObject.layer;
 		if((m_targetMask.value & (1 << layer)) == 0)
 			return;	
