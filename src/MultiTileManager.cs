@@ -29,7 +29,7 @@ public class MultiTileManager : TileManager
 				for(j=0; j<yLen; ++j)
 				{			
 					tile = tiles[i,j];
-					tile.SetChildAlpha(1.0f);
+					tile.SetChildAlpha(zoomAmount);
 				}
 			}
 			
