@@ -14,6 +14,10 @@ internal class MusicManager : MonoBehaviour
 
     private Clip m_playingClip;
 
+    private Clip m_returningClip;
+
+    private float m_returnStartTime;
+
     private float m_masterVolume = 1f;
 
     private static MusicManager g_instance = null;
@@ -104,7 +108,8 @@ internal class MusicManager : MonoBehaviour
         // drive the volume at once.
         base.StopAllCoroutines();
         // Afterwards, playback returns to the current track at the position it had reached.
-        base.StartCoroutine(this.PlayOneShot_Co(clipID, this.m_playingClip, this.m_musicSource.time));
+        bool inSting = !this.m_musicSource.loop && this.m_returningClip != null;
+        base.StartCoroutine(this.PlayOneShot_Co(clipID, inSting ? this.m_returningClip : this.m_playingClip, inSting ? this.m_returnStartTime : this.m_musicSource.time));
     }
 
     public void PlayOneShot(string clipID, string returningClipID)
@@ -129,6 +134,8 @@ internal class MusicManager : MonoBehaviour
         this.m_musicSource.Play();
         this.m_musicSource.loop = false;
         this.m_musicSource.volume = clip.m_volume * this.m_masterVolume;
+        this.m_returningClip = returningClip;
+        this.m_returnStartTime = single;
         this.m_playingClip = clip;
         // With no track to return to, the sting plays once and no clip counts as playing
         // afterwards.
@@ -192,7 +199,7 @@ internal class MusicManager : MonoBehaviour
     public void TransitionMusic(string clipID, float fadeOutTime = 0f, float fadeInTime = 0f)
     {
         // Asking for the track that is already playing leaves it untouched.
-        if (clipID == this.m_playingClip.m_id)
+        if (this.m_playingClip != null && clipID == this.m_playingClip.m_id)
         {
             return;
         }
