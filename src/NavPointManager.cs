@@ -479,6 +479,8 @@ public class NavPointManager : MonoBehaviour
 			Connect(connection.a, connection.b, roadName);
 		}
 
+		m_reconnectData.Clear();
+
 		// Every set-aside point and edge is returned to the main lists, which undoes both
 		// IdentifyOrphans and CapPointsToBounds.
 		m_goodConnections.AddRange(m_orphanConnections);
