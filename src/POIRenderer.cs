@@ -38,7 +38,7 @@ public class POIRenderer : MonoBehaviour
 	Dictionary<MapPOI.eType, GameObject> m_prefabs = new Dictionary<MapPOI.eType, GameObject>();
 
 	/// <summary>
-	/// Placeholder until the first UpdateBounds; AddCachedPOI tests against it.
+	/// Placeholder until the first UpdateBounds or BuildPOIs; AddCachedPOI tests against it.
 	/// </summary>
 	MapBounds m_bounds = new MapBounds(Vector3.zero, Vector3.one);
 
@@ -319,6 +319,7 @@ public class POIRenderer : MonoBehaviour
 		// reset the local position
 		transform.localPosition = m_initialLocalPosition;
 		Clear(true);
+		m_bounds = bounds;
 
 		// make sure there's enough object for this tile and the next one
 		m_poiDotPool.EnsureSize(32, true);
