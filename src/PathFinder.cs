@@ -18,6 +18,10 @@ public class PathFinder : MonoBehaviour {
         this.m_haltRequests.Add(reason);
         int reasonUid = ReplayUtils.TargetToUid(reason.transform);
 
+        if (reasonUid < 0) {
+            return;
+        }
+
         // During playback the recorded events drive movement, so the live path is left untouched
         // here.
         if (ReplayManager.Instance().Mode != ReplayManager.eMode.PLAYBACK) {
@@ -39,7 +43,7 @@ public class PathFinder : MonoBehaviour {
         int reasonUid = ReplayUtils.TargetToUid(reason.transform);
 
         // Reasons without a valid uid are dropped from the list but neither forwarded nor
-        // recorded, while AddHaltRequest has no such check.
+        // recorded, matching AddHaltRequest.
         if (reasonUid < 0) {
             return;
         }
