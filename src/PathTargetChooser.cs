@@ -8,7 +8,7 @@ public abstract class PathTargetChooser : MonoBehaviour {
         this.pathfinder = base.GetComponent<PathFinder>();
         // Default priority is this chooser's index among choosers already on the object when it
         // wakes, e.g. the third one gets 2.
-        this.priority = base.GetComponents<PathTargetChooser>().Length - 1;
+        this.priority = System.Array.IndexOf(base.GetComponents<PathTargetChooser>(), this);
     }
 
     public virtual bool TargetLost() {
