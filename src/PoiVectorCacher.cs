@@ -61,9 +61,9 @@ public class PoiVectorCacher : MonoBehaviour
 		// Allow a max of 30 seconds to wait for the tiles to download
 		// before giving up.
 		float timeout = Time.realtimeSinceStartup + 30.0f;
-		// This condition keeps waiting after the timeout for as long as the downloader is idle.
-		// The timeout path is reached only once time has run out while the downloader is busy.
-		while(Time.realtimeSinceStartup < timeout || R2Vector.Instance().IsBusy() == false)
+		// This condition keeps waiting after the timeout for as long as the downloader is busy.
+		// The timeout path is reached only once time has run out while the downloader is idle.
+		while(Time.realtimeSinceStartup < timeout || R2Vector.Instance().IsBusy() == true)
 		{
 			if(m_vectors.ContainsKey(poi.id) == true && m_vectors[poi.id].IsValid() == true)
 			{
