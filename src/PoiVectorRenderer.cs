@@ -111,9 +111,9 @@ public class PoiVectorRenderer : MonoBehaviour
 			}
 			else
 			{
-				// When both ways are closed this still returns -1 instead of 0, so the order among
-				// closed ways is not stable.
-				return b.IsClosed() ? -1 : 1;
+				// When both ways are closed this returns 0, so closed ways compare as equal to each
+				// other.
+				return a.IsClosed() == b.IsClosed() ? 0 : (a.IsClosed() ? -1 : 1);
 			}
 		});
 
