@@ -37,7 +37,7 @@ public class RangedThreatToBase : MonoBehaviour
 		// Any collider not stamped this frame left range and loses the threat.
 		foreach ( Collider collider in m_threatenedEnemies)
 		{
-			if ( m_threatFrame[collider] == Time.frameCount)
+			if ( collider == null || m_threatFrame[collider] == Time.frameCount)
 			{
 				continue;
 			}
