@@ -42,7 +42,7 @@ public class ReplayAttackScreen : MonoBehaviour
 
 	/// <summary>
 	/// Must run after Awake and before OnBuildBase, which reads the base data and tank inventory
-	/// stored here; attackTime also seeds spawn-point culling for version 8 replays.
+	/// stored here; attackTime also seeds spawn-point culling.
 	/// </summary>
 	public void Init(BaseData baseData, GetAttackDataLogic.AttackResults rewards, string attackerName, string attackerCountry, int attackTime, TankInventory inventory)
 	{
@@ -144,9 +144,9 @@ public class ReplayAttackScreen : MonoBehaviour
 		}
 		else
 		{
-			// Newer versions use whole hours of the current server time, e.g. 1,000 min gives seed
+			// Newer versions use whole hours of attackTime, e.g. 60,000 s (1,000 min) gives seed
 			// 16.
-			int seedTime = (int)ServerTime.GetCurrentTimeInMinutes();
+			int seedTime = m_attackTime / 60;
 			Random.seed = seedTime / 60;	//One hour
 		}
 
