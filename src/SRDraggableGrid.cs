@@ -80,7 +80,7 @@ public class SRDraggableGrid : MonoBehaviour
 		if (m_grid.arrangement == SRUIGrid.Arrangement.Vertical)
 			m_grid.transform.localPosition = Vector3.up * topItemIndex * cellSize;
 		else
-			m_grid.transform.localPosition = Vector3.right * topItemIndex * cellSize;
+			m_grid.transform.localPosition = Vector3.left * topItemIndex * cellSize;
 		// A zero move applies the clamp, the arrows and the item scales for the new position.
 		OnDrag(Vector2.zero);
 	}
