@@ -26,6 +26,7 @@ public class SpikesInstance : BuildingInstance
 
     protected override void UpgradeConcrete(double upgradeTime, BuildingDefinition currentDefinition, BuildingDefinition upgradedDefinition)
     {        
+        m_definition = upgradedDefinition as SpikesDefinition;
     }
 
     protected override void DamageConcrete()
