@@ -138,60 +138,57 @@ public class SurfaceRenderer3d : MonoBehaviour
 	private void AddSidePoints(List<Vector3> points)
 	{
 		int count = points.Count;
-		// Side vertices are laid out as count top-edge vertices followed by count bottom-edge
-		// vertices. The index loop below relies on that layout.
+		// Side vertices are laid out as count + 1 top-edge vertices followed by count + 1
+		// bottom-edge vertices, the last of each repeating the first point. The index loop below
+		// relies on that layout.
 		int baseIndex = m_sideVerts.Count;
 		Vector3 depthOffset = new Vector3( 0.0f, 0.0f, m_surfaceDepth );
 		
 		// Top edge of the side strip.
 		Vector2 uv = new Vector2( 0.0f, 1.0f );
 		Vector3 prevPoint = points[0];
-		for(int i = 0; i < count; i++)
+		for(int i = 0; i <= count; i++)
 		{
 			// U grows with the distance walked along the outline, so the side texture keeps a
 			// constant density on edges of any length.
-			uv.x += (points[i] - prevPoint).magnitude * m_sideTextureScale;
-			prevPoint = points[i];
-			m_sideVerts.Add( points[i] );
+			Vector3 point = points[i % count];
+			uv.x += (point - prevPoint).magnitude * m_sideTextureScale;
+			prevPoint = point;
+			m_sideVerts.Add( point );
 			m_sideUVs.Add( uv );
 		}
 		
 		// Bottom edge of the side strip, pushed out along the corner bisectors.
 		uv = new Vector2( 0.0f, 0.0f );
 		prevPoint = points[0];
-		for(int i = 0; i < count; i++)
+		for(int i = 0; i <= count; i++)
 		{
-			// End points have only one neighbouring edge and no bisector, so they drop straight
-			// down without an outward offset.
-			if(i == 0 || i == count - 1)
-			{
-				m_sideVerts.Add( points[i] + depthOffset );
-			}
-			else
-			{
-				Vector3 inDir = points[i] - points[i - 1];
-				Vector3 outDir = points[i + 1] - points[i];
-				Vector3 bisector = inDir.normalized + outDir.normalized;
-				Vector3 perpendicular = Vector3.Cross( bisector, m_tangent );
-				Vector3 offset = perpendicular.normalized * m_sideBaseOffset;
-				Vector3 basePoint = points[i] + depthOffset;
-				m_sideVerts.Add( basePoint + offset );
-			}
-			uv.x += (points[i] - prevPoint).magnitude * m_sideTextureScale;
-			prevPoint = points[i];
+			// The outline is closed, so neighbours wrap around and every point, the repeated
+			// first point included, is pushed out along its corner bisector.
+			Vector3 point = points[i % count];
+			Vector3 inDir = point - points[(i + count - 1) % count];
+			Vector3 outDir = points[(i + 1) % count] - point;
+			Vector3 bisector = inDir.normalized + outDir.normalized;
+			Vector3 perpendicular = Vector3.Cross( bisector, m_tangent );
+			Vector3 offset = perpendicular.normalized * m_sideBaseOffset;
+			Vector3 basePoint = point + depthOffset;
+			m_sideVerts.Add( basePoint + offset );
+			uv.x += (point - prevPoint).magnitude * m_sideTextureScale;
+			prevPoint = point;
 			m_sideUVs.Add( uv );
 		}
 		
 		for(int i = 0; i < count; i++)
 		{
-			// The modulo closes the strip, joining the last point back to the first.
-			int next = (i + 1) % count;
+			// The repeated first point closes the strip, joining the last point back to the first.
+			int next = i + 1;
+			int row = count + 1;
 			m_sideIndices.Add( baseIndex + i );
 			m_sideIndices.Add( baseIndex + next );
-			m_sideIndices.Add( baseIndex + i + count );
+			m_sideIndices.Add( baseIndex + i + row );
 			m_sideIndices.Add( baseIndex + next );
-			m_sideIndices.Add( baseIndex + next + count );
-			m_sideIndices.Add( baseIndex + i + count );
+			m_sideIndices.Add( baseIndex + next + row );
+			m_sideIndices.Add( baseIndex + i + row );
 		}
 		m_dirty = true;
 	}
