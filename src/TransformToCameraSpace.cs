@@ -25,8 +25,11 @@ public class TransformToCameraSpace : MonoBehaviour
 	
 	void Start()
 	{
-		// The mask value is cast straight to an int and passed on as a layer number.
-		m_sourceCamera = NGUITools.FindCameraForLayer((int)m_sourceCameraMask);
+		// The lowest layer selected in the mask is passed on as a layer number.
+		int sourceMask = m_sourceCameraMask.value;
+		int sourceLayer = 0;
+		while(sourceMask != 0 && (sourceMask & 1) == 0) { sourceMask >>= 1; sourceLayer++; }
+		m_sourceCamera = NGUITools.FindCameraForLayer(sourceLayer);
 		m_targetCamera = NGUITools.FindCameraForLayer(gameObject.layer);
 		m_parent = transform.parent;
 	}
