@@ -18,7 +18,8 @@ public class TutorialConditionObjectVisible : TutorialCondition
 
 	public override bool IsMet()
 	{
-		Transform transform = FEScreenManager.Instance().FindScreen(m_screenName).transform;
+		FEScreen screen = FEScreenManager.Instance().FindScreen(m_screenName);
+		Transform transform = (screen != null) ? screen.transform : null;
 		if ((bool)transform)
 		{
 			Transform transform2 = GameObjectUtils.FindChildTransform(transform, m_childName);
