@@ -58,6 +58,7 @@ public class TutorialIntroScreen : MonoBehaviour
 		if (getTutorialBotLogic.GetResults() == null)
 		{
 			Debug.LogError("Ok, we're fucked then");
+			return;
 		}
 
 		GetAttackDataLogic.AttackResults results = getTutorialBotLogic.GetResults();
