@@ -20,6 +20,11 @@ public class UIFlippingTransform : MonoBehaviour
 		StartCoroutine( UpdateLabel() );
 	}
 	
+	void OnDisable()
+	{
+		StopAllCoroutines();
+	}
+	
 	private IEnumerator UpdateLabel()
 	{
 		Transform showing = m_transformA;
