@@ -31,6 +31,7 @@ public class UISliderTicker : MonoBehaviour
         // coroutine takes up the new end without a second one being started.
         m_currentStart = m_slider.sliderValue;
         m_currentEnd = newProp;
+        m_fraction = 0f;
 
         if (!m_updating) { StartCoroutine(UpdateTicker()); }
     }
