@@ -51,7 +51,7 @@ public class UISmoothAnimateSlider : MonoBehaviour
 			if (m_startValue == MIN_VALUE)
 			{
 				m_currentOperation = Operation.Wait;
-				m_remainingOperationTime = m_waitTime;
+				m_operationTime = m_waitTime;
 			}
 			else
 			{
@@ -104,7 +104,7 @@ public class UISmoothAnimateSlider : MonoBehaviour
 			case Operation.Shrink:
 			{
 				float target = (m_shrinkThenGrow ? MIN_VALUE : m_targetValue);
-				m_slider.sliderValue = Mathf.SmoothStep(target, m_startValue, elapsedTime / m_operationTime);
+				m_slider.sliderValue = Mathf.SmoothStep(target, m_startValue, (m_operationTime > 0f ? elapsedTime / m_operationTime : 0f));
 
 				if (m_shrinkThenGrow && m_remainingOperationTime < 0)
 				{
@@ -125,7 +125,7 @@ public class UISmoothAnimateSlider : MonoBehaviour
 			}
 			case Operation.Grow:
 			{
-				m_slider.sliderValue = Mathf.SmoothStep(m_targetValue, m_startValue, elapsedTime / m_operationTime);
+				m_slider.sliderValue = Mathf.SmoothStep(m_targetValue, m_startValue, (m_operationTime > 0f ? elapsedTime / m_operationTime : 0f));
 				break;
 			}
 		}
