@@ -26,6 +26,11 @@ public class WWWFormTest : MonoBehaviour
 				break;
 			}
 
+			if( request.isDone && request.exception == null )
+			{
+				break;
+			}
+
 			yield return new WaitForEndOfFrame();
 		}
 
