@@ -130,7 +130,12 @@ public class AttackPoiScreen : MonoBehaviour
 
         UnitsContainer.Instance().DestroyAll();
 
+        List<Transform> units = new List<Transform>();
         foreach( Transform child in UnitsContainer.Instance().transform )
+        {
+            units.Add( child );
+        }
+        foreach( Transform child in units )
         {
             if( child.GetComponent<PooledGameObject>() )
                 GameObjectPoolController.Instance().Destroy( child.gameObject );
