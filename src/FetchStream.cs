@@ -23,6 +23,11 @@ public class FetchStream : MonoBehaviour
 				break;
 			}
 
+			if( request.isDone && request.exception == null )
+			{
+				break;
+			}
+
 			yield return new WaitForEndOfFrame();	
 		}
 
