@@ -395,6 +395,12 @@ internal class GeneralUpdateWidget : MonoBehaviour
             }
         }
 
+        if (!this.m_showing)
+        {
+            screen.BroadcastMessage("OnNotificationShow");
+            this.m_showing = true;
+        }
+
         m_label.text = message;
 
         GameObjectUtils.EnableChildren(base.transform, true, false);
