@@ -27,6 +27,7 @@ public class HammerInstance : BuildingInstance
 
     protected override void UpgradeConcrete(double upgradeTime, BuildingDefinition currentDefinition, BuildingDefinition upgradedDefinition)
     {
+        m_definition = upgradedDefinition as HammerDefinition;
     }
 
     protected override void DamageConcrete()
