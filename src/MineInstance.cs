@@ -27,7 +27,7 @@ public class MineInstance : BuildingInstance
 
     protected override void UpgradeConcrete(double upgradeTime, BuildingDefinition currentDefinition, BuildingDefinition upgradedDefinition)
     {
-
+        m_definition = upgradedDefinition as MineDefinition;
     }
 
     protected override void DamageConcrete()
