@@ -170,6 +170,11 @@ public class MapWayCacher : MonoBehaviour
 					{
 						ways.Add(tile);
 					}
+					else
+					{
+						// Drop the invalid tile so a later request fetches it again.
+						m_tiles.Remove(tileId);
+					}
 				}
 			}
 		}
@@ -180,7 +185,7 @@ public class MapWayCacher : MonoBehaviour
 
 	/// <summary>
 	/// Downloads one tile at a time. A tile already in m_tiles is skipped, so a failed download is
-	/// not requested again.
+	/// requested again only once a timed out lookup has dropped it.
 	/// </summary>
 	private IEnumerator ProcessQueue()
 	{
