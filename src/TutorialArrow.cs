@@ -86,7 +86,8 @@ public class TutorialArrow
 	{
 		if (m_targetType == eType.SCREEN)
 		{
-			Transform transform = FEScreenManager.Instance().FindScreen(m_screenName).transform;
+			FEScreen screen = FEScreenManager.Instance().FindScreen(m_screenName);
+			Transform transform = (screen != null) ? screen.transform : null;
 			// A missing child or grandchild falls back to the deepest level found, so the arrow
 			// still points at the screen or child.
 			if ((bool)transform && !string.IsNullOrEmpty(m_screenChild))
