@@ -66,6 +66,7 @@ public class UILabelNumberTicker : MonoBehaviour
 			// the running coroutine going instead of starting a second one.
 			m_currentStart = m_current;
 			m_currentEnd = endNum;
+			m_fraction = 0f;
 		}
 		else
 		{
