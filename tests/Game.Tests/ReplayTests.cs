@@ -147,6 +147,18 @@ public class ReplayTests : GameRun
 		Assert.Equal(("ALICE", "BOB"), (Label("CODE_PlayerName"), BattleController.Instance().m_defenderName));
 		Assert.True(BattleController.Instance().IsBaseDestroyed());
 		Assert.Equal(("100", "50", "-10"), (Label("CODE_OilLabel"), Label("CODE_MetalLabel"), Label("CODE_MedalsLost/CODE_MedalLabel")));
+		// Watched again hours later, the same spawn points are kept as in the hour of the attack.
+		string spawnPoints = SpawnPoints();
+		RunUntil(() => GameStateController.Instance().GetTargetState() == GameStateController.eState.LocalBase && Idle());
+		Later(3 * 3600);
+		new GameObject("ReplayTap").AddComponent<ReplayTap>().m_attacker = "ALICE";
+		RunUntil(() => AttackerSpawner.GetInstances().Count > 0);
+		Assert.Equal(spawnPoints, SpawnPoints());
+	}
+
+	static string SpawnPoints()
+	{
+		return string.Join(" ", AttackerSpawner.GetInstances().Select(s => s.transform.position.ToString()).OrderBy(p => p));
 	}
 
 	[Fact]
