@@ -35,7 +35,7 @@ public class UISmoothAnimateSlider : MonoBehaviour
 	}
 	
 	// Sets the value instantly.
-	public void SetValue​Instant(float value)
+	public void SetValueInstant(float value)
 	{
 		m_slider.sliderValue = Mathf.Max(MIN_VALUE, value);
 	}
