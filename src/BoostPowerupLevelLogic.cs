@@ -33,14 +33,14 @@ public class BoostPowerupLevelLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["pType"] = (object) this.m_type.ToString ();
-    ht ["d_cost"] = (object) this.m_cost.DebugPrint ();
-    ht ["d_baseLevel"] = (object) PlayerData.GetBaseData ().GetBaseLevel ();
-    ht ["d_pu_oil"] = (object) this.m_clientOil;
-    ht ["d_pu_metal"] = (object) this.m_clientMetal;
-    ht ["d_pu_level"] = (object) this.m_level;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["pType"] = this.m_type.ToString ();
+    ht ["d_cost"] = this.m_cost.DebugPrint ();
+    ht ["d_baseLevel"] = PlayerData.GetBaseData ().GetBaseLevel ();
+    ht ["d_pu_oil"] = this.m_clientOil;
+    ht ["d_pu_metal"] = this.m_clientMetal;
+    ht ["d_pu_level"] = this.m_level;
   }
 
   protected override void Apply ()

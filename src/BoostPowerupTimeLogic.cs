@@ -29,13 +29,13 @@ public class BoostPowerupTimeLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["pType"] = (object) this.m_type.ToString ();
-    ht ["d_cost"] = (object) this.m_cost.DebugPrint ();
-    ht ["d_baseLevel"] = (object) PlayerData.GetBaseData ().GetBaseLevel ();
-    ht ["d_pu_oil"] = (object) this.m_clientOil;
-    ht ["d_pu_metal"] = (object) this.m_clientMetal;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["pType"] = this.m_type.ToString ();
+    ht ["d_cost"] = this.m_cost.DebugPrint ();
+    ht ["d_baseLevel"] = PlayerData.GetBaseData ().GetBaseLevel ();
+    ht ["d_pu_oil"] = this.m_clientOil;
+    ht ["d_pu_metal"] = this.m_clientMetal;
   }
 
   protected override void Apply ()

@@ -21,7 +21,7 @@ public class BuildTankLogic : TransactionLogic
 	public BuildTankLogic(TankFactoryInstance factory)
 		: base(eProperties.ORDER_DEPENDENT)
 	{
-		Assert.Test(factory.IsLocalPlayer(), "Tank factory not local", (UnityEngine.Object)null);
+		Assert.Test(factory.IsLocalPlayer(), "Tank factory not local", null);
 		m_factory = factory;
 		PowerupData.Powerup powerup = PlayerData.GetPowerupData().GetPowerup(ePowerupType.TANK_BUILD);
 		if (powerup != null)
@@ -46,21 +46,21 @@ public class BuildTankLogic : TransactionLogic
 		ht["pu"] = m_powerupMultiplier;
 		ht["d_buildS"] = GetTotalSeconds();
 		TankInventory tankInventory = PlayerData.GetTankInventory();
-		ArrayList arrayList = new ArrayList(8);
+		ArrayList buildList = new ArrayList(8);
 		for (int i = 0; i < m_buildQueueNum.Length; i++)
 		{
 			if (m_buildQueueNum[i] > 0)
 			{
-				Hashtable hashtable = new Hashtable(2);
+				Hashtable entry = new Hashtable(2);
 				// Only types with a positive count are sent, so an empty queue sends an empty
 				// build list.
-				hashtable["tType"] = ((TankDefinition.TankType)i).ToString();
-				hashtable["num"] = m_buildQueueNum[i];
-				hashtable["level"] = tankInventory.m_definitions[i].m_level;
-				arrayList.Add(hashtable);
+				entry["tType"] = ((TankDefinition.TankType)i).ToString();
+				entry["num"] = m_buildQueueNum[i];
+				entry["level"] = tankInventory.m_definitions[i].m_level;
+				buildList.Add(entry);
 			}
 		}
-		ht["build"] = arrayList;
+		ht["build"] = buildList;
 	}
 
 	protected override void Apply()
@@ -84,7 +84,7 @@ public class BuildTankLogic : TransactionLogic
 	{
 		m_buildQueueNum[(int)tType] -= num;
 		// Removing more than was queued trips this assert; the count itself is not clamped.
-		Assert.Test(m_buildQueueNum[(int)tType] >= 0, "Build queue negative", (UnityEngine.Object)null);
+		Assert.Test(m_buildQueueNum[(int)tType] >= 0, "Build queue negative", null);
 	}
 
 	/// <summary>
@@ -94,15 +94,15 @@ public class BuildTankLogic : TransactionLogic
 	public int GetTotalSeconds()
 	{
 		TankDefinition[] definitions = PlayerData.GetTankInventory().m_definitions;
-		int num = 0;
+		int totalSeconds = 0;
 		for (int i = 0; i < m_buildQueueNum.Length; i++)
 		{
 			// m_timeToBuild is in minutes, hence the factor of 60.
-			num += definitions[i].m_timeToBuild * 60 * m_buildQueueNum[i];
+			totalSeconds += definitions[i].m_timeToBuild * 60 * m_buildQueueNum[i];
 		}
-		num -= Mathf.CeilToInt((float)num * m_powerupMultiplier);
-		num = Mathf.Max(num, 1);
-		return num;
+		totalSeconds -= Mathf.CeilToInt((float)totalSeconds * m_powerupMultiplier);
+		totalSeconds = Mathf.Max(totalSeconds, 1);
+		return totalSeconds;
 	}
 
 	public ItemCost GetTotalCost()
@@ -125,29 +125,29 @@ public class BuildTankLogic : TransactionLogic
 	public int GetTotalStorageSpaceNeeded()
 	{
 		TankDefinition[] definitions = PlayerData.GetTankInventory().m_definitions;
-		int num = 0;
+		int totalSpace = 0;
 		for (int i = 0; i < m_buildQueueNum.Length; i++)
 		{
 			TankDefinition tankDefinition = definitions[i];
-			num += tankDefinition.m_storageSpaceNeeded * m_buildQueueNum[i];
+			totalSpace += tankDefinition.m_storageSpaceNeeded * m_buildQueueNum[i];
 		}
-		return num;
+		return totalSpace;
 	}
 
 	public List<TankDefinition> GetTanks()
 	{
-		List<TankDefinition> list = new List<TankDefinition>();
+		List<TankDefinition> tanks = new List<TankDefinition>();
 		TankInventory tankInventory = PlayerData.GetTankInventory();
 		for (int i = 0; i < 4; i++)
 		{
-			TankDefinition item = tankInventory.m_definitions[i];
-			int num = m_buildQueueNum[i];
-			for (int j = 0; j < num; j++)
+			TankDefinition definition = tankInventory.m_definitions[i];
+			int queued = m_buildQueueNum[i];
+			for (int j = 0; j < queued; j++)
 			{
-				list.Add(item);
+				tanks.Add(definition);
 			}
 		}
-		return list;
+		return tanks;
 	}
 
 	public int GetNumOfTypeInQueue(TankDefinition.TankType type)

@@ -11,7 +11,7 @@ public class CancelBuildingTanksLogic : TransactionLogic
 	public CancelBuildingTanksLogic(TankFactoryInstance factory)
 		: base(eProperties.ORDER_DEPENDENT)
 	{
-		Assert.Test(factory.IsLocalPlayer(), "Tank factory not local", (UnityEngine.Object)null);
+		Assert.Test(factory.IsLocalPlayer(), "Tank factory not local", null);
 		m_factory = factory;
 	}
 

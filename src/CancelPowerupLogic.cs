@@ -20,10 +20,10 @@ public class CancelPowerupLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["pType"] = (object) this.m_lab.GetPowerup ().m_powerupType.ToString ();
-    ht ["labID"] = (object) this.m_lab.ID;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["pType"] = this.m_lab.GetPowerup ().m_powerupType.ToString ();
+    ht ["labID"] = this.m_lab.ID;
   }
 
   protected override void Apply ()

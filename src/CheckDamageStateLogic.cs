@@ -50,10 +50,10 @@ public class CheckDamageStateLogic : TransactionLogic
 
 	protected override bool HandleResponse(string json)
 	{
-		Hashtable hashtable = (Hashtable)MiniJSON.JsonDecode(json);
+		Hashtable response = (Hashtable)MiniJSON.JsonDecode(json);
 		// The status string must exactly match an eResult name; anything else makes Enum.Parse
 		// throw.
-		m_result = (eResult)(int)Enum.Parse(typeof(eResult), hashtable["status"] as string);
+		m_result = (eResult)Enum.Parse(typeof(eResult), response["status"] as string);
 		if (m_result == eResult.STRONG)
 		{
 			if (GameTweaks.Instance().m_clearTransactionsIfDamaged)
@@ -62,7 +62,7 @@ public class CheckDamageStateLogic : TransactionLogic
 				// on the replaced base.
 				ServerTransactionController.Instance().ClearTransactions();
 			}
-			Hashtable ht = hashtable["baseData"] as Hashtable;
+			Hashtable ht = response["baseData"] as Hashtable;
 			m_baseData = PlayerData.GetBaseData();
 			m_baseData.ReadBaseData(ht, true);
 			HashTableReader hashTableReader = new HashTableReader(ht);

@@ -26,7 +26,7 @@ public class ClaimRegionEventRewardsLogic : TransactionLogic
 	{
 		RegionEventData regionEventData = PlayerData.GetRegionEventData();
 		// Checked when the request is built, not when the object is constructed.
-		Assert.Test(regionEventData.IsInEvent(), "PLAYER NOT IN AN EVENT", (UnityEngine.Object)null);
+		Assert.Test(regionEventData.IsInEvent(), "PLAYER NOT IN AN EVENT", null);
 		ht["playerID"] = PlayerData.GetPlayerID();
 		ht["authToken"] = PlayerData.GetPlayerToken();
 	}

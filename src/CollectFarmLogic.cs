@@ -22,15 +22,15 @@ public class CollectFarmLogic : TransactionLogic
 	public CollectFarmLogic(FarmInstance farm)
 		: base(eProperties.ORDER_DEPENDENT)
 	{
-		Assert.Test(farm.IsLocalPlayer(), "Farm not local", (UnityEngine.Object)null);
+		Assert.Test(farm.IsLocalPlayer(), "Farm not local", null);
 		m_instance = farm;
 		m_numToCollect = m_instance.GetNumReadyToCollect();
 		m_farmStartTime = m_instance.GetFarmStartTime();
-		int num = PlayerData.GetResourceInventory().GetRemainingStorage(farm.GetFarmType());
+		int freeStorage = PlayerData.GetResourceInventory().GetRemainingStorage(farm.GetFarmType());
 		// Worked example: 100 ready with 60 free storage collects 60 and leaves 0 room for the
 		// bonus.
-		m_numToCollect = Mathf.Min(m_numToCollect, num);
-		num -= m_numToCollect;
+		m_numToCollect = Mathf.Min(m_numToCollect, freeStorage);
+		freeStorage -= m_numToCollect;
 		PowerupData powerupData = PlayerData.GetPowerupData();
 		if (farm.GetFarmType() == eResourceType.OIL)
 		{
@@ -54,7 +54,7 @@ public class CollectFarmLogic : TransactionLogic
 			}
 		}
 		// The bonus is capped by whatever storage is left after the base amount.
-		m_numFromPowerup = Mathf.Min(m_numFromPowerup, num);
+		m_numFromPowerup = Mathf.Min(m_numFromPowerup, freeStorage);
 	}
 
 	public override string GetHandlerID()
@@ -87,14 +87,14 @@ public class CollectFarmLogic : TransactionLogic
 	protected override bool HandleResponse(string json)
 	{
 		HashTableReader hashTableReader = new HashTableReader(json);
-		int num = m_numToCollect + m_numFromPowerup;
-		int collected = num;
+		int expected = m_numToCollect + m_numFromPowerup;
+		int collected = expected;
 		// If the key is missing, the local total is kept and no adjustment is made.
 		hashTableReader.Serialise("collected", ref collected);
-		if (collected != num)
+		if (collected != expected)
 		{
-			Debug.LogWarning("Adjusting farming amount by " + (collected - num));
-			PlayerData.GetResourceInventory().Adjust(m_instance.GetFarmType(), collected - num);
+			Debug.LogWarning("Adjusting farming amount by " + (collected - expected));
+			PlayerData.GetResourceInventory().Adjust(m_instance.GetFarmType(), collected - expected);
 		}
 		double farmStartTime = 0.0;
 		hashTableReader.Serialise("farmStartTime", ref farmStartTime);

@@ -11,7 +11,7 @@ public class CollectTankLogic : TransactionLogic
 	public CollectTankLogic(TankFactoryInstance factory)
 		: base(eProperties.ORDER_DEPENDENT)
 	{
-		Assert.Test(factory.IsLocalPlayer(), "Factory not local", (UnityEngine.Object)null);
+		Assert.Test(factory.IsLocalPlayer(), "Factory not local", null);
 		m_factory = factory;
 	}
 

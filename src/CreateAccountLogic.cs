@@ -60,7 +60,7 @@ public class CreateAccountLogic : TransactionLogic
 	{
 		HashTableReader hashTableReader = new HashTableReader(json);
 		// If status is missing, m_result keeps its previous value, which starts as INVALID.
-		m_result = (eResult)(int)hashTableReader.SerialiseEnum("status", m_result);
+		m_result = (eResult)hashTableReader.SerialiseEnum("status", m_result);
 		if (m_result == eResult.CREATED)
 		{
 			PlayerData.Instance().SetLogin(PlayerData.GetPlayerToken(), PlayerData.GetDbID(), m_password);

@@ -50,11 +50,11 @@ public class DestroyTanksLogic : TransactionLogic
 		ArrayList list = new ArrayList(usedTanks.Count);
 		foreach (KeyValuePair<TankDefinition, int> used in usedTanks)
 		{
-			Hashtable hashtable = new Hashtable(3);
-			hashtable["defID"] = used.Key.ID;
-			hashtable["tType"] = used.Key.m_type.ToString();
-			hashtable["num"] = used.Value;
-			list.Add(hashtable);
+			Hashtable entry = new Hashtable(3);
+			entry["defID"] = used.Key.ID;
+			entry["tType"] = used.Key.m_type.ToString();
+			entry["num"] = used.Value;
+			list.Add(entry);
 		}
 		return list;
 	}
@@ -72,10 +72,10 @@ public class DestroyTanksLogic : TransactionLogic
 			int removed;
 			g_removed.TryGetValue(used.Key, out removed);
 			// The tutorial hands out units beyond the inventory, so never go below none.
-			int num = System.Math.Min(used.Value - removed, inventory.GetNumOfType(used.Key.m_type));
-			if (num > 0)
+			int toRemove = System.Math.Min(used.Value - removed, inventory.GetNumOfType(used.Key.m_type));
+			if (toRemove > 0)
 			{
-				inventory.AddTanks(used.Key.m_type, -num);
+				inventory.AddTanks(used.Key.m_type, -toRemove);
 			}
 			g_removed[used.Key] = System.Math.Max(used.Value, removed);
 		}

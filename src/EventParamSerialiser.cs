@@ -21,16 +21,16 @@ public class EventParamSerialiser
 	public EventParamSerialiser()
 	{
 		// for create default of types
-		m_supportedTypes.Add(typeof(int));					m_typeDefaults.Add(() => { return (object)0; });
-		m_supportedTypes.Add(typeof(bool));					m_typeDefaults.Add(() => { return (object)false; });
-		m_supportedTypes.Add(typeof(float));				m_typeDefaults.Add(() => { return (object)0.0f; });
-		m_supportedTypes.Add(typeof(string));				m_typeDefaults.Add(() => { return (object)string.Empty; });
-		m_supportedTypes.Add(typeof(Vector3));				m_typeDefaults.Add(() => { return (object)Vector3.zero; });
-		m_supportedTypes.Add(typeof(Vector3[]));			m_typeDefaults.Add(() => { return (object)new Vector3[0]; });
-		m_supportedTypes.Add(typeof(MapCoord));				m_typeDefaults.Add(() => { return (object)new MapCoord(); });
-		m_supportedTypes.Add(typeof(eBuildingType));		m_typeDefaults.Add(() => { return (object)eBuildingType.NUM; });
-		m_supportedTypes.Add(typeof(TankDefinition));		m_typeDefaults.Add(() => { return (object)new TankDefinition(); });
-		m_supportedTypes.Add(typeof(Pathfinding.Path));		m_typeDefaults.Add(() => { return (object)new Pathfinding.Path(); });
+		m_supportedTypes.Add(typeof(int));					m_typeDefaults.Add(() => { return 0; });
+		m_supportedTypes.Add(typeof(bool));					m_typeDefaults.Add(() => { return false; });
+		m_supportedTypes.Add(typeof(float));				m_typeDefaults.Add(() => { return 0.0f; });
+		m_supportedTypes.Add(typeof(string));				m_typeDefaults.Add(() => { return string.Empty; });
+		m_supportedTypes.Add(typeof(Vector3));				m_typeDefaults.Add(() => { return Vector3.zero; });
+		m_supportedTypes.Add(typeof(Vector3[]));			m_typeDefaults.Add(() => { return new Vector3[0]; });
+		m_supportedTypes.Add(typeof(MapCoord));				m_typeDefaults.Add(() => { return new MapCoord(); });
+		m_supportedTypes.Add(typeof(eBuildingType));		m_typeDefaults.Add(() => { return eBuildingType.NUM; });
+		m_supportedTypes.Add(typeof(TankDefinition));		m_typeDefaults.Add(() => { return new TankDefinition(); });
+		m_supportedTypes.Add(typeof(Pathfinding.Path));		m_typeDefaults.Add(() => { return new Pathfinding.Path(); });
 	}
 	
 	

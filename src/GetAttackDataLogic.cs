@@ -103,12 +103,12 @@ public class GetAttackDataLogic : TransactionLogic
 			return true;
 		}
 		HashTableReader hashTableReader = new HashTableReader(json);
-		string text = null;
-		hashTableReader.Serialise("status", ref text);
+		string status = null;
+		hashTableReader.Serialise("status", ref status);
 		hashTableReader.Serialise("damaged", ref m_destroyed);
 		hashTableReader.Serialise("immuneTime", ref m_immuneTime);
 		hashTableReader.Serialise("shieldTime", ref m_shieldTime);
-		if (text == "SUCCESS")
+		if (status == "SUCCESS")
 		{
 			m_results = new AttackResults(hashTableReader);
 		}

@@ -53,11 +53,10 @@ public class GetLeaderboardLogic : TransactionLogic
 		// Starts at 180 on both axes so that any real entry lowers it. With no entries, (180, 180)
 		// comes back unchanged.
 		MapCoord result = new MapCoord(180f, 180f);
-		LeaderboardScoreEntry[] scores = m_scores;
-		foreach (LeaderboardScoreEntry leaderboardScoreEntry in scores)
+		foreach (LeaderboardScoreEntry entry in m_scores)
 		{
-			result.Longitude = Mathf.Min(result.Longitude, leaderboardScoreEntry.m_lonlat.Longitude);
-			result.Latitude = Mathf.Min(result.Latitude, leaderboardScoreEntry.m_lonlat.Latitude);
+			result.Longitude = Mathf.Min(result.Longitude, entry.m_lonlat.Longitude);
+			result.Latitude = Mathf.Min(result.Latitude, entry.m_lonlat.Latitude);
 		}
 		return result;
 	}
@@ -66,11 +65,10 @@ public class GetLeaderboardLogic : TransactionLogic
 	{
 		// Mirrors GetMinLonLat. With no entries, (-180, -180) comes back unchanged.
 		MapCoord result = new MapCoord(-180f, -180f);
-		LeaderboardScoreEntry[] scores = m_scores;
-		foreach (LeaderboardScoreEntry leaderboardScoreEntry in scores)
+		foreach (LeaderboardScoreEntry entry in m_scores)
 		{
-			result.Longitude = Mathf.Max(result.Longitude, leaderboardScoreEntry.m_lonlat.Longitude);
-			result.Latitude = Mathf.Max(result.Latitude, leaderboardScoreEntry.m_lonlat.Latitude);
+			result.Longitude = Mathf.Max(result.Longitude, entry.m_lonlat.Longitude);
+			result.Latitude = Mathf.Max(result.Latitude, entry.m_lonlat.Latitude);
 		}
 		return result;
 	}

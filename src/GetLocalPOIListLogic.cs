@@ -70,12 +70,11 @@ public class GetLocalPOIListLogic : TransactionLogic
 	/// </summary>
 	public void AddPOIsToList(int tileX, int tileY, ref List<MapPOI> poisOut)
 	{
-		MapPOI[] pois = m_pois;
-		foreach (MapPOI mapPOI in pois)
+		foreach (MapPOI poi in m_pois)
 		{
-			if (mapPOI.tileX == tileX && mapPOI.tileY == tileY)
+			if (poi.tileX == tileX && poi.tileY == tileY)
 			{
-				poisOut.Add(mapPOI);
+				poisOut.Add(poi);
 			}
 		}
 	}

@@ -47,29 +47,27 @@ public class GetLocalPOIStatesLogic : TransactionLogic
 		// The "states" object maps a point ID to its state. Each value is re-parsed from its
 		// string form into a MapPOIState.
 		hashTableReader.Push("states");
-		Hashtable hashtable = hashTableReader.GetHashtable();
+		Hashtable statesTable = hashTableReader.GetHashtable();
 		hashTableReader.Pop();
-		m_states = new Dictionary<string, MapPOIState>(hashtable.Count);
-		foreach (DictionaryEntry dictionaryEntry in hashtable)
+		m_states = new Dictionary<string, MapPOIState>(statesTable.Count);
+		foreach (DictionaryEntry entry in statesTable)
 		{
-			MapPOIState mapPOIState = new MapPOIState();
-			mapPOIState.Serialise(new HashTableReader(dictionaryEntry.Value.ToString()));
+			MapPOIState poiState = new MapPOIState();
+			poiState.Serialise(new HashTableReader(entry.Value.ToString()));
 			// Dictionary.Add throws if the same key comes up twice.
-			m_states.Add(dictionaryEntry.Key.ToString(), mapPOIState);
+			m_states.Add(entry.Key.ToString(), poiState);
 		}
-		POITopScorer[] array = null;
-		array = hashTableReader.SerialiseArray("scores", array, typeof(POITopScorer), POITopScorer.Read, null) as POITopScorer[];
+		POITopScorer[] topScorers = hashTableReader.SerialiseArray("scores", null, typeof(POITopScorer), POITopScorer.Read, null) as POITopScorer[];
 		// "scores" is optional. Each top scorer becomes the king of the matching state, and
 		// scorers with no matching state are ignored.
-		if (array != null)
+		if (topScorers != null)
 		{
-			POITopScorer[] array2 = array;
-			foreach (POITopScorer pOITopScorer in array2)
+			foreach (POITopScorer topScorer in topScorers)
 			{
-				MapPOIState value;
-				if (m_states.TryGetValue(pOITopScorer.m_osmid, out value))
+				MapPOIState state;
+				if (m_states.TryGetValue(topScorer.m_osmid, out state))
 				{
-					value.m_kingPlayerID = pOITopScorer.m_playerID;
+					state.m_kingPlayerID = topScorer.m_playerID;
 				}
 			}
 		}
@@ -105,10 +103,10 @@ public class GetLocalPOIStatesLogic : TransactionLogic
 
 		public static POITopScorer Read(object ht)
 		{
-			POITopScorer pOITopScorer = new POITopScorer();
+			POITopScorer scorer = new POITopScorer();
 			HashTableReader serialiser = new HashTableReader(ht as Hashtable);
-			pOITopScorer.Serialise(serialiser);
-			return pOITopScorer;
+			scorer.Serialise(serialiser);
+			return scorer;
 		}
 	}
 }

@@ -42,12 +42,12 @@ public class GetOpponentsInAreaLogic : TransactionLogic
 
 	protected override bool HandleResponse(string json)
 	{
-		ArrayList arrayList = (ArrayList)MiniJSON.JsonDecode(json);
+		ArrayList entries = (ArrayList)MiniJSON.JsonDecode(json);
 		string playerID = PlayerData.GetPlayerID();
-		m_bases = new List<LiteBaseData>(arrayList.Count);
-		foreach (object item in arrayList)
+		m_bases = new List<LiteBaseData>(entries.Count);
+		foreach (object entry in entries)
 		{
-			HashTableReader serialiser = new HashTableReader(item as Hashtable);
+			HashTableReader serialiser = new HashTableReader(entry as Hashtable);
 			// Every returned base goes into PlayerBaseCache, even ones the filter below rejects.
 			LiteBaseData liteBaseData = PlayerBaseCache.Instance().AddLiteBase(serialiser);
 			// Keeps only bases with at least 5 medals that are not the local player, and keeps the
@@ -63,9 +63,9 @@ public class GetOpponentsInAreaLogic : TransactionLogic
 	private bool ResultsContainsPlayer(string playerID)
 	{
 		// Linear scan, so building the list costs O(n²) in the number of returned bases.
-		foreach (LiteBaseData @base in m_bases)
+		foreach (LiteBaseData liteBase in m_bases)
 		{
-			if (@base.m_playerID == playerID)
+			if (liteBase.m_playerID == playerID)
 			{
 				return true;
 			}

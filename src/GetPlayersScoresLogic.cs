@@ -35,27 +35,20 @@ public class GetPlayersScoresLogic : TransactionLogic
 	protected override bool HandleResponse(string json)
 	{
 		HashTableReader hashTableReader = new HashTableReader(json);
-		LeaderboardPlayerScore[] array = null;
-		array = (hashTableReader.SerialiseArray("scores", array, typeof(LeaderboardPlayerScore), LeaderboardPlayerScore.Read, null) as LeaderboardPlayerScore[]);
+		LeaderboardPlayerScore[] receivedScores = hashTableReader.SerialiseArray("scores", null, typeof(LeaderboardPlayerScore), LeaderboardPlayerScore.Read, null) as LeaderboardPlayerScore[];
 		// This throws if the reply has no "scores" array.
 		m_scores = new List<LeaderboardPlayerScore>(m_playerIDs.Length);
-		m_scores.AddRange(array);
-		List<string> list = new List<string>(array.Length);
-		LeaderboardPlayerScore[] array2 = array;
-		foreach (LeaderboardPlayerScore leaderboardPlayerScore in array2)
+		m_scores.AddRange(receivedScores);
+		List<string> receivedIDs = new List<string>(receivedScores.Length);
+		foreach (LeaderboardPlayerScore score in receivedScores)
 		{
-			list.Add(leaderboardPlayerScore.m_playerID);
+			receivedIDs.Add(score.m_playerID);
 		}
-		string[] playerIDs = m_playerIDs;
-		foreach (string text in playerIDs)
+		foreach (string playerID in m_playerIDs)
 		{
-			if (!list.Contains(text))
+			if (!receivedIDs.Contains(playerID))
 			{
-				LeaderboardPlayerScore item = new LeaderboardPlayerScore
-				{
-					m_playerID = text
-				};
-				m_scores.Add(item);
+				m_scores.Add(new LeaderboardPlayerScore { m_playerID = playerID });
 			}
 		}
 		// Orders by medals, highest first, and then by player ID ascending. For example, medals

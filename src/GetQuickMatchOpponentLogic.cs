@@ -37,9 +37,9 @@ public class GetQuickMatchOpponentLogic : TransactionLogic
 			return true;
 		}
 		HashTableReader hashTableReader = new HashTableReader(json);
-		string text = null;
-		hashTableReader.Serialise("status", ref text);
-		if (text == "SUCCESS")
+		string status = null;
+		hashTableReader.Serialise("status", ref status);
+		if (status == "SUCCESS")
 		{
 			// AttackResults reads from the same reader before opponentID is read.
 			m_results = new GetAttackDataLogic.AttackResults(hashTableReader);

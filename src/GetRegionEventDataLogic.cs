@@ -97,12 +97,11 @@ public class GetRegionEventDataLogic : TransactionLogic
 
 	public int GetPlayerScore(string playerID)
 	{
-		PlayerEventScore[] scores = m_scores;
-		foreach (PlayerEventScore playerEventScore in scores)
+		foreach (PlayerEventScore score in m_scores)
 		{
-			if (playerEventScore.m_playerID == playerID)
+			if (score.m_playerID == playerID)
 			{
-				return playerEventScore.m_score;
+				return score.m_score;
 			}
 		}
 		// A player missing from the scores gets 0, the same as a real score of zero.
@@ -114,12 +113,11 @@ public class GetRegionEventDataLogic : TransactionLogic
 	/// </summary>
 	public void UpdatePlayerImmuneTime(string playerID, double newImmuneTime)
 	{
-		PlayerEventScore[] scores = m_scores;
-		foreach (PlayerEventScore playerEventScore in scores)
+		foreach (PlayerEventScore score in m_scores)
 		{
-			if (playerEventScore.m_playerID == playerID)
+			if (score.m_playerID == playerID)
 			{
-				playerEventScore.m_immuneTime = newImmuneTime;
+				score.m_immuneTime = newImmuneTime;
 				break;
 			}
 		}

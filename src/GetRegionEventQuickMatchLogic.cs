@@ -37,9 +37,9 @@ public class GetRegionEventQuickMatchLogic : TransactionLogic
 			return true;
 		}
 		HashTableReader hashTableReader = new HashTableReader(json);
-		string text = null;
-		hashTableReader.Serialise("status", ref text);
-		if (text == "SUCCESS")
+		string status = null;
+		hashTableReader.Serialise("status", ref status);
+		if (status == "SUCCESS")
 		{
 			m_results = new GetAttackDataLogic.AttackResults(hashTableReader);
 			hashTableReader.Serialise("opponentID", ref m_opponentID);

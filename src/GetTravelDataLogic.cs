@@ -135,29 +135,25 @@ public class GetTravelDataLogic : TransactionLogic
 	{
 		HashTableReader hashTableReader = new HashTableReader(json);
 		m_playerScores = hashTableReader.SerialiseArray("players", m_playerScores, typeof(PlayerScore), PlayerScore.Read, null) as PlayerScore[];
-		RegionScore[] array = null;
-		array = hashTableReader.SerialiseArray("regions", array, typeof(RegionScore), RegionScore.Read, null) as RegionScore[];
+		RegionScore[] regionScores = hashTableReader.SerialiseArray("regions", null, typeof(RegionScore), RegionScore.Read, null) as RegionScore[];
 		// This throws if "regions" is missing from the reply.
-		m_regionScores = new List<RegionScore>(array.Length);
+		m_regionScores = new List<RegionScore>(regionScores.Length);
 		// Keeps the first score seen for each region ID and drops later duplicates. Contains is a
 		// linear scan; 32 is only the starting capacity.
-		List<string> list = new List<string>(32);
-		RegionScore[] array2 = array;
-		foreach (RegionScore regionScore in array2)
+		List<string> seenRegionIDs = new List<string>(32);
+		foreach (RegionScore regionScore in regionScores)
 		{
-			if (!list.Contains(regionScore.m_regionID))
+			if (!seenRegionIDs.Contains(regionScore.m_regionID))
 			{
-				list.Add(regionScore.m_regionID);
+				seenRegionIDs.Add(regionScore.m_regionID);
 				m_regionScores.Add(regionScore);
 			}
 		}
-		RegionInfo[] array3 = null;
-		array3 = (hashTableReader.SerialiseArray("info", array3, typeof(RegionInfo), RegionInfo.Read, null) as RegionInfo[]);
+		RegionInfo[] regionInfos = hashTableReader.SerialiseArray("info", null, typeof(RegionInfo), RegionInfo.Read, null) as RegionInfo[];
 		// This throws if "info" is missing. When a region ID repeats, the later entry replaces the
 		// earlier one.
-		m_regionInfo = new Dictionary<string, RegionInfo>(array3.Length);
-		RegionInfo[] array4 = array3;
-		foreach (RegionInfo regionInfo in array4)
+		m_regionInfo = new Dictionary<string, RegionInfo>(regionInfos.Length);
+		foreach (RegionInfo regionInfo in regionInfos)
 		{
 			m_regionInfo[regionInfo.m_regionID] = regionInfo;
 		}

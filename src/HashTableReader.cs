@@ -66,15 +66,15 @@ public class HashTableReader : HashTableSerialiser
 	public override void Serialise(string key, ref bool value)
 	{
 		object item = m_table[key];
-		bool flag;
+		bool parsed;
 		double number;
 		if (item is bool)
 		{
 			value = (bool)item;
 		}
-		else if (item is string && bool.TryParse((string)item, out flag))
+		else if (item is string && bool.TryParse((string)item, out parsed))
 		{
-			value = flag;
+			value = parsed;
 		}
 		else if (GetNumber(key, out number))
 		{

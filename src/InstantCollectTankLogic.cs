@@ -24,10 +24,10 @@ public class InstantCollectTankLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["ID"] = (object) this.m_factory.ID;
-    ht ["gems"] = (object) this.m_gemCost;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["ID"] = this.m_factory.ID;
+    ht ["gems"] = this.m_gemCost;
   }
 
   protected override void Apply ()
@@ -42,12 +42,12 @@ public class InstantCollectTankLogic : TransactionLogic
 
   protected override bool HandleResponse (string json)
   {
-    int val = 0;
-    new HashTableReader (json).Serialise ("gems", ref val);
-    if (val != this.m_gemCost) {
+    int serverGemCost = 0;
+    new HashTableReader (json).Serialise ("gems", ref serverGemCost);
+    if (serverGemCost != this.m_gemCost) {
       // Positive refunds an overcharge on the client: client cost 30, server 25 gives an
       // adjustment of +5 gems.
-      int adjAmount = this.m_gemCost - val;
+      int adjAmount = this.m_gemCost - serverGemCost;
       UnityEngine.Debug.LogWarning ("Adjusting gem spend amount by " + adjAmount);
       PlayerData.GetResourceInventory ().Adjust (eResourceType.GEMS, adjAmount);
     }

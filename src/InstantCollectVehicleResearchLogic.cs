@@ -25,10 +25,10 @@ public class InstantCollectVehicleResearchLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["ID"] = (object) this.m_lab.ID;
-    ht ["gems"] = (object) this.m_gemCost;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["ID"] = this.m_lab.ID;
+    ht ["gems"] = this.m_gemCost;
   }
 
   protected override void Apply ()
@@ -39,15 +39,15 @@ public class InstantCollectVehicleResearchLogic : TransactionLogic
   }
 
   /// <summary>
-  /// A reply without "gems" leaves val at 0, so the whole client-side spend is given back.
+  /// A reply without "gems" leaves serverGemCost at 0, so the whole client-side spend is given back.
   /// </summary>
   protected override bool HandleResponse (string json)
   {
-    int val = 0;
-    new HashTableReader (json).Serialise ("gems", ref val);
-    if (val != this.m_gemCost) {
+    int serverGemCost = 0;
+    new HashTableReader (json).Serialise ("gems", ref serverGemCost);
+    if (serverGemCost != this.m_gemCost) {
       // Client cost 40, server 50 gives -10, taking the extra gems the server charged.
-      int adjAmount = this.m_gemCost - val;
+      int adjAmount = this.m_gemCost - serverGemCost;
       UnityEngine.Debug.LogWarning ("Adjusting gem spend amount by " + adjAmount);
       PlayerData.GetResourceInventory ().Adjust (eResourceType.GEMS, adjAmount);
     }

@@ -21,9 +21,9 @@ public class InstantFinishBaseUpgradeLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["gems"] = (object) this.m_gemCost;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["gems"] = this.m_gemCost;
   }
 
   protected override void Apply ()
@@ -35,12 +35,12 @@ public class InstantFinishBaseUpgradeLogic : TransactionLogic
 
   protected override bool HandleResponse (string json)
   {
-    int val = 0;
-    new HashTableReader (json).Serialise ("gems", ref val);
+    int serverGemCost = 0;
+    new HashTableReader (json).Serialise ("gems", ref serverGemCost);
     // Any mismatch with the server's charge is settled by adding the difference to the local gem
     // balance.
-    if (val != this.m_gemCost) {
-      int adjAmount = this.m_gemCost - val;
+    if (serverGemCost != this.m_gemCost) {
+      int adjAmount = this.m_gemCost - serverGemCost;
       UnityEngine.Debug.LogWarning ("Adjusting gem spend amount by " + adjAmount);
       PlayerData.GetResourceInventory ().Adjust (eResourceType.GEMS, adjAmount);
     }

@@ -32,13 +32,13 @@ public class InstantFinishBuildingUpgradeLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["instID"] = (object) this.m_instanceID;
-    ht ["gems"] = (object) this.m_gemCost;
-    ht ["defID"] = (object) this.m_defID;
-    ht ["lon"] = (object) this.m_lon;
-    ht ["lat"] = (object) this.m_lat;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["instID"] = this.m_instanceID;
+    ht ["gems"] = this.m_gemCost;
+    ht ["defID"] = this.m_defID;
+    ht ["lon"] = this.m_lon;
+    ht ["lat"] = this.m_lat;
   }
 
   protected override void Apply ()
@@ -50,11 +50,11 @@ public class InstantFinishBuildingUpgradeLogic : TransactionLogic
 
   protected override bool HandleResponse (string json)
   {
-    int val = 0;
-    new HashTableReader (json).Serialise ("gems", ref val);
+    int serverGemCost = 0;
+    new HashTableReader (json).Serialise ("gems", ref serverGemCost);
     // A reply missing "gems" reads as 0 and refunds the full cost locally.
-    if (val != this.m_gemCost) {
-      int adjAmount = this.m_gemCost - val;
+    if (serverGemCost != this.m_gemCost) {
+      int adjAmount = this.m_gemCost - serverGemCost;
       UnityEngine.Debug.LogWarning ("Adjusting gem spend amount by " + adjAmount);
       PlayerData.GetResourceInventory ().Adjust (eResourceType.GEMS, adjAmount);
     }

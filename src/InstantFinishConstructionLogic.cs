@@ -22,10 +22,10 @@ public class InstantFinishConstructionLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["instID"] = (object) this.m_instanceID;
-    ht ["gems"] = (object) this.m_gemCost;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["instID"] = this.m_instanceID;
+    ht ["gems"] = this.m_gemCost;
   }
 
   protected override void Apply ()
@@ -40,11 +40,11 @@ public class InstantFinishConstructionLogic : TransactionLogic
 
   protected override bool HandleResponse (string json)
   {
-    int val = 0;
-    new HashTableReader (json).Serialise ("gems", ref val);
-    if (val != this.m_gemCost) {
+    int serverGemCost = 0;
+    new HashTableReader (json).Serialise ("gems", ref serverGemCost);
+    if (serverGemCost != this.m_gemCost) {
       // Difference between the client's and server's gem charge, added back to the local balance.
-      int adjAmount = this.m_gemCost - val;
+      int adjAmount = this.m_gemCost - serverGemCost;
       UnityEngine.Debug.LogWarning ("Adjusting gem spend amount by " + adjAmount);
       PlayerData.GetResourceInventory ().Adjust (eResourceType.GEMS, adjAmount);
     }

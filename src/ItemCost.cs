@@ -36,8 +36,7 @@ public class ItemCost
     public static ItemCost Read(object costObj)
     {
         ItemCost cost = new ItemCost();
-        Hashtable hashtable = costObj as Hashtable;
-        HashTableReader reader = new HashTableReader(hashtable);
+        HashTableReader reader = new HashTableReader(costObj as Hashtable);
         Serialise(cost, reader);
         return cost;
     }

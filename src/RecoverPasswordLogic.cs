@@ -30,10 +30,10 @@ public class RecoverPasswordLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) this.m_playerID;
-    ht ["email"] = (object) this.m_email;
-    ht ["deviceID"] = (object) Device.GetDeviceID ();
-    ht ["platform"] = (object) UnityEngine.Application.platform.ToString ();
+    ht ["playerID"] = this.m_playerID;
+    ht ["email"] = this.m_email;
+    ht ["deviceID"] = Device.GetDeviceID ();
+    ht ["platform"] = UnityEngine.Application.platform.ToString ();
   }
 
   protected override void Apply ()

@@ -31,12 +31,12 @@ public class RepairBaseDamageLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["d_baseDamaged"] = (object) PlayerData.GetBaseData ().IsBaseBuildingDamaged ();
-    ht ["d_damagedTime"] = (object) PlayerData.GetBaseData ().GetDamagedTime ();
-    ht ["metal"] = (object) this.m_metal;
-    ht ["oil"] = (object) this.m_oil;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["d_baseDamaged"] = PlayerData.GetBaseData ().IsBaseBuildingDamaged ();
+    ht ["d_damagedTime"] = PlayerData.GetBaseData ().GetDamagedTime ();
+    ht ["metal"] = this.m_metal;
+    ht ["oil"] = this.m_oil;
   }
 
   /// <summary>

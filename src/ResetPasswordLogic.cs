@@ -30,9 +30,9 @@ public class ResetPasswordLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["newPassword"] = (object) this.m_newPassword;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["newPassword"] = this.m_newPassword;
   }
 
   protected override void Apply ()

@@ -28,14 +28,14 @@ public class SendGCMEventLogic : TransactionLogic
     // A token is required; an empty one trips the assertion.
     Assert.Test (!string.IsNullOrEmpty (this.m_playerToken), string.Empty);
     HashTableWriter writer = new HashTableWriter (ht);
-    ht ["authToken"] = (object) this.m_playerToken;
-    string str1 = this.m_event.ToString ();
-    writer.Serialise ("gcm_event", ref str1);
+    ht ["authToken"] = this.m_playerToken;
+    string eventName = this.m_event.ToString ();
+    writer.Serialise ("gcm_event", ref eventName);
     // Without a registration ID the event is still sent, but without gcm_id.
     if (!string.IsNullOrEmpty (this.m_regId)) {
       writer.Serialise ("gcm_id", ref this.m_regId);
     } else
-      UnityEngine.Debug.LogError ((object) "SendGCMEventLogic: invalid gcm_id!");
+      UnityEngine.Debug.LogError ("SendGCMEventLogic: invalid gcm_id!");
   }
 
   protected override void Apply ()

@@ -26,12 +26,12 @@ public class SetBuildingPositionLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["instID"] = (object) this.m_instance.ID;
-    ht ["lon"] = (object) this.m_lon;
-    ht ["lat"] = (object) this.m_lat;
-    ht ["defID"] = (object) this.m_instance.m_defID;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["instID"] = this.m_instance.ID;
+    ht ["lon"] = this.m_lon;
+    ht ["lat"] = this.m_lat;
+    ht ["defID"] = this.m_instance.m_defID;
   }
 
   /// <summary>

@@ -34,10 +34,10 @@ public class SetGarrisonSpawnTypeLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["garrisonID"] = (object) this.m_garrison.ID;
-    ht ["type"] = (object) this.m_spawnType;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["garrisonID"] = this.m_garrison.ID;
+    ht ["type"] = this.m_spawnType;
   }
 
   protected override void Apply ()

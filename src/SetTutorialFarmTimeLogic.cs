@@ -20,9 +20,9 @@ public class SetTutorialFarmTimeLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["playerID"] = (object) PlayerData.GetPlayerID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["ID"] = (object) this.m_instance.ID;
+    ht ["playerID"] = PlayerData.GetPlayerID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["ID"] = this.m_instance.ID;
   }
 
   protected override void Apply ()

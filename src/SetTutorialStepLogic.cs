@@ -19,9 +19,9 @@ public class SetTutorialStepLogic : TransactionLogic
 
   protected override void GetData (Hashtable ht)
   {
-    ht ["dbID"] = (object) PlayerData.GetDbID ();
-    ht ["authToken"] = (object) PlayerData.GetPlayerToken ();
-    ht ["tutorialStep"] = (object) this.m_data;
+    ht ["dbID"] = PlayerData.GetDbID ();
+    ht ["authToken"] = PlayerData.GetPlayerToken ();
+    ht ["tutorialStep"] = this.m_data;
   }
 
   protected override void Apply ()

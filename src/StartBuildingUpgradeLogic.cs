@@ -17,8 +17,8 @@ public class StartBuildingUpgradeLogic : TransactionLogic
 		Assert.Test(instance.IsLocalPlayer(), "Building not local");
 		m_instanceID = instance.ID;
 		m_defID = instance.m_defID;
-		BuildingDefinition current = BuildingStore.Instance().FindBuilding(m_defID);
-		m_cost = BuildingStore.Instance().FindBuilding(current.m_upgradeID).m_cost;
+		BuildingDefinition currentDefinition = BuildingStore.Instance().FindBuilding(m_defID);
+		m_cost = BuildingStore.Instance().FindBuilding(currentDefinition.m_upgradeID).m_cost;
 	}
 
 	public override string GetHandlerID()
