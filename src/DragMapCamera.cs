@@ -70,14 +70,14 @@ public class DragMapCamera : MonoBehaviour
 		Vector3 point = ray.GetPoint(enter);
 		// The touch point one frame earlier; the ground offset between the two hits is how far the
 		// camera must move so the ground follows the finger.
-		Vector3 position = actionPosition - new Vector3(delta.x, delta.y);
-		Ray ray2 = m_camera.ScreenPointToRay(position);
-		m_groundPlane.Raycast(ray2, out enter);
-		Vector3 point2 = ray2.GetPoint(enter);
-		Vector3 vector = point2 - point;
+		Vector3 previousTouch = actionPosition - new Vector3(delta.x, delta.y);
+		Ray previousRay = m_camera.ScreenPointToRay(previousTouch);
+		m_groundPlane.Raycast(previousRay, out enter);
+		Vector3 previousPoint = previousRay.GetPoint(enter);
+		Vector3 panOffset = previousPoint - point;
 		Ray ray3 = Camera.main.ScreenPointToRay(new Vector3((float)(Screen.width / 2), (float)(Screen.height / 2), 0f));
 		m_groundPlane.Raycast(ray3, out enter);
-		m_transform.Translate(vector, Space.World);
+		m_transform.Translate(panOffset, Space.World);
 		// Panning can push the camera past the map edges, so it is pulled back inside every frame.
 		m_baseMapCamera.ConstrainCameraPos();
 	}
@@ -97,13 +97,13 @@ public class DragMapCamera : MonoBehaviour
 		// heads off the map.
 		m_targetGroundPos.x = Mathf.Clamp(m_targetGroundPos.x, m_baseMapCamera.minCentreViewPointX, m_baseMapCamera.maxCentreViewPointX);
 		m_targetGroundPos.z = Mathf.Clamp(m_targetGroundPos.z, m_baseMapCamera.minCentreViewPointZ, m_baseMapCamera.maxCentreViewPointZ);
-		Ray ray2 = m_camera.ViewportPointToRay(Vector3.one * 0.5f);
-		m_groundPlane.Raycast(ray2, out enter);
-		Vector3 point = ray2.GetPoint(enter);
+		Ray centreRay = m_camera.ViewportPointToRay(Vector3.one * 0.5f);
+		m_groundPlane.Raycast(centreRay, out enter);
+		Vector3 centrePoint = centreRay.GetPoint(enter);
 		// Extrapolates back to where the view centre would lie at zoom zero, so that lerping from
 		// it to the target by the current zoom reproduces the present view. At zoom 1 this divides
 		// by zero.
-		m_startGroundPos = m_targetGroundPos - (m_targetGroundPos - point) / (1f - m_baseMapCamera.m_currentZoom);
+		m_startGroundPos = m_targetGroundPos - (m_targetGroundPos - centrePoint) / (1f - m_baseMapCamera.m_currentZoom);
 	}
 
 	private void OnZoomGesture(float zoom)
@@ -114,16 +114,15 @@ public class DragMapCamera : MonoBehaviour
 		}
 		float enter = 0f;
 		Ray ray = m_camera.ViewportPointToRay(Vector3.one * 0.5f);
-		float currentZoom = m_baseMapCamera.m_currentZoom;
+		float oldZoom = m_baseMapCamera.m_currentZoom;
 		if (zoom < 0f)
 		{
 			if (m_baseMapCamera.m_currentZoom <= m_minZoom)
 			{
 				return;
 			}
-			BaseMapCamera baseMapCamera = m_baseMapCamera;
 			// Gesture amounts are scaled by 1/500, so a pinch of 100 changes zoom by 0.2.
-			baseMapCamera.m_currentZoom += zoom / 500f;
+			m_baseMapCamera.m_currentZoom += zoom / 500f;
 			m_baseMapCamera.m_currentZoom = Mathf.Max(m_baseMapCamera.m_currentZoom, m_minZoom);
 		}
 		else if (zoom > 0f)
@@ -132,12 +131,11 @@ public class DragMapCamera : MonoBehaviour
 			{
 				return;
 			}
-			BaseMapCamera baseMapCamera2 = m_baseMapCamera;
-			baseMapCamera2.m_currentZoom += zoom / 500f;
+			m_baseMapCamera.m_currentZoom += zoom / 500f;
 			m_baseMapCamera.m_currentZoom = Mathf.Min(m_baseMapCamera.m_currentZoom, m_maxZoom);
 		}
 		// Nothing to move when already at the limit.
-		if (currentZoom == m_baseMapCamera.m_currentZoom)
+		if (oldZoom == m_baseMapCamera.m_currentZoom)
 		{
 			return;
 		}
@@ -148,11 +146,11 @@ public class DragMapCamera : MonoBehaviour
 		{
 			m_groundPlane.Raycast(ray, out enter);
 			Vector3 point = ray.GetPoint(enter);
-			Assert.Test(currentZoom != 0f, "oldZoomScale zero");
+			Assert.Test(oldZoom != 0f, "oldZoomScale zero");
 			Assert.Test(lookDirForZoom.y != 0f, "lookDir.y zero");
 			// Zooming out slides the focus toward the high camera focal point in proportion to the
 			// lost zoom: going from 0.5 to 0.25 moves it halfway there.
-			Vector3 focusPoint = Vector3.Lerp(point, BaseMapCamera.Instance().highCameraFocalPoint, (currentZoom - m_baseMapCamera.m_currentZoom) / currentZoom);
+			Vector3 focusPoint = Vector3.Lerp(point, BaseMapCamera.Instance().highCameraFocalPoint, (oldZoom - m_baseMapCamera.m_currentZoom) / oldZoom);
 			// Distance back along the look direction that puts the camera at the height for this
 			// zoom.
 			float distance = (yForZoom - focusPoint.y) / lookDirForZoom.y;
@@ -162,9 +160,9 @@ public class DragMapCamera : MonoBehaviour
 		{
 			// Zooming in follows the path fixed at gesture start, reaching the touched point at
 			// zoom 1.
-			Vector3 focusPoint2 = Vector3.Lerp(m_startGroundPos, m_targetGroundPos, m_baseMapCamera.m_currentZoom);
-			float distance2 = (yForZoom - focusPoint2.y) / lookDirForZoom.y;
-			m_transform.position = focusPoint2 + distance2 * lookDirForZoom;
+			Vector3 focusPoint = Vector3.Lerp(m_startGroundPos, m_targetGroundPos, m_baseMapCamera.m_currentZoom);
+			float distance = (yForZoom - focusPoint.y) / lookDirForZoom.y;
+			m_transform.position = focusPoint + distance * lookDirForZoom;
 			m_baseMapCamera.ConstrainCameraPos();
 		}
 	}

@@ -563,25 +563,25 @@ public class IncidentalDecorationGenerator : MonoBehaviour
 
             // Half the time, when random sizing is on, a smaller fitting size is used instead of
             // the largest one.
-            int ind = fittingIndices[(pickRandomDecorationSize && Random.value < 0.5f) ? Random.Range(0, decoSizeIndex+1): decoSizeIndex];
-            decorations[ind].remainingCount--;
-            DecorationPrefab[] prefabs = decorations[ind].prefabs;
+            int decorationIndex = fittingIndices[(pickRandomDecorationSize && Random.value < 0.5f) ? Random.Range(0, decoSizeIndex+1): decoSizeIndex];
+            decorations[decorationIndex].remainingCount--;
+            DecorationPrefab[] prefabs = decorations[decorationIndex].prefabs;
 
             //center in unit with a bit of random placement
-            float extraWidth = square.maxSize*0.5f - decorations[ind].width*0.5f;
+            float extraWidth = square.maxSize*0.5f - decorations[decorationIndex].width*0.5f;
             int minX = Mathf.FloorToInt(square.x + extraWidth);
             int minY = Mathf.FloorToInt(square.y + extraWidth);
 
             //option: random placement in unit with a little room
             if(m_debugOptions.randomPositionWithinAvailableArea)
             {
-                int maxLeftOver = square.maxSize - decorations[ind].width;
+                int maxLeftOver = square.maxSize - decorations[decorationIndex].width;
                 minX = square.x + Random.Range(0, maxLeftOver+1);
                 minY = square.y + Random.Range(0, maxLeftOver+1);
             }
 
-            int maxX = minX + decorations[ind].width - 1;
-            int maxY = minY + decorations[ind].width - 1;
+            int maxX = minX + decorations[decorationIndex].width - 1;
+            int maxY = minY + decorations[decorationIndex].width - 1;
 
             float decorationUnitX = (minX + maxX)*0.5f;
             float decorationUnitY = (minY + maxY)*0.5f;
@@ -697,33 +697,31 @@ public class IncidentalDecorationGenerator : MonoBehaviour
                         m_timeSpentLoadingPrefabs += Time.realtimeSinceStartup - startTime;
                     }
 
-                    GameObject objPrefab = prefab.prefab;
-
-                    GameObject obj = Object.Instantiate(objPrefab) as GameObject;
+                    GameObject decorationObject = Object.Instantiate(prefab.prefab) as GameObject;
                     Vector3 displacment = square.bounds.center + Vector3.right * unitWidth* (decorationUnitX - square.x) + Vector3.forward * unitWidth * (decorationUnitY - square.y);
-                    obj.transform.parent = DecorationsContainer.Instance().transform;
-                    obj.transform.position = new Vector3(displacment.x, 0, displacment.z);
+                    decorationObject.transform.parent = DecorationsContainer.Instance().transform;
+                    decorationObject.transform.position = new Vector3(displacment.x, 0, displacment.z);
 
                     switch(prefab.rotation)
                     {
                     case Rotation.RandomRightAngles:
-                        obj.transform.rotation = Quaternion.AngleAxis(90*Random.Range(0, 4), Vector3.up);
+                        decorationObject.transform.rotation = Quaternion.AngleAxis(90*Random.Range(0, 4), Vector3.up);
                         break;
                     case Rotation.Random:
-                        obj.transform.rotation = Quaternion.AngleAxis(Random.Range(0, 360), Vector3.up);
+                        decorationObject.transform.rotation = Quaternion.AngleAxis(Random.Range(0, 360), Vector3.up);
                         break;
                     case Rotation.FaceRoad:
                         // closestRoadX and closestRoadY are fields that carry over from earlier
                         // calls. If no road was found this time, FaceRoad points at the road from
                         // an earlier placement.
-                        obj.transform.rotation = Quaternion.LookRotation(new Vector3(closestRoadX-decorationUnitX, 0, closestRoadY-decorationUnitY));
+                        decorationObject.transform.rotation = Quaternion.LookRotation(new Vector3(closestRoadX-decorationUnitX, 0, closestRoadY-decorationUnitY));
                         break;
                     }
 
-                    IncidentalDecoration decoration = obj.AddComponent<IncidentalDecoration>();
+                    IncidentalDecoration decoration = decorationObject.AddComponent<IncidentalDecoration>();
                     // width / 2 is integer division, so a width of 1 gives a radius of zero, and 3
                     // gives 1*unitWidth.
-                    decoration.m_radius = decorations[ind].width / 2 * unitWidth;
+                    decoration.m_radius = decorations[decorationIndex].width / 2 * unitWidth;
                     m_placedObjects.Add(decoration);
                 }
 
@@ -733,9 +731,9 @@ public class IncidentalDecorationGenerator : MonoBehaviour
                 {
                     for(int y = minY; y <= maxY; y++)
                     {
-                        SurveySquare square2 = weighting[x][y];
+                        SurveySquare footprintSquare = weighting[x][y];
                         m_decorationSquaresCovered++;
-                        square2.onDecoration = true;
+                        footprintSquare.onDecoration = true;
                     }
                 }
             }

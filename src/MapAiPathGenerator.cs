@@ -56,10 +56,10 @@ public class MapAiPathGenerator : MonoBehaviour
         this.m_waterAreas.Clear();
         this.m_groundAreas.Clear();
         this.m_coastlines.Clear();
-        foreach (GameObject go2 in this.spawnPointGameObjects)
+        foreach (GameObject spawnPointObject in this.spawnPointGameObjects)
         {
             // Uses DestroyImmediate, so clearing also works outside play mode.
-            UnityEngine.Object.DestroyImmediate(go2);
+            UnityEngine.Object.DestroyImmediate(spawnPointObject);
         }
         this.spawnPointGameObjects.Clear();
         // Also resets the shared manager, so every NavPoint, not just the ones listed here, is
@@ -79,7 +79,7 @@ public class MapAiPathGenerator : MonoBehaviour
 
     public void Build()
     {
-        float realtimeSinceStartup = Time.realtimeSinceStartup;
+        float startTime = Time.realtimeSinceStartup;
         if (this.m_poiVectors == null)
         {
             return;
@@ -91,11 +91,11 @@ public class MapAiPathGenerator : MonoBehaviour
         // Resets the position first so that the boxes below and TransformPoint in BuildWay use the
         // initial placement.
         base.transform.localPosition = this.m_initialLocalPosition;
-        float num2 = base.transform.lossyScale.x;
+        float scale = base.transform.lossyScale.x;
         // Both boxes are centred on the world origin and scaled by the x component of lossy scale.
         // With length 5.5 and scale 2, each side is 11 units.
-        this.m_visibleBox = new Bounds(Vector3.zero, Vector3.one * this.visibleBoundsLength * num2);
-        this.m_playAreaBox = new Bounds(Vector3.zero, Vector3.one * this.playAreaBoundsLength * num2);
+        this.m_visibleBox = new Bounds(Vector3.zero, Vector3.one * this.visibleBoundsLength * scale);
+        this.m_playAreaBox = new Bounds(Vector3.zero, Vector3.one * this.playAreaBoundsLength * scale);
         foreach (KeyValuePair<int, MapWay> pair in this.m_poiVectors.Ways)
         {
             MapWay way = pair.Value;
@@ -122,54 +122,54 @@ public class MapAiPathGenerator : MonoBehaviour
                 }
                 if (way.areaFlag == MapWay.eAreaFlag.WATER)
                 {
-                    bool flag = false;
+                    bool anyNodeVisible = false;
                     // The last node is left out, on the assumption that a water way is a closed
                     // ring whose last node repeats the first.
                     Vector2[] points = new Vector2[way.nodes.Count - 1];
-                    Vector3[] v = new Vector3[way.nodes.Count - 1];
+                    Vector3[] worldPoints = new Vector3[way.nodes.Count - 1];
                     for (int i = 0; i < (way.nodes.Count - 1); i++)
                     {
                         Vector3 nodePos = this.GetNodePos(way.nodes[i]);
                         // Triangulation runs on the local x/y positions, and the resulting indices
-                        // are applied to the world positions in v. Both arrays must therefore stay
+                        // are applied to the world positions in worldPoints. Both arrays must therefore stay
                         // index-aligned.
                         points[i] = new Vector2(nodePos.x, nodePos.y);
-                        v[i] = MapUtils.MapToWorldPos(this.m_poiVectors.Nodes[way.nodes[i]]);
-                        flag |= this.m_visibleBox.Contains(v[i]);
+                        worldPoints[i] = MapUtils.MapToWorldPos(this.m_poiVectors.Nodes[way.nodes[i]]);
+                        anyNodeVisible |= this.m_visibleBox.Contains(worldPoints[i]);
                     }
-                    if (flag)
+                    if (anyNodeVisible)
                     {
-                        int[] numArray = PolygonTriangulator.Triangulate(points, 0);
-                        int num4 = numArray.Length / 3;
-                        for (int j = 0; j < num4; j++)
+                        int[] triangleIndices = PolygonTriangulator.Triangulate(points, 0);
+                        int triangleCount = triangleIndices.Length / 3;
+                        for (int j = 0; j < triangleCount; j++)
                         {
-                            int num5 = j * 3;
-                            Vector3 origin = v[numArray[num5]];
-                            Vector3 lhs = v[numArray[num5 + 1]];
-                            Vector3 vector5 = v[numArray[num5 + 2]];
+                            int firstIndex = j * 3;
+                            Vector3 corner1 = worldPoints[triangleIndices[firstIndex]];
+                            Vector3 corner2 = worldPoints[triangleIndices[firstIndex + 1]];
+                            Vector3 corner3 = worldPoints[triangleIndices[firstIndex + 2]];
                             // Skips degenerate triangles, where two corners coincide and the
                             // triangle has no area.
-                            if (((origin != lhs) && (lhs != vector5)) && (vector5 != origin))
+                            if (((corner1 != corner2) && (corner2 != corner3)) && (corner3 != corner1))
                             {
-                                Vector3 direction = lhs - origin;
-                                Vector3 vector7 = vector5 - lhs;
-                                Vector3 vector8 = origin - vector5;
-                                Ray ray = new Ray(origin, direction);
-                                Ray ray2 = new Ray(lhs, vector7);
-                                Ray ray3 = new Ray(vector5, vector8);
-                                Vector3 p = ((origin + lhs) + vector5) / 3f;
+                                Vector3 edge1 = corner2 - corner1;
+                                Vector3 edge2 = corner3 - corner2;
+                                Vector3 edge3 = corner1 - corner3;
+                                Ray ray = new Ray(corner1, edge1);
+                                Ray ray2 = new Ray(corner2, edge2);
+                                Ray ray3 = new Ray(corner3, edge3);
+                                Vector3 centroid = ((corner1 + corner2) + corner3) / 3f;
                                 float distance = 0f;
                                 // A triangle is kept if any edge reaches the visible box within
                                 // the edge's own length (the squared hit distance is compared with
                                 // the squared edge length), or if its centroid is inside the box.
                                 // The centroid test catches a triangle large enough to enclose the
                                 // box with no edge touching it.
-                                bool flag2 = (((this.m_visibleBox.IntersectRay(ray, out distance) && ((distance * distance) < direction.sqrMagnitude)) || (this.m_visibleBox.IntersectRay(ray2, out distance) && ((distance * distance) < vector7.sqrMagnitude))) || (this.m_visibleBox.IntersectRay(ray3, out distance) && ((distance * distance) < vector8.sqrMagnitude))) || this.m_visibleBox.Contains(p);
-                                if (flag2)
+                                bool touchesVisibleBox = (((this.m_visibleBox.IntersectRay(ray, out distance) && ((distance * distance) < edge1.sqrMagnitude)) || (this.m_visibleBox.IntersectRay(ray2, out distance) && ((distance * distance) < edge2.sqrMagnitude))) || (this.m_visibleBox.IntersectRay(ray3, out distance) && ((distance * distance) < edge3.sqrMagnitude))) || this.m_visibleBox.Contains(centroid);
+                                if (touchesVisibleBox)
                                 {
-                                    this.m_waterAreas.Add(origin);
-                                    this.m_waterAreas.Add(lhs);
-                                    this.m_waterAreas.Add(vector5);
+                                    this.m_waterAreas.Add(corner1);
+                                    this.m_waterAreas.Add(corner2);
+                                    this.m_waterAreas.Add(corner3);
                                 }
                             }
                         }
@@ -206,18 +206,18 @@ public class MapAiPathGenerator : MonoBehaviour
         {
             AstarPath.active.Scan();
         }
-        DebugUtils.LogDan("Finished building AI " + (Time.realtimeSinceStartup - realtimeSinceStartup));
+        DebugUtils.LogDan("Finished building AI " + (Time.realtimeSinceStartup - startTime));
     }
 
     private void BuildSeaSurface()
     {
         CoastlineProcessor processor = new CoastlineProcessor(this.m_poiVectors, CoastlineProcessor.eBuildMode.LAND);
-        Vector3 rhs = this.m_bounds.WorldCentre - (this.m_bounds.WorldSize * 0.5f);
-        Vector3 vector2 = this.m_bounds.WorldCentre + (this.m_bounds.WorldSize * 0.5f);
-        Bounds2d processingBounds = new Bounds2d(rhs.x, rhs.y, vector2.x, vector2.y);
+        Vector3 worldMin = this.m_bounds.WorldCentre - (this.m_bounds.WorldSize * 0.5f);
+        Vector3 worldMax = this.m_bounds.WorldCentre + (this.m_bounds.WorldSize * 0.5f);
+        Bounds2d processingBounds = new Bounds2d(worldMin.x, worldMin.y, worldMax.x, worldMax.y);
         processor.SetProcessingBounds(processingBounds);
         processor.Process();
-        int num = 0;
+        int coastlineCount = 0;
         CoastlinesProcessed coastlinesProcessed = processor.CoastlinesProcessed;
         if (coastlinesProcessed.CoastlinesToRender.Count > 0)
         {
@@ -226,7 +226,7 @@ public class MapAiPathGenerator : MonoBehaviour
                 if (processingBounds.IsInside(coastlinesProcessed.CoastlinesToRender[i].Points))
                 {
                     Vector2[] points = coastlinesProcessed.CoastlinesToRender[i].Points.ToArray();
-                    int[] numArray = PolygonTriangulator.Triangulate(points, 0);
+                    int[] triangleIndices = PolygonTriangulator.Triangulate(points, 0);
                     // Coastline vertices are converted through the TileManager transform, so they
                     // end up in world space.
                     List<Vector3> coastline = new List<Vector3>(points.Length);
@@ -237,21 +237,21 @@ public class MapAiPathGenerator : MonoBehaviour
                     // A coastline is added once per qualifying polygon, while its ground triangles
                     // share the same vertex list.
                     this.m_coastlines.Add(coastline);
-                    int num5 = numArray.Length / 3;
-                    for (int k = 0; k < num5; k++)
+                    int triangleCount = triangleIndices.Length / 3;
+                    for (int k = 0; k < triangleCount; k++)
                     {
                         int index = k * 3;
-                        this.m_groundAreas.Add(coastline[numArray[index]]);
-                        this.m_groundAreas.Add(coastline[numArray[index + 1]]);
-                        this.m_groundAreas.Add(coastline[numArray[index + 2]]);
+                        this.m_groundAreas.Add(coastline[triangleIndices[index]]);
+                        this.m_groundAreas.Add(coastline[triangleIndices[index + 1]]);
+                        this.m_groundAreas.Add(coastline[triangleIndices[index + 2]]);
                     }
-                    num++;
+                    coastlineCount++;
                 }
             }
         }
         // When no coastline qualifies, the whole visible box counts as ground. This is stored as
         // two triangles (six vertices) at y = 0, matching the triple layout of m_groundAreas.
-        if (num == 0)
+        if (coastlineCount == 0)
         {
             this.m_groundAreas.Add(new Vector3(this.m_visibleBox.min.x, 0f, this.m_visibleBox.min.z));
             this.m_groundAreas.Add(new Vector3(this.m_visibleBox.min.x, 0f, this.m_visibleBox.max.z));
@@ -265,9 +265,9 @@ public class MapAiPathGenerator : MonoBehaviour
     public void BuildWays(PoiVectors poiVectors, MapBounds bounds)
     {
         base.transform.localPosition = this.m_initialLocalPosition;
-        float num = base.transform.lossyScale.x;
-        this.m_visibleBox = new Bounds(Vector3.zero, Vector3.one * this.visibleBoundsLength * num);
-        this.m_playAreaBox = new Bounds(Vector3.zero, Vector3.one * this.playAreaBoundsLength * num);
+        float scale = base.transform.lossyScale.x;
+        this.m_visibleBox = new Bounds(Vector3.zero, Vector3.one * this.visibleBoundsLength * scale);
+        this.m_playAreaBox = new Bounds(Vector3.zero, Vector3.one * this.playAreaBoundsLength * scale);
         this.Clear();
         this.m_poiVectors = poiVectors;
         foreach (KeyValuePair<int, MapWay> pair in this.m_poiVectors.Ways)
@@ -320,9 +320,9 @@ public class MapAiPathGenerator : MonoBehaviour
     public void BuildWays(List<MapTileVectors> vectorTiles, MapBounds bounds)
     {
         base.transform.localPosition = this.m_initialLocalPosition;
-        float num = base.transform.lossyScale.x;
-        this.m_visibleBox = new Bounds(Vector3.zero, Vector3.one * this.visibleBoundsLength * num);
-        this.m_playAreaBox = new Bounds(Vector3.zero, Vector3.one * this.playAreaBoundsLength * num);
+        float scale = base.transform.lossyScale.x;
+        this.m_visibleBox = new Bounds(Vector3.zero, Vector3.one * this.visibleBoundsLength * scale);
+        this.m_playAreaBox = new Bounds(Vector3.zero, Vector3.one * this.playAreaBoundsLength * scale);
         this.Clear();
         this.m_vectorTiles = vectorTiles;
         foreach (MapTileVectors vectors in this.m_vectorTiles)
@@ -394,20 +394,20 @@ public class MapAiPathGenerator : MonoBehaviour
         // -180/180 seam.
         for (int i = 0; i < count; i++)
         {
-            NavPoint point2 = (i <= 0) ? this.spawnPoints[count - 1] : this.spawnPoints[i - 1];
-            NavPoint point3 = this.spawnPoints[i];
+            NavPoint previous = (i <= 0) ? this.spawnPoints[count - 1] : this.spawnPoints[i - 1];
+            NavPoint spawnPoint = this.spawnPoints[i];
             // angleToNext ends up as the sum of the gaps to both ring neighbours. For angles -170,
             // 10 and 100, the point at 10 gets 180 + 90 = 270. The point at -170 gets 90 (from
             // 100, across the seam) + 180 = 270.
-            point3.angleToNext = Mathf.Abs(Mathf.DeltaAngle(point2.angle, point3.angle));
-            NavPoint point4 = (i >= (count - 1)) ? this.spawnPoints[0] : this.spawnPoints[i + 1];
-            point3.angleToNext += Mathf.Abs(Mathf.DeltaAngle(point3.angle, point4.angle));
+            spawnPoint.angleToNext = Mathf.Abs(Mathf.DeltaAngle(previous.angle, spawnPoint.angle));
+            NavPoint next = (i >= (count - 1)) ? this.spawnPoints[0] : this.spawnPoints[i + 1];
+            spawnPoint.angleToNext += Mathf.Abs(Mathf.DeltaAngle(spawnPoint.angle, next.angle));
         }
         // Sorts by descending angleToNext, so the most isolated points are tried first.
         this.spawnPoints.Sort(delegate (NavPoint a, NavPoint b) {
             return (!(a.angleToNext > b.angleToNext)) ? 1 : -1;
         });
-        int num3 = 0;
+        int placedCount = 0;
         for (int j = 0; j < count; j++)
         {
             NavPoint potentialSpawnPoint = this.spawnPoints[j];
@@ -418,8 +418,8 @@ public class MapAiPathGenerator : MonoBehaviour
                 continue;
             }
             this.CreateSpawnerAtNavPoint(potentialSpawnPoint);
-            num3++;
-            if (num3 == this.desiredSpawnpoints)
+            placedCount++;
+            if (placedCount == this.desiredSpawnpoints)
             {
                 break;
             }
@@ -427,26 +427,26 @@ public class MapAiPathGenerator : MonoBehaviour
         // The second pass runs only when the first pass fell short. It revisits the refused points
         // with the smaller minAngleDefinite. Points it accepts also become part of the spacing
         // check for later candidates.
-        if ((num3 < this.desiredSpawnpoints) && this.preventCloseSpawners)
+        if ((placedCount < this.desiredSpawnpoints) && this.preventCloseSpawners)
         {
-            DebugUtils.LogDan(string.Format("{0} spawners placed upon preferred distance. Looking through rejected spawners", num3));
-            int num4 = this.rejectedSpawnPoints.Count;
-            for (int k = 0; k < num4; k++)
+            DebugUtils.LogDan(string.Format("{0} spawners placed upon preferred distance. Looking through rejected spawners", placedCount));
+            int rejectedCount = this.rejectedSpawnPoints.Count;
+            for (int k = 0; k < rejectedCount; k++)
             {
-                NavPoint item = this.rejectedSpawnPoints[k];
-                if (this.IsTooCloseToExistingSpawners(item, this.minAngleDefinite))
+                NavPoint rejectedPoint = this.rejectedSpawnPoints[k];
+                if (this.IsTooCloseToExistingSpawners(rejectedPoint, this.minAngleDefinite))
                 {
                     continue;
                 }
-                this.CreateSpawnerAtNavPoint(item);
-                num3++;
-                if (num3 == this.desiredSpawnpoints)
+                this.CreateSpawnerAtNavPoint(rejectedPoint);
+                placedCount++;
+                if (placedCount == this.desiredSpawnpoints)
                 {
                     break;
                 }
             }
         }
-        DebugUtils.LogDan(string.Format("{0} spawners placed", num3));
+        DebugUtils.LogDan(string.Format("{0} spawners placed", placedCount));
     }
 
     public bool WereEnoughSpawnPointsCreated()
@@ -478,24 +478,24 @@ public class MapAiPathGenerator : MonoBehaviour
         this.acceptedSpawnPoints.Add(potentialSpawnPoint);
         if (this.createSpawnPointGameObjects)
         {
-            GameObject obj2;
+            GameObject spawner;
             if (this.spawnerPrefab)
             {
-                obj2 = UnityEngine.Object.Instantiate(this.spawnerPrefab) as GameObject;
+                spawner = UnityEngine.Object.Instantiate(this.spawnerPrefab) as GameObject;
             }
             else
             {
-                obj2 = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+                spawner = GameObject.CreatePrimitive(PrimitiveType.Sphere);
                 // The sphere stands in for a missing prefab so placements remain visible.
-                obj2.transform.localScale = Vector3.one * 0.2f;
-                obj2.GetComponent<Renderer>().material.color = Color.red;
+                spawner.transform.localScale = Vector3.one * 0.2f;
+                spawner.GetComponent<Renderer>().material.color = Color.red;
             }
-            obj2.transform.parent = potentialSpawnPoint.transform;
+            spawner.transform.parent = potentialSpawnPoint.transform;
             // The spawner is placed at its NavPoint's origin, with its forward axis pointing along
             // the local up axis.
-            obj2.transform.localRotation = Quaternion.LookRotation(Vector3.up, Vector3.back);
-            obj2.transform.localPosition = Vector3.zero;
-            this.spawnPointGameObjects.Add(obj2);
+            spawner.transform.localRotation = Quaternion.LookRotation(Vector3.up, Vector3.back);
+            spawner.transform.localPosition = Vector3.zero;
+            this.spawnPointGameObjects.Add(spawner);
         }
     }
 
@@ -512,32 +512,32 @@ public class MapAiPathGenerator : MonoBehaviour
     private void MergeNearNodes()
     {
         Debug.LogError("MergeNearNodes is broken. Needs to be moved to NavPointManager");
-        float num = this.mergeThreshold * this.mergeThreshold;
+        float mergeThresholdSq = this.mergeThreshold * this.mergeThreshold;
         foreach (NavPoint point in this.pointList)
         {
             if (!(point == null))
             {
                 for (int i = 0; i < point.connections.Length; i++)
                 {
-                    NavPoint point2 = point.connections[i];
-                    Vector3 b = point2.transform.position - point.transform.position;
-                    if ((b == Vector3.zero) || (b.sqrMagnitude < num))
+                    NavPoint neighbour = point.connections[i];
+                    Vector3 offset = neighbour.transform.position - point.transform.position;
+                    if ((offset == Vector3.zero) || (offset.sqrMagnitude < mergeThresholdSq))
                     {
-                        DebugUtils.LogDan(string.Concat(new object[] { "0 length connection between ", point.gameObject.name, " and ", point2.gameObject.name }));
-                        point2.RemoveConnection(point);
-                        point.RemoveConnection(point2);
-                        for (int j = 0; j < point2.connections.Length; j++)
+                        DebugUtils.LogDan(string.Concat(new object[] { "0 length connection between ", point.gameObject.name, " and ", neighbour.gameObject.name }));
+                        neighbour.RemoveConnection(point);
+                        point.RemoveConnection(neighbour);
+                        for (int j = 0; j < neighbour.connections.Length; j++)
                         {
-                            NavPoint point3 = point2.connections[j];
-                            string streetName = point3.GetStreetName(point2);
-                            point3.RemoveConnection(point2);
-                            if (!point.IsConnectedTo(point3))
+                            NavPoint farNeighbour = neighbour.connections[j];
+                            string streetName = farNeighbour.GetStreetName(neighbour);
+                            farNeighbour.RemoveConnection(neighbour);
+                            if (!point.IsConnectedTo(farNeighbour))
                             {
-                                point.AddConnection(point3, streetName);
-                                point3.AddConnection(point, streetName);
+                                point.AddConnection(farNeighbour, streetName);
+                                farNeighbour.AddConnection(point, streetName);
                             }
                         }
-                        UnityEngine.Object.DestroyImmediate(point2.gameObject);
+                        UnityEngine.Object.DestroyImmediate(neighbour.gameObject);
                         i--;
                     }
                 }
@@ -565,39 +565,39 @@ public class MapAiPathGenerator : MonoBehaviour
             return this.pointDictionary[node];
         }
         Vector3 nodePos = this.GetNodePos(node);
-        bool flag = (this.m_poiVectors != null) ? this.m_poiVectors.IsNodeInsidePlayArea(node) : this.m_playAreaBox.Contains(base.transform.TransformPoint(nodePos));
-        NavPoint item = NavPointManager.Instance().CreateNavPoint(node.ToString());
-        item.transform.parent = base.transform;
-        item.transform.localRotation = Quaternion.identity;
-        item.transform.localPosition = nodePos;
-        item.transform.localScale = Vector3.one;
-        item.m_inPlayArea = flag;
-        this.pointDictionary.Add(node, item);
-        this.pointList.Add(item);
-        return item;
+        bool inPlayArea = (this.m_poiVectors != null) ? this.m_poiVectors.IsNodeInsidePlayArea(node) : this.m_playAreaBox.Contains(base.transform.TransformPoint(nodePos));
+        NavPoint point = NavPointManager.Instance().CreateNavPoint(node.ToString());
+        point.transform.parent = base.transform;
+        point.transform.localRotation = Quaternion.identity;
+        point.transform.localPosition = nodePos;
+        point.transform.localScale = Vector3.one;
+        point.m_inPlayArea = inPlayArea;
+        this.pointDictionary.Add(node, point);
+        this.pointList.Add(point);
+        return point;
     }
 
     private void BuildWay(List<int> nodes, string streetName)
     {
         for (int i = 0; i < (nodes.Count - 1); i++)
         {
-            Vector3 nodePos = this.GetNodePos(nodes[i]);
-            Vector3 vector2 = this.GetNodePos(nodes[i + 1]);
-            nodePos = base.transform.TransformPoint(nodePos);
-            vector2 = base.transform.TransformPoint(vector2);
+            Vector3 startPos = this.GetNodePos(nodes[i]);
+            Vector3 endPos = this.GetNodePos(nodes[i + 1]);
+            startPos = base.transform.TransformPoint(startPos);
+            endPos = base.transform.TransformPoint(endPos);
             // Both ends are tested in world space. A segment is kept if either end lies inside the
             // visible box, so segments that cross the boundary survive.
-            if (this.m_visibleBox.Contains(nodePos) || this.m_visibleBox.Contains(vector2))
+            if (this.m_visibleBox.Contains(startPos) || this.m_visibleBox.Contains(endPos))
             {
-                NavPoint orMakePointForNode = this.GetOrMakePointForNode(nodes[i]);
-                NavPoint point2 = this.GetOrMakePointForNode(nodes[i + 1]);
+                NavPoint startPoint = this.GetOrMakePointForNode(nodes[i]);
+                NavPoint endPoint = this.GetOrMakePointForNode(nodes[i + 1]);
                 // Prevents a duplicate connection when two ways share a segment.
-                if (!orMakePointForNode.IsConnectedTo(point2))
+                if (!startPoint.IsConnectedTo(endPoint))
                 {
-                    NavPointManager.Connection connection = NavPointManager.Instance().Connect(orMakePointForNode, point2, streetName);
+                    NavPointManager.Connection connection = NavPointManager.Instance().Connect(startPoint, endPoint, streetName);
                     // Zero-length segments are still connected but flagged. TidyUpBadConnections
                     // in the callers handles them later.
-                    if (nodePos == vector2)
+                    if (startPos == endPos)
                     {
                         NavPointManager.Instance().FlagBadConnection(connection);
                     }
@@ -616,8 +616,7 @@ public class MapAiPathGenerator : MonoBehaviour
             {
                 if (vectors.Nodes.ContainsKey(nodeID))
                 {
-                    MapCoord nodePosMapCoord = vectors.Nodes[nodeID];
-                    return MapUtils.MapToLocalPos(nodePosMapCoord);
+                    return MapUtils.MapToLocalPos(vectors.Nodes[nodeID]);
                 }
             }
         }
@@ -638,22 +637,22 @@ public class MapAiPathGenerator : MonoBehaviour
         Gizmos.color = Color.cyan;
         // The water and ground lists store triangles as consecutive triples, and any leftover
         // vertices are ignored.
-        int num = this.m_waterAreas.Count / 3;
-        for (int i = 0; i < num; i++)
+        int waterTriangleCount = this.m_waterAreas.Count / 3;
+        for (int i = 0; i < waterTriangleCount; i++)
         {
-            int num3 = i * 3;
-            Gizmos.DrawLine(this.m_waterAreas[num3], this.m_waterAreas[num3 + 1]);
-            Gizmos.DrawLine(this.m_waterAreas[num3 + 1], this.m_waterAreas[num3 + 2]);
-            Gizmos.DrawLine(this.m_waterAreas[num3 + 2], this.m_waterAreas[num3]);
+            int firstIndex = i * 3;
+            Gizmos.DrawLine(this.m_waterAreas[firstIndex], this.m_waterAreas[firstIndex + 1]);
+            Gizmos.DrawLine(this.m_waterAreas[firstIndex + 1], this.m_waterAreas[firstIndex + 2]);
+            Gizmos.DrawLine(this.m_waterAreas[firstIndex + 2], this.m_waterAreas[firstIndex]);
         }
         Gizmos.color = Color.green;
-        int num4 = this.m_groundAreas.Count / 3;
-        for (int j = 0; j < num4; j++)
+        int groundTriangleCount = this.m_groundAreas.Count / 3;
+        for (int j = 0; j < groundTriangleCount; j++)
         {
-            int num6 = j * 3;
-            Gizmos.DrawLine(this.m_groundAreas[num6], this.m_groundAreas[num6 + 1]);
-            Gizmos.DrawLine(this.m_groundAreas[num6 + 1], this.m_groundAreas[num6 + 2]);
-            Gizmos.DrawLine(this.m_groundAreas[num6 + 2], this.m_groundAreas[num6]);
+            int firstIndex = j * 3;
+            Gizmos.DrawLine(this.m_groundAreas[firstIndex], this.m_groundAreas[firstIndex + 1]);
+            Gizmos.DrawLine(this.m_groundAreas[firstIndex + 1], this.m_groundAreas[firstIndex + 2]);
+            Gizmos.DrawLine(this.m_groundAreas[firstIndex + 2], this.m_groundAreas[firstIndex]);
         }
     }
 }

@@ -284,8 +284,8 @@ public class MapController : MonoBehaviour
         // Tiles are set up first so MapToLocalPos below uses the new layout; the Scroll then
         // shifts the map to bring the coord to the origin.
         TileManager.Instance().SetupTiles( m_mapCoord, true );
-        Vector3 transform = MapUtils.MapToLocalPos( m_mapCoord );
-        Scroll( -transform.x, -transform.y );
+        Vector3 centreOffset = MapUtils.MapToLocalPos( m_mapCoord );
+        Scroll( -centreOffset.x, -centreOffset.y );
         m_bounds.Recalculate();
 
         POIRenderer.Instance().Clear( true );
@@ -451,8 +451,8 @@ public class MapController : MonoBehaviour
                 bool floorToCeilHop = ( oldZoom != Mathf.FloorToInt( zoom ) );
                 TileManager.Instance().SetupTiles( m_mapCoord, floorToCeilHop );
 
-                Vector3 transform = MapUtils.MapToLocalPos( m_mapCoord );
-                Scroll( -transform.x, -transform.y );
+                Vector3 centreOffset = MapUtils.MapToLocalPos( m_mapCoord );
+                Scroll( -centreOffset.x, -centreOffset.y );
             }
         }
     }

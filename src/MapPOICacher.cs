@@ -11,7 +11,7 @@ public class MapPOICacher : MonoBehaviour
 {
 	public delegate void POIAddRemoveCallback(MapPOI newPoi, bool added);
 
-	POIAddRemoveCallback m_poiAddedCallback;
+	POIAddRemoveCallback m_poiAddRemoveCallback;
 
 	bool m_cachingCancelled;
 
@@ -111,7 +111,7 @@ public class MapPOICacher : MonoBehaviour
 	{
 		// The callback is replaced on every call, so only the latest caller receives later add and
 		// remove events, including those from tiles queued earlier.
-		m_poiAddedCallback = callback;
+		m_poiAddRemoveCallback = callback;
 
 		int centreX, centreY;
 		MapUtils.GetTiles(coord, 11, out centreX, out centreY);
@@ -155,7 +155,7 @@ public class MapPOICacher : MonoBehaviour
 				{
 					foreach(MapPOI tPoi in currentTile.POIs.Values)
 					{
-						m_poiAddedCallback(tPoi, true);
+						m_poiAddRemoveCallback(tPoi, true);
 					}
 					continue;
 				}
@@ -251,7 +251,7 @@ public class MapPOICacher : MonoBehaviour
 			{
 				foreach (MapPOI poi in poiTile.POIs.Values)
 				{
-					m_poiAddedCallback(poi, true);
+					m_poiAddRemoveCallback(poi, true);
 				}
 
 				m_queue.RemoveAt(0);
@@ -307,12 +307,12 @@ public class MapPOICacher : MonoBehaviour
 
 		if (worstTile != null)
 		{
-			Assert.Test(m_poiAddedCallback != null, "NO POI CALLBACK");
+			Assert.Test(m_poiAddRemoveCallback != null, "NO POI CALLBACK");
 
 			// telegraph to sector system that they need to delete the poi
 			foreach (MapPOI poi in m_tiles[worstTile].POIs.Values)
 			{
-				m_poiAddedCallback(poi, false);
+				m_poiAddRemoveCallback(poi, false);
 			}
 
 			m_tiles.Remove(worstTile);

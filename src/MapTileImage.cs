@@ -128,7 +128,7 @@ public class MapTileImage : MapTileData
 				// is downloaded.
 				if(m_tileHandles.Count>0)
 				{
-					m_retries = 3; // Number of retries on download error
+					m_retries = MAX_RETRIES; // Number of retries on download error
 					MapTileDownloader.Instance().DownloadData(this, m_tileHandles[0].transform, ImageDownloaded);	
 				}
 			}

@@ -327,7 +327,7 @@ public class MapTilePOI : MapTileData
 					writer.Write(desc.Value.coord.Longitude);
 					// BinaryWriter throws on a null string, so a missing name is saved as empty.
 					writer.Write(desc.Value.name ?? string.Empty);
-					writer.Write((byte)desc.Value.kind);
+					writer.Write(desc.Value.kind);
 				}
 			}
 		}

@@ -47,7 +47,7 @@ public class MapTileVectors : MapTileData
 		{
 			// The cache time is in minutes. Stale files are left unread, so the tile stays invalid
 			// and gets downloaded again.
-			var timeDelta = DateTime.Now - (DateTime)File.GetLastWriteTime( m_filepath );
+			var timeDelta = DateTime.Now - File.GetLastWriteTime( m_filepath );
 			if( timeDelta.TotalMinutes <= MapSettings.CacheExpiryTime() )
 			{	// Don't load if older than the cache time.
 				ReadFromDisk();
@@ -107,10 +107,10 @@ public class MapTileVectors : MapTileData
 				{
 					// Ways are built from the node map, so the nodes must be filled first. A null
 					// result means the way is skipped.
-					MapWay mapWay = MapWay.CreateMapWay (way, m_nodes, (int) way.way_id);
+					MapWay mapWay = MapWay.CreateMapWay (way, m_nodes, way.way_id);
 					if(mapWay != null)
 					{
-						m_ways [(int)way.way_id] = mapWay;
+						m_ways [way.way_id] = mapWay;
 					}
 				}
 			}

@@ -182,7 +182,7 @@ public class MapTileWays : MapTileData
 				{
 					// Unlike MapTilePOI files, this file has no version byte; the layout must
 					// exactly mirror WriteToDisk.
-					int nodeKey = (int) reader.ReadInt32();
+					int nodeKey = reader.ReadInt32();
 
 					float lat = reader.ReadSingle();
 					float lon = reader.ReadSingle();
@@ -191,10 +191,10 @@ public class MapTileWays : MapTileData
 				}
 
 				// read ways
-				int wayCount = (int) reader.ReadInt32();
+				int wayCount = reader.ReadInt32();
 				for (int i = 0; i < wayCount; i++)
 				{
-					int wayKey = (int)reader.ReadInt32();
+					int wayKey = reader.ReadInt32();
 					MapWay way = new MapWay(wayKey);
 
 					// read area flag and skip it
@@ -205,10 +205,10 @@ public class MapTileWays : MapTileData
 					// read pointwise info
 					Vector3 lastPoint = Vector3.zero;
 
-					nodeCount = (int)reader.ReadInt32();
+					nodeCount = reader.ReadInt32();
 					for (int j = 0; j < nodeCount; j++)
 					{
-						int nodeKey = (int)reader.ReadInt32();
+						int nodeKey = reader.ReadInt32();
 						Vector3 nodePos = MapUtils.MapToLocalPos(m_nodes[nodeKey]);
 
 						// dont add points that are closer than 2 cms
@@ -256,7 +256,7 @@ public class MapTileWays : MapTileData
 					writer.Write(wayData.areaFlag.ToString());
 					// A null name would throw here; names from the download are never null.
 					writer.Write(wayData.name);
-					writer.Write((int)wayData.nodes.Count);
+					writer.Write(wayData.nodes.Count);
 
 					foreach (int nodeDesc in wayData.nodes)
 					{

@@ -25,7 +25,7 @@ public class MapUtils
 	{
 	    MapCoord coord = new MapCoord(0, 0);
         int numTiles = GetCountTiles( zoom );
-        float yPos = (float)y / (float)numTiles;
+        float yPos = (float)y / numTiles;
 	    // Inverse of GetTilesFloat; y runs from 0 at the top edge to numTiles at the bottom.
 	    coord.Latitude  = GetMercatorToLat(Mathf.PI * (1 - 2*yPos));
 	    coord.Longitude = -180 + 360.0f*x / numTiles;

@@ -85,7 +85,7 @@ public class MapWay : System.ICloneable
 			
 			if(k == MapDictionary.HIGHWAY_ID)
 			{
-				uint v = tagData.thing;
+				uint v = tagData.fnv_v;
 				// The break ends the whole tag scan, so any tags after this one, including name
 				// and layer tags, are never read.
 				if(v == MapDictionary.FOOTWAY_ID || v == MapDictionary.STEPS_ID || v == MapDictionary.CONVEYOR_ID)
@@ -120,7 +120,7 @@ public class MapWay : System.ICloneable
 			}
 			else if(k == MapDictionary.LANDUSE_ID)
 			{
-				uint v = tagData.thing;
+				uint v = tagData.fnv_v;
 				
 				// Each break below also ends the scan once a surface is found, so a name tag only
 				// counts if it came earlier.
@@ -153,7 +153,7 @@ public class MapWay : System.ICloneable
 			}
 			else if(k == MapDictionary.AMENITY_ID)
 			{
-				uint v = tagData.thing;
+				uint v = tagData.fnv_v;
 				if (v == MapDictionary.PARKING_ID)
 				{
 					isCarPark = true;
@@ -162,7 +162,7 @@ public class MapWay : System.ICloneable
 			else if (k == MapDictionary.LEISURE_ID)
 			{
 				
-				uint v = tagData.thing;
+				uint v = tagData.fnv_v;
 				
 				if(v == MapDictionary.PARK_ID || v == MapDictionary.PITCH_ID || v == MapDictionary.GOLF_COURSE_ID)
 				{
@@ -172,7 +172,7 @@ public class MapWay : System.ICloneable
 			}
 			else if(k == MapDictionary.WATERWAY_ID)
 			{
-				uint v = tagData.thing;
+				uint v = tagData.fnv_v;
 				if(v == MapDictionary.RIVERBANK_ID || v == MapDictionary.DOCK_ID)
 				{
 					isWater = true;
@@ -182,7 +182,7 @@ public class MapWay : System.ICloneable
 			else if (k == MapDictionary.NATURAL_ID)
 			{
 				
-				uint v = tagData.thing;
+				uint v = tagData.fnv_v;
 				if(v == MapDictionary.WATER_ID)
 				{
 					isWater = true;

@@ -75,17 +75,17 @@ public class NavPoint : MonoBehaviour
 	{
 		if (visible && showMainRenderer)
 		{
-			if (!marker && (bool)pointMarkerPool)
+			if (!marker && pointMarkerPool)
 			{
 				marker = pointMarkerPool.GetObject();
-				if ((bool)marker)
+				if (marker)
 				{
 					marker.position = base.transform.position;
-					markerRenderer = ((Component)marker).GetComponent<Renderer>();
+					markerRenderer = marker.GetComponent<Renderer>();
 				}
 			}
 		}
-		else if ((bool)marker)
+		else if (marker)
 		{
 			pointMarkerPool.ReturnToPool(marker);
 			marker = null;
@@ -95,7 +95,7 @@ public class NavPoint : MonoBehaviour
 
 	private void SetMarkerColor(Color color)
 	{
-		if ((bool)markerRenderer)
+		if (markerRenderer)
 		{
 			markerRenderer.material.color = color;
 		}
@@ -125,23 +125,22 @@ public class NavPoint : MonoBehaviour
 		nextInPath = point;
 		SetLocked();
 		nextInPath.SetEndOfPath();
-		Vector3 vector = point.transform.position - base.transform.position;
-		float num = vector.magnitude + markerSpacingOffset;
+		Vector3 toPoint = point.transform.position - base.transform.position;
+		float pathLength = toPoint.magnitude + markerSpacingOffset;
 		// Leftover distance carries into the next segment so spacing stays even across corners: 25
 		// units at spacing 10 gives 2 markers and passes on 5.
-		int num2 = (int)(num / pathMarkerSpacing);
-		float num3 = pathMarkerSpacing;
-		nextInPath.markerSpacingOffset = num - (float)num2 * pathMarkerSpacing;
+		int markerCount = (int)(pathLength / pathMarkerSpacing);
+		nextInPath.markerSpacingOffset = pathLength - markerCount * pathMarkerSpacing;
 		if (!roadMarkerPool)
 		{
 			return;
 		}
-		pathMarkers = roadMarkerPool.GetObjectArray(num2);
+		pathMarkers = roadMarkerPool.GetObjectArray(markerCount);
 		// The pool may return fewer markers than requested, so both bounds are checked.
-		for (int i = 0; i < num2 && i < pathMarkers.Length; i++)
+		for (int i = 0; i < markerCount && i < pathMarkers.Length; i++)
 		{
-			pathMarkers[i].position = base.transform.position + vector.normalized * (num3 * (float)(i + 1) - markerSpacingOffset);
-			((Component)pathMarkers[i]).GetComponent<Renderer>().material.color = Color.red;
+			pathMarkers[i].position = base.transform.position + toPoint.normalized * (pathMarkerSpacing * (float)(i + 1) - markerSpacingOffset);
+			pathMarkers[i].GetComponent<Renderer>().material.color = Color.red;
 		}
 	}
 
@@ -171,8 +170,7 @@ public class NavPoint : MonoBehaviour
 		}
 		SetMarkerVisible(visible: true);
 		SetMarkerColor(Color.white);
-		NavPoint[] array = connections;
-		foreach (NavPoint navPoint in array)
+		foreach (NavPoint navPoint in connections)
 		{
 			navPoint.SetNotAvailable();
 		}
@@ -186,8 +184,7 @@ public class NavPoint : MonoBehaviour
 	public void SetEndOfPath()
 	{
 		Log("SetEndOfPath");
-		NavPoint[] array = connections;
-		foreach (NavPoint navPoint in array)
+		foreach (NavPoint navPoint in connections)
 		{
 			navPoint.SetAvailable();
 		}
@@ -199,8 +196,7 @@ public class NavPoint : MonoBehaviour
 	public void SetLocked()
 	{
 		Log("SetLocked");
-		NavPoint[] array = connections;
-		foreach (NavPoint navPoint in array)
+		foreach (NavPoint navPoint in connections)
 		{
 			navPoint.SetNotAvailable();
 		}
@@ -238,8 +234,7 @@ public class NavPoint : MonoBehaviour
 			break;
 		case NodeState.End:
 		{
-			NavPoint[] array = connections;
-			foreach (NavPoint navPoint in array)
+			foreach (NavPoint navPoint in connections)
 			{
 				if (navPoint.IsAvailable())
 				{
@@ -298,8 +293,7 @@ public class NavPoint : MonoBehaviour
 	public void SetTreeValue(TreeValue tree)
 	{
 		treeValue = tree;
-		NavPoint[] array = connections;
-		foreach (NavPoint navPoint in array)
+		foreach (NavPoint navPoint in connections)
 		{
 			if (navPoint.treeValue == null)
 			{

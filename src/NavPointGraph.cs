@@ -47,10 +47,10 @@ public class NavPointGraph : NavGraph
 			Debug.LogWarning("Unable to find closest connection in NavPointGraph.GetNearest");
 			return base.GetNearest(position, constraint, hint);
 		}
-		Vector3 vector = position - connection.a.transform.position;
-		Vector3 vector2 = position - connection.b.transform.position;
+		Vector3 toA = position - connection.a.transform.position;
+		Vector3 toB = position - connection.b.transform.position;
 		// Snaps to whichever end of the closest road is nearer, since only points become nodes.
-		if (vector.sqrMagnitude < vector2.sqrMagnitude)
+		if (toA.sqrMagnitude < toB.sqrMagnitude)
 		{
 			return base.GetNearest(connection.a.transform.position, constraint, hint);
 		}

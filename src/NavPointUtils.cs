@@ -321,10 +321,10 @@ public class NavPointUtils : MonoBehaviour {
 		
 		float radiusSquared = radius*radius;
 		
-		foreach(NavPointManager.Connection connectingNavPoint in connections){
+		foreach(NavPointManager.Connection connection in connections){
 
-			Vector3 connectWorldVec = connectingNavPoint.b.m_transform.position - connectingNavPoint.a.m_transform.position;
-			Vector3 posToConnectionStart = worldPos - connectingNavPoint.a.m_transform.position;
+			Vector3 connectWorldVec = connection.b.m_transform.position - connection.a.m_transform.position;
+			Vector3 posToConnectionStart = worldPos - connection.a.m_transform.position;
 
 			//dot product of the posDiff with the direction gives you the unitless scalar projection of the posDiff vector
 			//to the connection vector
@@ -341,8 +341,8 @@ public class NavPointUtils : MonoBehaviour {
 				if (startDistSq < radiusSquared){
 
 					if (logOverlap){
-						Debug.Log("Before " + startDistSq, connectingNavPoint.a);
-						Debug.Log("Before", connectingNavPoint.b);
+						Debug.Log("Before " + startDistSq, connection.a);
+						Debug.Log("Before", connection.b);
 					}
 
 					return true;
@@ -352,12 +352,12 @@ public class NavPointUtils : MonoBehaviour {
 			          connectWorldVec.sqrMagnitude){
 				// if the distance the projected point is outside the bounds of the connection vector:
 				// the closest point on the connection is pointB
-				float endDistSq = (connectingNavPoint.b.m_transform.position - worldPos).sqrMagnitude;
+				float endDistSq = (connection.b.m_transform.position - worldPos).sqrMagnitude;
 				
 				if (endDistSq < radiusSquared){
 					if (logOverlap){
-						Debug.Log("After", connectingNavPoint.a);
-						Debug.Log("After " + endDistSq, connectingNavPoint.b);
+						Debug.Log("After", connection.a);
+						Debug.Log("After " + endDistSq, connection.b);
 					}
 					
 					return true;
@@ -372,8 +372,8 @@ public class NavPointUtils : MonoBehaviour {
 				if (perpendicularDist < radius){
 
 					if (logOverlap){
-						Debug.Log("Intersect " + perpendicularDist, connectingNavPoint.a);
-						Debug.Log("Intersect", connectingNavPoint.b);
+						Debug.Log("Intersect " + perpendicularDist, connection.a);
+						Debug.Log("Intersect", connection.b);
 					}
 
 					return true;

@@ -233,7 +233,7 @@ public class PoiVectorRenderer : MonoBehaviour
 	void BuildWay(List<int> nodes, int wayID, BatchLineRenderer lineRenderer)
 	{
 		if(lineRenderer == null) return;
-		// Each segment gets its neighbouring points as prevPos and prev2Pos, which the line
+		// Each segment gets its neighbouring points as prevPos and afterNextPos, which the line
 		// renderer can use to join segments; at open ends they fall back to the segment's own
 		// endpoints.
 		for(int i = 0; i < nodes.Count - 1; ++i)
@@ -245,7 +245,7 @@ public class PoiVectorRenderer : MonoBehaviour
 				Vector3 currPos = GetNodePos(nodes[i]);
 				Vector3 nextPos = GetNodePos(nodes[i + 1]);
 				Vector3 prevPos = currPos;
-				Vector3 prev2Pos = nextPos;
+				Vector3 afterNextPos = nextPos;
 
 				if (i > 0)
 				{
@@ -274,14 +274,14 @@ public class PoiVectorRenderer : MonoBehaviour
 	
 				if (i < nodes.Count-2)
 				{
-					prev2Pos = GetNodePos(nodes[i+2]);
+					afterNextPos = GetNodePos(nodes[i+2]);
 				}
 				else
 				{
 					if (nodes[i+1] == nodes[0])
 					{
 						// We are a closed loop, so the next nextnode is the second node
-						prev2Pos = GetNodePos(nodes[1]);
+						afterNextPos = GetNodePos(nodes[1]);
 					}
 					else 
 					{
@@ -290,12 +290,12 @@ public class PoiVectorRenderer : MonoBehaviour
 						int node = GetSiblingWayNode(wayID, nodes[i + 1], bestDir, true);
 						if(node >= 0 && node != nodes[i])
 						{
-							prev2Pos = GetNodePos(node);
+							afterNextPos = GetNodePos(node);
 						}
 					}
 				}
 
-				lineRenderer.AddLine(currPos, nextPos, prevPos, prev2Pos);
+				lineRenderer.AddLine(currPos, nextPos, prevPos, afterNextPos);
 			}
 		}
 	}

@@ -119,11 +119,11 @@ public class PoiVectors
 	private void DeserialiseVectors(byte[] data) {
 		using (MemoryStream ms = new MemoryStream(data)) {
 			TanksProtobufSerializer serializer = new TanksProtobufSerializer();
-			vector_data.Data messageType = serializer.Deserialize
+			vector_data.Data vectorData = serializer.Deserialize
 				(ms, null, typeof(vector_data.Data)) as vector_data.Data;
 
-			if(messageType != null) {
-				foreach(var node in messageType.node_data) {
+			if(vectorData != null) {
+				foreach(var node in vectorData.node_data) {
 					MapCoord coord;
 					// Nodes that are already present keep their first coordinates; duplicates are
 					// ignored.
@@ -133,7 +133,7 @@ public class PoiVectors
 					}
 				}
 
-				foreach(var way in messageType.way_data) {
+				foreach(var way in vectorData.way_data) {
 					// Nodes are added first because ways are built against the node dictionary.
 					MapWay mapWay = MapWay.CreateMapWay(way, m_nodes, way.way_id);
 					if(mapWay != null) {

@@ -44,11 +44,11 @@ public class RegionEventData
 		if (ht != null)
 		{
 			HashTableReader htReader = new HashTableReader(ht);
-			int e = 0;
-			htReader.Serialise("state", ref e);
+			int stateValue = 0;
+			htReader.Serialise("state", ref stateValue);
 			// The integer maps straight onto eState, so the server's numbering must match the enum
 			// order.
-			m_state = (eState)e;
+			m_state = (eState)stateValue;
 			if (IsInEvent())
 			{
 				htReader.Serialise("eventID", ref m_eventID);
@@ -84,21 +84,19 @@ public class RegionEventData
 	{
 		if (!string.IsNullOrEmpty(m_eventID))
 		{
-			string text = PlayerPrefs.GetString(PlayerData.GetPlayerID() + "_regionEventMetaData", string.Empty);
-			if (!string.IsNullOrEmpty(text))
+			string metaDataJson = PlayerPrefs.GetString(PlayerData.GetPlayerID() + "_regionEventMetaData", string.Empty);
+			if (!string.IsNullOrEmpty(metaDataJson))
 			{
 				m_metaData = new RegionEventMetaData();
-				m_metaData.Serialise(new HashTableReader(text));
+				m_metaData.Serialise(new HashTableReader(metaDataJson));
 				if (m_metaData.m_eventID != m_eventID)
 				{
-					GetRegionEventMetaDataLogic getRegionEventMetaDataLogic = new GetRegionEventMetaDataLogic();
-					getRegionEventMetaDataLogic.Submit();
+					new GetRegionEventMetaDataLogic().Submit();
 				}
 			}
 			else
 			{
-				GetRegionEventMetaDataLogic getRegionEventMetaDataLogic2 = new GetRegionEventMetaDataLogic();
-				getRegionEventMetaDataLogic2.Submit();
+				new GetRegionEventMetaDataLogic().Submit();
 			}
 		}
 	}

@@ -38,10 +38,10 @@ public class ScrollCloudMadeMap : MonoBehaviour
 		Plane plane = new Plane(Vector3.up, Vector3.zero);
 		plane.Raycast(ray, out enter);
 		Vector3 point = ray.GetPoint(enter);
-		Vector3 vector = MapUtils.MapToWorldPos(m_centreCoord);
-		Vector3 vector2 = point - vector;
+		Vector3 centreWorldPos = MapUtils.MapToWorldPos(m_centreCoord);
+		Vector3 offset = point - centreWorldPos;
 		// Shifts the camera so the ground under the viewport centre is the map centre coordinate.
-		Camera.main.transform.position -= vector2;
+		Camera.main.transform.position -= offset;
 	}
 
 	private void OnTransitionToScreenFinished()
@@ -70,11 +70,11 @@ public class ScrollCloudMadeMap : MonoBehaviour
 
 	private void OnZoom(float zoom)
 	{
-		float num = MapController.Instance().GetZoom();
+		float newZoom = MapController.Instance().GetZoom();
 		// Gesture amounts are scaled by 1/100, so a pinch of 50 changes map zoom by 0.5, clamped
 		// to the controller's limits.
-		num += zoom / 100f;
-		num = Mathf.Clamp(num, MapController.Instance().MinZoom(), MapController.Instance().MaxZoom());
-		MapController.Instance().SetZoom(num, refreshAll: false);
+		newZoom += zoom / 100f;
+		newZoom = Mathf.Clamp(newZoom, MapController.Instance().MinZoom(), MapController.Instance().MaxZoom());
+		MapController.Instance().SetZoom(newZoom, refreshAll: false);
 	}
 }

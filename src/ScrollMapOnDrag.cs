@@ -29,11 +29,11 @@ public class ScrollMapOnDrag : MonoBehaviour
 
 			Vector3 mpos = FEScreenManagerInput.Instance().GetActionPosition();
 			Ray ray = Camera.main.ScreenPointToRay( mpos );
-			float e;
-			// If the ray misses the plane, e is left at zero and the anchor becomes the ray
+			float dist;
+			// If the ray misses the plane, dist is left at zero and the anchor becomes the ray
 			// origin.
-			groundPlane.Raycast( ray, out e);
-			groundPosOld = ray.origin + ray.direction * e;
+			groundPlane.Raycast( ray, out dist);
+			groundPosOld = ray.origin + ray.direction * dist;
 		}
 		if( down == false && dragged == true )
 		{

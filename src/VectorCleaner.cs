@@ -1084,11 +1084,11 @@ public class VectorCleaner
 
 		#region Public methods
 
-		public Link (int n1, int n2, int o)
+		public Link (int n1, int n2, int outsideNode)
 		{
 			node1 = n1;
 			node2 = n2;
-			outNode = o;
+			outNode = outsideNode;
 		}
 
 		/// <summary>

@@ -42,7 +42,7 @@ public static class vector_data
 		[ProtoMember(1)]
 		public uint fnv_k;
 		[ProtoMember(2)]
-		public uint thing;
+		public uint fnv_v;
 		[ProtoMember(3)]
 		public string name;
 		[ProtoMember(4)]

@@ -90,7 +90,7 @@ internal class OsmExtract
 			foreach (KeyValuePair<string, string> tag in way.m_tags)
 			{
 				int layer;
-				vector_data.TagData tagData = new vector_data.TagData { fnv_k = FNV1a_32.GetHash(tag.Key), thing = FNV1a_32.GetHash(tag.Value) };
+				vector_data.TagData tagData = new vector_data.TagData { fnv_k = FNV1a_32.GetHash(tag.Key), fnv_v = FNV1a_32.GetHash(tag.Value) };
 				if (tag.Key == "name")
 				{
 					tagData.name = tag.Value;
