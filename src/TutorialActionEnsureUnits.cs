@@ -16,14 +16,14 @@ public class TutorialActionEnsureUnits : TutorialAction
 	public override void Execute()
 	{
 		TankInventory tanks = PlayerData.GetTankInventory();
-		int num = 0;
+		int unitCount = 0;
 		foreach (TankDefinition.TankType type in m_types)
 		{
-			num += tanks.GetNumOfType(type);
+			unitCount += tanks.GetNumOfType(type);
 		}
-		if (num < m_count && m_types.Length > 0)
+		if (unitCount < m_count && m_types.Length > 0)
 		{
-			tanks.AddTanks(m_types[0], m_count - num);
+			tanks.AddTanks(m_types[0], m_count - unitCount);
 		}
 	}
 }

@@ -92,16 +92,16 @@ public class TutorialArrow
 			// still points at the screen or child.
 			if ((bool)transform && !string.IsNullOrEmpty(m_screenChild))
 			{
-				Transform transform2 = GameObjectUtils.FindChildTransform(transform, m_screenChild);
-				if ((bool)transform2)
+				Transform childTransform = GameObjectUtils.FindChildTransform(transform, m_screenChild);
+				if ((bool)childTransform)
 				{
-					transform = transform2;
+					transform = childTransform;
 					if (!string.IsNullOrEmpty(m_screenGrandChild))
 					{
-						Transform transform3 = GameObjectUtils.FindChildTransform(transform, m_screenGrandChild);
-						if ((bool)transform3)
+						Transform grandChildTransform = GameObjectUtils.FindChildTransform(transform, m_screenGrandChild);
+						if ((bool)grandChildTransform)
 						{
-							transform = transform3;
+							transform = grandChildTransform;
 						}
 					}
 				}
@@ -115,8 +115,8 @@ public class TutorialArrow
 		}
 		else if (m_targetType == eType.SPAWN_POINT)
 		{
-			Transform transform4 = null;
-			float num = float.MaxValue;
+			Transform nearestSpawnPoint = null;
+			float nearestDistSq = float.MaxValue;
 			// Among spawn points whose name contains the given text, picks the one nearest the
 			// world origin, compared by squared length to avoid square roots.
 			for (int i = 0; i < SpawnPointsContainer.Instance().transform.childCount; i++)
@@ -125,29 +125,29 @@ public class TutorialArrow
 				if (child.name.Contains(m_spawnPointName))
 				{
 					float sqrMagnitude = child.position.sqrMagnitude;
-					if (sqrMagnitude < num)
+					if (sqrMagnitude < nearestDistSq)
 					{
-						num = sqrMagnitude;
-						transform4 = child;
+						nearestDistSq = sqrMagnitude;
+						nearestSpawnPoint = child;
 					}
 				}
 			}
-			if ((bool)transform4)
+			if ((bool)nearestSpawnPoint)
 			{
-				SetupWorldArrow(transform4, arrow, screenCamera);
+				SetupWorldArrow(nearestSpawnPoint, arrow, screenCamera);
 			}
 		}
 		else if (m_targetType == eType.SALVAGE)
 		{
-			Transform trans2 = GameObjectUtils.FindChildTransformContainingString(SalvageController.Instance().transform, m_salvageName);
-			SetupWorldArrow(trans2, arrow, screenCamera);
+			Transform salvageTransform = GameObjectUtils.FindChildTransformContainingString(SalvageController.Instance().transform, m_salvageName);
+			SetupWorldArrow(salvageTransform, arrow, screenCamera);
 		}
 		else if (m_targetType == eType.FARMING_UI)
 		{
-			Transform transform5 = GameObjectUtils.FindChildTransformContainingString(BuildingsController.Instance().transform, m_buildingName);
+			Transform buildingTransform = GameObjectUtils.FindChildTransformContainingString(BuildingsController.Instance().transform, m_buildingName);
 			// Assumes the building is found and sits under a FarmMapObject; the arrow points at
 			// its "FarmingIcon" child.
-			FarmMapObject farmMapObject = GameObjectUtils.FindComponentInParents(transform5, typeof(FarmMapObject)) as FarmMapObject;
+			FarmMapObject farmMapObject = GameObjectUtils.FindComponentInParents(buildingTransform, typeof(FarmMapObject)) as FarmMapObject;
 			SetupScreenArrow(GameObjectUtils.FindChildTransformContainingString(farmMapObject.transform, "FarmingIcon"), arrow, screenCamera);
 		}
 	}
@@ -163,14 +163,14 @@ public class TutorialArrow
 			Vector3 position = trans.position;
 			// Rotation points the arrow outward from screen centre, e.g. a target right of centre
 			// gives an angle near zero.
-			Vector2 rhs = new Vector2(Screen.width / 2, Screen.height / 2);
-			Vector2 lhs = screenCamera.WorldToScreenPoint(position);
+			Vector2 screenCentre = new Vector2(Screen.width / 2, Screen.height / 2);
+			Vector2 targetScreenPos = screenCamera.WorldToScreenPoint(position);
 			arrow.transform.position = position;
 			Vector3 localPosition = arrow.transform.localPosition;
 			localPosition.z = 0f;
 			arrow.transform.localPosition = localPosition;
 			Vector3 eulerAngles = arrow.transform.localRotation.eulerAngles;
-			eulerAngles.z = MathUtils.AngleBetween(Vector2.right, lhs - rhs);
+			eulerAngles.z = MathUtils.AngleBetween(Vector2.right, targetScreenPos - screenCentre);
 			arrow.transform.localRotation = Quaternion.Euler(eulerAngles);
 			arrow.SetActive(true);
 			m_target = trans;
@@ -186,11 +186,11 @@ public class TutorialArrow
 		if ((bool)trans)
 		{
 			Vector3 position = trans.position;
-			Vector2 rhs = new Vector2(Screen.width / 2, Screen.height / 2);
-			Vector2 vector = Camera.main.WorldToScreenPoint(position);
-			arrow.transform.position = screenCamera.ScreenToWorldPoint(vector);
+			Vector2 screenCentre = new Vector2(Screen.width / 2, Screen.height / 2);
+			Vector2 targetScreenPos = Camera.main.WorldToScreenPoint(position);
+			arrow.transform.position = screenCamera.ScreenToWorldPoint(targetScreenPos);
 			Vector3 eulerAngles = arrow.transform.localRotation.eulerAngles;
-			eulerAngles.z = MathUtils.AngleBetween(Vector2.right, vector - rhs);
+			eulerAngles.z = MathUtils.AngleBetween(Vector2.right, targetScreenPos - screenCentre);
 			arrow.transform.localRotation = Quaternion.Euler(eulerAngles);
 			arrow.SetActive(true);
 			m_target = trans;

@@ -39,8 +39,8 @@ public class TutorialCamera
 			// Unlike the arrow, every spawn point is considered, with no name filter; the one
 			// nearest the origin wins.
 			float bestDistSq = float.MaxValue;
-			int num;
-			for (int i = 0; i < SpawnPointsContainer.Instance().transform.childCount; i = num)
+			int nextIndex;
+			for (int i = 0; i < SpawnPointsContainer.Instance().transform.childCount; i = nextIndex)
 			{
 				Transform spawnPoint = SpawnPointsContainer.Instance().transform.GetChild(i);
 				float sqrMagnitude = spawnPoint.position.sqrMagnitude;
@@ -49,7 +49,7 @@ public class TutorialCamera
 					bestDistSq = sqrMagnitude;
 					target = spawnPoint;
 				}
-				num = i + 1;
+				nextIndex = i + 1;
 			}
 		}
 		else if (m_type == eType.BUILDING)
@@ -64,10 +64,10 @@ public class TutorialCamera
 			{
 				while (enumerator.MoveNext())
 				{
-					GarrisonMapObject current = enumerator.Current;
-					if (current.GetGarrisonInstance().GetNumDefendingTanks() == 0)
+					GarrisonMapObject garrison = enumerator.Current;
+					if (garrison.GetGarrisonInstance().GetNumDefendingTanks() == 0)
 					{
-						target = current.transform;
+						target = garrison.transform;
 						break;
 					}
 				}

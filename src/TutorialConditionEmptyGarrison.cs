@@ -12,8 +12,8 @@ public class TutorialConditionEmptyGarrison : TutorialCondition
 		{
 			while (enumerator.MoveNext())
 			{
-				GarrisonInstance current = enumerator.Current;
-				if (current.GetNumDefendingTanks() == 0)
+				GarrisonInstance garrison = enumerator.Current;
+				if (garrison.GetNumDefendingTanks() == 0)
 				{
 					return true;
 				}

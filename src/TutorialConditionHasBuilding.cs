@@ -28,14 +28,14 @@ public class TutorialConditionHasBuilding : TutorialCondition
 	/// </summary>
 	private int GetNumBuildings(eBuildingType buildingType)
 	{
-		int num = 0;
+		int count = 0;
 		foreach (BuildingInstance building in PlayerData.GetBuildingInventory().m_buildings)
 		{
 			if (building.m_type == m_buildingType)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 }

@@ -17,12 +17,11 @@ public class TutorialConditionHasUnits : TutorialCondition
 	public override bool IsMet()
 	{
 		TankInventory tankInventory = PlayerData.GetTankInventory();
-		int num = 0;
-		TankDefinition.TankType[] types = m_types;
-		foreach (TankDefinition.TankType type in types)
+		int unitCount = 0;
+		foreach (TankDefinition.TankType type in m_types)
 		{
-			num += tankInventory.GetNumOfType(type);
+			unitCount += tankInventory.GetNumOfType(type);
 		}
-		return num >= m_count;
+		return unitCount >= m_count;
 	}
 }

@@ -22,10 +22,10 @@ public class TutorialConditionObjectVisible : TutorialCondition
 		Transform transform = (screen != null) ? screen.transform : null;
 		if ((bool)transform)
 		{
-			Transform transform2 = GameObjectUtils.FindChildTransform(transform, m_childName);
-			if ((bool)transform2)
+			Transform child = GameObjectUtils.FindChildTransform(transform, m_childName);
+			if ((bool)child)
 			{
-				return transform2.gameObject.activeInHierarchy && transform2.lossyScale != Vector3.zero;
+				return child.gameObject.activeInHierarchy && child.lossyScale != Vector3.zero;
 			}
 		}
 		return false;

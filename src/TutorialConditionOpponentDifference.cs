@@ -13,8 +13,8 @@ public class TutorialConditionOpponentDifference : TutorialCondition
 
 	public override bool IsMet()
 	{
-		int baseLevel = PlayerData.GetBaseData().GetBaseLevel();
-		int baseLevel2 = BattleController.Instance().m_baseData.GetBaseLevel();
-		return baseLevel2 >= baseLevel + m_baseLevelDelta;
+		int playerBaseLevel = PlayerData.GetBaseData().GetBaseLevel();
+		int opponentBaseLevel = BattleController.Instance().m_baseData.GetBaseLevel();
+		return opponentBaseLevel >= playerBaseLevel + m_baseLevelDelta;
 	}
 }

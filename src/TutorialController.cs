@@ -24,8 +24,7 @@ public class TutorialController : MonoBehaviour
     bool m_pathDraggingEnabled = true;
  
     /// <summary>
-    /// The lessons pass a literal 5 as the unit count instead of this constant. Keep the two in
-    /// step if either changes.
+    /// The unit count the lessons ask for.
     /// </summary>
     const int m_tanksRequired = 5;
 
@@ -321,11 +320,11 @@ public class TutorialController : MonoBehaviour
        lesson.m_introMessages.Add(new TutorialMessage(Localization.Get("TEXT_Tutorial_Revenge_Intro3"), 1.0f, 0.0f, TutorialMessage.eAlign.TL, null, null));
        lesson.m_introMessages.Add(new TutorialMessage(Localization.Get("TEXT_Tutorial_Revenge_Intro4"), 1.0f, 0.0f, TutorialMessage.eAlign.TL, new TutorialArrow(TutorialArrow.eType.SCREEN, "AttackEnemyBase", "TankReserveV3", "Background"), null));
        lesson.m_introMessages.Add(new TutorialMessage(Localization.Get("TEXT_Tutorial_Revenge_Intro5"), 1.0f, 0.0f, TutorialMessage.eAlign.TL, new TutorialArrow(TutorialArrow.eType.SPAWN_POINT, "Factory", null, null), new TutorialCamera(TutorialCamera.eType.SPAWN_POINT, null)));
-       TutorialMessage message10 = new TutorialMessage(Localization.Get("TEXT_Tutorial_Revenge_Intro6"), 1.0f, 0.0f, TutorialMessage.eAlign.TL, null, new TutorialCamera(TutorialCamera.eType.BUILDING, "BASE"));
+       TutorialMessage baseCameraMessage = new TutorialMessage(Localization.Get("TEXT_Tutorial_Revenge_Intro6"), 1.0f, 0.0f, TutorialMessage.eAlign.TL, null, new TutorialCamera(TutorialCamera.eType.BUILDING, "BASE"));
 
-       HideUnwantedTutorialButtons(message10);
-       ShowGemsBalance(message10, true);
-       lesson.m_introMessages.Add(message10);
+       HideUnwantedTutorialButtons(baseCameraMessage);
+       ShowGemsBalance(baseCameraMessage, true);
+       lesson.m_introMessages.Add(baseCameraMessage);
 
        m_lessons.Add(lesson);
 
@@ -491,7 +490,7 @@ public class TutorialController : MonoBehaviour
        {
            // The same three tank types and count appear in every skip condition and goal of this
            // lesson, and must stay in step.
-           lesson.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+           lesson.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
 
            message = new TutorialMessage(Localization.Get("TEXT_Tutorial_Factory_Intro1"), 1.0f, 0.0f, TutorialMessage.eAlign.BR, null, null); // BottomRight.
 
@@ -509,14 +508,14 @@ public class TutorialController : MonoBehaviour
            lesson.m_introMessages.Add(message);
            lesson.m_introMessages.Add(new TutorialMessage(Localization.Get("TEXT_Tutorial_Factory_Intro2"), 1.0f, 0.0f, TutorialMessage.eAlign.BR, new TutorialArrow(TutorialArrow.eType.BUILDING, "TANK_FACTORY", null, null), new TutorialCamera(TutorialCamera.eType.BUILDING, "TANK_FACTORY")));
            lesson.m_successGoals.Add(new TutorialGoalScreen("TankFactory", true));
-           lesson.m_successGoals.Add(new TutorialGoalUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+           lesson.m_successGoals.Add(new TutorialGoalUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
            lesson.AddReminder( Localization.Get("TEXT_Tutorial_Reminder_Build_Tanks"), 5.0f, "ViewBase", null);
            m_lessons.Add(lesson);
        }
        {
            //press the custom select button
            TutorialEvent lesson2 = new TutorialEvent("TankFactory");
-           lesson2.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+           lesson2.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
            // Skipped as well when tanks are already being built, so the selection and build steps
            // are not repeated.
            lesson2.m_skipConditions.Add(new TutorialConditionBuildingTanks());
@@ -534,7 +533,7 @@ public class TutorialController : MonoBehaviour
        {
            //press the build button
            TutorialEvent lesson3 = new TutorialEvent("TankFactory");
-           lesson3.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+           lesson3.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
            lesson3.m_skipConditions.Add(new TutorialConditionBuildingTanks());
            lesson3.m_introMessages.Add(new TutorialMessage(Localization.Get("TEXT_Tutorial_Tanks_Intro3"), 1.0f, 0.0f, TutorialMessage.eAlign.BL, new TutorialArrow(TutorialArrow.eType.SCREEN, "TankFactory", "BuildButton", null), null));
            // The goal is to have at least one tank in production.
@@ -546,7 +545,7 @@ public class TutorialController : MonoBehaviour
 
        // pay lesson
        TutorialEvent lesson4 = new TutorialEvent("TankFactory");
-       lesson4.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+       lesson4.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
        TutorialMessage message3 = new TutorialMessage(null, 0.5f, 0.0f, TutorialMessage.eAlign.BR, new TutorialArrow(TutorialArrow.eType.SCREEN, "TankFactory", "PayButton", null), null); // BottomRight.
 
        // Blocks cancelling the production while the player is being pointed at the pay button.
@@ -555,7 +554,7 @@ public class TutorialController : MonoBehaviour
        lesson4.m_introMessages.Add(message3);
        
 
-       lesson4.m_successGoals.Add(new TutorialGoalUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+       lesson4.m_successGoals.Add(new TutorialGoalUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
        lesson4.AddReminder( Localization.Get("TEXT_Tutorial_Reminder_Build_5_Tanks"), 5.0f, null, null);
 
        m_lessons.Add(lesson4);
@@ -594,7 +593,7 @@ public class TutorialController : MonoBehaviour
        message.AddAction(new TutorialActionLogEvent(TutorialActionLogEvent.eEvent.LESSON_STARTED, "7_QuickMatch"));
        // Tops the player up to 5 units before the attack, whatever happened to the tanks they
        // built.
-       message.AddAction(new TutorialActionEnsureUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+       message.AddAction(new TutorialActionEnsureUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
        message.AddAction(new TutorialAction(TutorialAction.eType.TUTORIAL_CONTROLLER, null, null, null, typeof(TutorialController), "EnablePathDragging"));
        lesson.m_introMessages.Add(message);
        lesson.m_introMessages.Add(new TutorialMessage(Localization.Get("TEXT_Tutorial_QuickMatch_Intro2"), 1.0f, 0.0f, TutorialMessage.eAlign.BR, null, null)); // BottomRight.
@@ -765,7 +764,7 @@ public class TutorialController : MonoBehaviour
        // build more tanks lesson
        TutorialEvent lesson = new TutorialEvent("ViewBase");
        // Skipped when the player already has 5 of these units, as are the steps after it.
-       lesson.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+       lesson.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
        TutorialMessage message = new TutorialMessage(Localization.Get("TEXT_Tutorial_BuildMoreTanks_Intro1"), 1.0f, 0.0f, TutorialMessage.eAlign.BL, new TutorialArrow(TutorialArrow.eType.BUILDING, "TANK_FACTORY", null, null), new TutorialCamera(TutorialCamera.eType.BUILDING, "TANK_FACTORY")); // BottomLeft.
 
        HideUnwantedTutorialButtons(message);
@@ -780,14 +779,14 @@ public class TutorialController : MonoBehaviour
        lesson.m_introMessages.Add(message);
 
        lesson.m_successGoals.Add(new TutorialGoalScreen("TankFactory", true));
-       lesson.m_successGoals.Add(new TutorialGoalUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+       lesson.m_successGoals.Add(new TutorialGoalUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
        lesson.AddReminder( Localization.Get("TEXT_Tutorial_Reminder_Build_More_Tanks"), 7.0f, null, null);
 
        m_lessons.Add(lesson);
 
        // press the custom select button
        TutorialEvent lesson2 = new TutorialEvent("TankFactory");
-       lesson2.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+       lesson2.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
        lesson2.m_skipConditions.Add(new TutorialConditionBuildingTanks());
        // The null text only shows the arrow. The first build-tanks lesson already gave the
        // explanation.
@@ -799,7 +798,7 @@ public class TutorialController : MonoBehaviour
 
        // press the build button
        TutorialEvent lesson3 = new TutorialEvent("TankFactory");
-       lesson3.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+       lesson3.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
        lesson3.m_skipConditions.Add(new TutorialConditionBuildingTanks());
        lesson3.m_introMessages.Add(new TutorialMessage(null, 0.5f, 0.0f, TutorialMessage.eAlign.BL, new TutorialArrow(TutorialArrow.eType.SCREEN, "TankFactory", "BuildButton", null), null)); // BottomLeft.
        lesson3.m_successGoals.Add(new TutorialGoalBuildingTanks(1, true));
@@ -809,14 +808,14 @@ public class TutorialController : MonoBehaviour
 
        // pay lesson
        TutorialEvent lesson4 = new TutorialEvent("TankFactory");
-       lesson4.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+       lesson4.m_skipConditions.Add(new TutorialConditionHasUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
        TutorialMessage message3 = new TutorialMessage(null, 0.5f, 0.0f, TutorialMessage.eAlign.BR, new TutorialArrow(TutorialArrow.eType.SCREEN, "TankFactory", "PayButton", null), null); // BottomRight.
 
        message3.AddAction(new TutorialAction(TutorialAction.eType.SCREEN, "TankFactory", "BUSY", "CancelButton", typeof(TutorialTarget), "MakeInactive"));
 
        lesson4.m_introMessages.Add(message3);
 
-       lesson4.m_successGoals.Add(new TutorialGoalUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+       lesson4.m_successGoals.Add(new TutorialGoalUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
        lesson4.AddReminder( Localization.Get("TEXT_Tutorial_Reminder_Build_More_Tanks"), 7.0f, null, null);
        m_lessons.Add(lesson4);
 
@@ -852,7 +851,7 @@ public class TutorialController : MonoBehaviour
        message.AddAction(new TutorialAction(TutorialAction.eType.SCREEN, "ViewBase", null, null, typeof(ViewBaseScreen), "OnClearContextMenu"));
 
        message.AddAction(new TutorialActionLogEvent(TutorialActionLogEvent.eEvent.LESSON_STARTED, "12_RivalAttack"));
-       message.AddAction(new TutorialActionEnsureUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, 5));
+       message.AddAction(new TutorialActionEnsureUnits(new TankDefinition.TankType[]{TankDefinition.TankType.Tank, TankDefinition.TankType.Scout, TankDefinition.TankType.Artillery}, m_tanksRequired));
        message.AddAction(new TutorialAction(TutorialAction.eType.TUTORIAL_CONTROLLER, null, null, null, typeof(TutorialController), "EnablePathDragging"));
        lesson.m_introMessages.Add(message);
 
@@ -1069,18 +1068,18 @@ public class TutorialController : MonoBehaviour
    //------------------------------------------------------------------
    void AddLessonBuildOilSilo()
    {
-       TutorialEvent lesson6 = new TutorialEvent("ViewBase");
+       TutorialEvent waitForFarmLesson = new TutorialEvent("ViewBase");
        // This lesson waits for the farm to be finished. It is skipped when a farm already exists.
-       lesson6.m_skipConditions.Add(new TutorialConditionHasBuilding(eBuildingType.FARM, true));
+       waitForFarmLesson.m_skipConditions.Add(new TutorialConditionHasBuilding(eBuildingType.FARM, true));
        // An empty text, used only to apply the button and gem state.
-       TutorialMessage message21 = new TutorialMessage(string.Empty, 0.0f, 0.0f, TutorialMessage.eAlign.TL, null, null);
-       HideUnwantedTutorialButtons(message21);
-       ShowGemsBalance(message21, false);
-       lesson6.m_introMessages.Add(message21);
+       TutorialMessage farmWaitMessage = new TutorialMessage(string.Empty, 0.0f, 0.0f, TutorialMessage.eAlign.TL, null, null);
+       HideUnwantedTutorialButtons(farmWaitMessage);
+       ShowGemsBalance(farmWaitMessage, false);
+       waitForFarmLesson.m_introMessages.Add(farmWaitMessage);
 
-       lesson6.m_successGoals.Add(new TutorialGoalBuilding(eBuildingType.FARM, 0, 1));
-       lesson6.AddReminder( Localization.Get("TEXT_Tutorial_Reminder_Oil_Farm_Speedup"), 6.0f, "ViewBase", new TutorialConditionIsAtScreen("ViewBase", false));
-       m_lessons.Add(lesson6);
+       waitForFarmLesson.m_successGoals.Add(new TutorialGoalBuilding(eBuildingType.FARM, 0, 1));
+       waitForFarmLesson.AddReminder( Localization.Get("TEXT_Tutorial_Reminder_Oil_Farm_Speedup"), 6.0f, "ViewBase", new TutorialConditionIsAtScreen("ViewBase", false));
+       m_lessons.Add(waitForFarmLesson);
 
        // Oil Silo
        TutorialEvent lesson = new TutorialEvent(null);

@@ -30,14 +30,14 @@ public class TutorialGoalBuilding : TutorialGoal
 		{
 			return PlayerData.GetBaseData().IsBaseCreated() && PlayerData.GetBaseData().GetBaseLevel() >= m_level && GameStateController.Instance().GetTargetState() != GameStateController.eState.ChooseBase;
 		}
-		int num = 0;
+		int count = 0;
 		foreach (BuildingInstance building in PlayerData.GetBuildingInventory().m_buildings)
 		{
 			if (building.m_type == m_type && BuildingStore.Instance().FindBuilding(building.m_defID).m_level >= m_level)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num >= m_count;
+		return count >= m_count;
 	}
 }

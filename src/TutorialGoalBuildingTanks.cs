@@ -15,14 +15,14 @@ public class TutorialGoalBuildingTanks : TutorialGoal
 
 	public override bool IsComplete()
 	{
-		int num = 0;
+		int tanksBuilding = 0;
 		foreach (TankFactoryInstance factory in PlayerData.GetBuildingInventory().m_tankFactories)
 		{
 			if (factory.IsBuilding())
 			{
-				num += factory.GetNumTanksBuilding();
+				tanksBuilding += factory.GetNumTanksBuilding();
 			}
 		}
-		return (num >= m_numTanks) == m_isBuilding;
+		return (tanksBuilding >= m_numTanks) == m_isBuilding;
 	}
 }

@@ -19,11 +19,11 @@ public class TutorialGoalScreen : TutorialGoal
 		{
 			return false;
 		}
-		FEScreen current = FEScreenManager.Instance().GetCurrentScreen();
-		if (current == null || current.name == "TutorialOverlay")
+		FEScreen currentScreen = FEScreenManager.Instance().GetCurrentScreen();
+		if (currentScreen == null || currentScreen.name == "TutorialOverlay")
 		{
 			return false;
 		}
-		return (current.name == m_screen) == m_isAtScreen;
+		return (currentScreen.name == m_screen) == m_isAtScreen;
 	}
 }

@@ -48,11 +48,11 @@ public class TutorialIntroScreen : MonoBehaviour
 
 			GetTutorialBotLogic logic = new GetTutorialBotLogic(0);
             logic.Submit();
-			BusyTransactionDialog.Show(logic, GetQuickMatchOpponentLogicFinished);
+			BusyTransactionDialog.Show(logic, GetTutorialBotLogicFinished);
 		}
 	}
 
-	private void GetQuickMatchOpponentLogicFinished (TransactionLogic logic)
+	private void GetTutorialBotLogicFinished (TransactionLogic logic)
 	{
 		GetTutorialBotLogic getTutorialBotLogic = (GetTutorialBotLogic) logic;
 		if (getTutorialBotLogic.GetResults() == null)

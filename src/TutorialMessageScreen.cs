@@ -13,7 +13,7 @@ public class TutorialMessageScreen : MonoBehaviour
     /// Indexed by TutorialMessage.eAlign cast to int, so the four entries must stay in the order
     /// TopLeft, TopRight, BottomLeft, BottomRight.
     /// </summary>
-    private GameObject[] m_gameobjects = new GameObject[4];
+    private GameObject[] m_cornerObjects = new GameObject[4];
     private UILabel[] m_labels = new UILabel[4];
     private GameObject m_closeButton;
     private GameObject m_arrowObject;
@@ -29,19 +29,19 @@ public class TutorialMessageScreen : MonoBehaviour
 
     void Awake()
     {
-        m_gameobjects[0] = GameObjectUtils.FindChildGameObject(transform, "TopLeft");
-        m_gameobjects[1] = GameObjectUtils.FindChildGameObject(transform, "TopRight");
-        m_gameobjects[2] = GameObjectUtils.FindChildGameObject(transform, "BottomLeft");
-        m_gameobjects[3] = GameObjectUtils.FindChildGameObject(transform, "BottomRight");
+        m_cornerObjects[0] = GameObjectUtils.FindChildGameObject(transform, "TopLeft");
+        m_cornerObjects[1] = GameObjectUtils.FindChildGameObject(transform, "TopRight");
+        m_cornerObjects[2] = GameObjectUtils.FindChildGameObject(transform, "BottomLeft");
+        m_cornerObjects[3] = GameObjectUtils.FindChildGameObject(transform, "BottomRight");
         m_closeButton = GameObjectUtils.FindChildGameObject(transform, "Button");
         m_arrowObject = GameObjectUtils.FindChildGameObject(transform, "TutorialArrow");
 
         m_screen = gameObject.GetComponent<FEScreen>();
 
-        m_labels[0] = GameObjectUtils.GetComponentInChildren<UILabel>(m_gameobjects[0], true);
-        m_labels[1] = GameObjectUtils.GetComponentInChildren<UILabel>(m_gameobjects[1], true);
-        m_labels[2] = GameObjectUtils.GetComponentInChildren<UILabel>(m_gameobjects[2], true);
-        m_labels[3] = GameObjectUtils.GetComponentInChildren<UILabel>(m_gameobjects[3], true);
+        m_labels[0] = GameObjectUtils.GetComponentInChildren<UILabel>(m_cornerObjects[0], true);
+        m_labels[1] = GameObjectUtils.GetComponentInChildren<UILabel>(m_cornerObjects[1], true);
+        m_labels[2] = GameObjectUtils.GetComponentInChildren<UILabel>(m_cornerObjects[2], true);
+        m_labels[3] = GameObjectUtils.GetComponentInChildren<UILabel>(m_cornerObjects[3], true);
 
         // Starts with every corner and the arrow hidden until Init picks what to show.
         HideAll();
@@ -55,7 +55,7 @@ public class TutorialMessageScreen : MonoBehaviour
         if (!string.IsNullOrEmpty(message))
         {
             m_labels[(int)align].text = message;
-            m_gameobjects[(int)align].SetActive(true);
+            m_cornerObjects[(int)align].SetActive(true);
         }
 
         m_reminderMode = isReminder;
@@ -123,7 +123,7 @@ public class TutorialMessageScreen : MonoBehaviour
 
     private void HideAll()
     {
-        foreach (GameObject obj in m_gameobjects)
+        foreach (GameObject obj in m_cornerObjects)
         {
             obj.SetActive(false);
         }
