@@ -21,11 +21,11 @@ public class AnimationRefContainer : MonoBehaviour
 			if( animation.m_referenceIDs.Contains(refID) )
 			{
 				UnityEngine.Animation anim = animation.animation;
-				AnimationState _animationName = anim[ animation.m_animationName ]; 
+				AnimationState state = anim[ animation.m_animationName ]; 
 				// Clamped to the clip length, so an overshooting start time begins at the clip's
 				// end.
-				_animationName.time = Mathf.Min( time, _animationName.length );
-				_animationName.speed = speed;
+				state.time = Mathf.Min( time, state.length );
+				state.speed = speed;
 				anim.Play( animation.m_animationName );
 			}
 		}
@@ -38,8 +38,8 @@ public class AnimationRefContainer : MonoBehaviour
 			if( animation.m_referenceIDs.Contains(refID) )
 			{
 				UnityEngine.Animation anim = animation.animation;
-				AnimationState _animationName = anim[ animation.m_animationName ]; 
-				_animationName.time = Mathf.Min( time, _animationName.length );
+				AnimationState state = anim[ animation.m_animationName ]; 
+				state.time = Mathf.Min( time, state.length );
 			}
 		}
 	}
@@ -51,9 +51,9 @@ public class AnimationRefContainer : MonoBehaviour
 			if( animation.m_referenceIDs.Contains(refID) )
 			{
 				UnityEngine.Animation anim = animation.animation;
-				AnimationState _animationName = anim[ animation.m_animationName ]; 
-				_animationName.time = Mathf.Min( time, _animationName.length );
-				_animationName.speed = speed;
+				AnimationState state = anim[ animation.m_animationName ]; 
+				state.time = Mathf.Min( time, state.length );
+				state.speed = speed;
 				anim.CrossFade( animation.m_animationName, fadeLength );
 			}
 		}

@@ -57,22 +57,22 @@ public class AttackBaseResultsScreen : MonoBehaviour
 		}
 		// A child node named "LV" plus the base level must exist under CODE_BASE_NODE, as must a
 		// matching prefab under Resources; a missing one gives a null reference.
-		Transform transform = GameObjectUtils.FindChildTransform(m_baseRootNode, "LV" + defenderBase.GetBaseLevel());
-		transform.gameObject.SetActive(true);
-		m_baseModel = GameObjectUtils.InstanitateUnderParent(transform, Resources.Load("Buildings/BASE/BASE_LV" + defenderBase.GetBaseLevel()) as GameObject);
+		Transform levelNode = GameObjectUtils.FindChildTransform(m_baseRootNode, "LV" + defenderBase.GetBaseLevel());
+		levelNode.gameObject.SetActive(true);
+		m_baseModel = GameObjectUtils.InstanitateUnderParent(levelNode, Resources.Load("Buildings/BASE/BASE_LV" + defenderBase.GetBaseLevel()) as GameObject);
 		GameObjectUtils.SetLayersRecursive(m_baseModel.transform, LayerManager.g_characterLayer);
 		TargetBaseOverviewScreen targetBaseOverviewScreen = FEScreenManager.Instance().FindScreenComponent<TargetBaseOverviewScreen>("TargetBaseOverview");
 		Dictionary<TankDefinition, SecureInt> usedTanks = BattleController.Instance().GetUsedTanks();
 		// One counter per unit type, indexed by the numeric value of m_type; a type value of 4 or
 		// more would throw here.
-		int[] array = new int[4];
-		int num = 0;
+		int[] unitsUsedByType = new int[4];
+		int tankTypesUsed = 0;
 		foreach (KeyValuePair<TankDefinition, SecureInt> item in usedTanks)
 		{
-			array[(int)item.Key.m_type] += item.Value;
+			unitsUsedByType[(int)item.Key.m_type] += item.Value;
 			// Counts dictionary entries (distinct tank definitions used), not units; it is logged
 			// as "tanks_used" and added to the inventory total for "tanks".
-			num++;
+			tankTypesUsed++;
 		}
 		if (TutorialController.Instance().IsInLesson())
 		{
@@ -118,16 +118,16 @@ public class AttackBaseResultsScreen : MonoBehaviour
 			paramsDictionary.Add("stars", results.m_stars.ToString());
 			paramsDictionary.Add("enemy_country", m_defenderBase.GetRegionData().GetCountryID());
 			paramsDictionary.Add("attacker_country", PlayerData.GetRegionData().GetCountryID());
-			paramsDictionary.Add("used_tanks", array[0].ToString());
-			paramsDictionary.Add("used_scouts", array[1].ToString());
-			paramsDictionary.Add("used_artillery", array[2].ToString());
-			paramsDictionary.Add("used_airstrikes", array[3].ToString());
+			paramsDictionary.Add("used_tanks", unitsUsedByType[0].ToString());
+			paramsDictionary.Add("used_scouts", unitsUsedByType[1].ToString());
+			paramsDictionary.Add("used_artillery", unitsUsedByType[2].ToString());
+			paramsDictionary.Add("used_airstrikes", unitsUsedByType[3].ToString());
 			paramsDictionary.Add("battle_origin", targetBaseOverviewScreen.GetSource());
 			paramsDictionary.Add("oil_available", BattleRewardsController.Instance().GetTotalOilAvailable().ToString());
 			paramsDictionary.Add("metal_available", BattleRewardsController.Instance().GetTotalMetalAvailable().ToString());
 			paramsDictionary.Add("medals_available", BattleRewardsController.Instance().GetTotalMedalsAvailable().ToString());
-			paramsDictionary.Add("tanks_used", num.ToString());
-			paramsDictionary.Add("tanks", (PlayerData.GetTankInventory().GetTotalNumOfTanks() + num).ToString());
+			paramsDictionary.Add("tanks_used", tankTypesUsed.ToString());
+			paramsDictionary.Add("tanks", (PlayerData.GetTankInventory().GetTotalNumOfTanks() + tankTypesUsed).ToString());
 			paramsDictionary.Add("timeRemaining", BattleController.Instance().GetBattleTime().ToString());
 			BattleController.PowerupMultipliers attackerPowerupMultipliers = BattleController.Instance().GetAttackerPowerupMultipliers();
 			paramsDictionary.Add("att_pu_speed", attackerPowerupMultipliers.speed.ToString());
@@ -160,52 +160,51 @@ public class AttackBaseResultsScreen : MonoBehaviour
 	/// </summary>
 	private void OnTransitionToScreenStarted()
 	{
-		PlayerFlag[] componentsInChildren = m_baseModel.GetComponentsInChildren<PlayerFlag>(true);
+		PlayerFlag[] flags = m_baseModel.GetComponentsInChildren<PlayerFlag>(true);
 		// Assumes the base model holds at least one PlayerFlag, including inactive ones; with
 		// none, indexing the empty array throws.
-		componentsInChildren[0].Init(m_defenderBase.GetRegionData().GetCountryID());
+		flags[0].Init(m_defenderBase.GetRegionData().GetCountryID());
 		m_showEventState = false;
-		UIDataDictionary component = base.gameObject.GetComponent<UIDataDictionary>();
+		UIDataDictionary dataDictionary = base.gameObject.GetComponent<UIDataDictionary>();
 		RegionEventData regionEventData = PlayerData.GetRegionEventData();
 		if (regionEventData.IsInEvent() && regionEventData.HasCorrectMetaData() && !regionEventData.IsInNewEvent())
 		{
 			RegionEventMetaData metaData = regionEventData.GetMetaData();
 			int teamIndex = regionEventData.GetTeamIndex();
-			int num;
+			int awayTeamIndex;
 			// The opposing team index is taken as the other of two teams, so this assumes exactly
 			// teams 0 and 1.
 			if (teamIndex == 0)
 			{
-				num = 1;
+				awayTeamIndex = 1;
 			}
 			else
 			{
-				num = 0;
+				awayTeamIndex = 0;
 			}
-			int num3 = num;
 			// The event panel only appears when stolen plus bonus points are above zero.
-			int num4 = m_results.m_eventStolenPoints + m_results.m_eventBonusPoints;
-			if (num4 > 0)
+			int eventPointsWon = m_results.m_eventStolenPoints + m_results.m_eventBonusPoints;
+			if (eventPointsWon > 0)
 			{
 				m_showEventState = true;
 				TargetBaseOverviewScreen targetBaseOverviewScreen = FEScreenManager.Instance().FindScreenComponent<TargetBaseOverviewScreen>("TargetBaseOverview");
-				component.Set("event_points_won", num4);
-				component.Set("event_name", metaData.m_eventName);
-				component.Set("away_team_name", metaData.GetTeamName(num3));
-				component.Set("home_team_name", metaData.GetTeamName(teamIndex));
+				dataDictionary.Set("event_points_won", eventPointsWon);
+				dataDictionary.Set("event_name", metaData.m_eventName);
+				dataDictionary.Set("away_team_name", metaData.GetTeamName(awayTeamIndex));
+				dataDictionary.Set("home_team_name", metaData.GetTeamName(teamIndex));
 				// Start scores are rebuilt by subtracting this battle's gain: attacker score 120
 				// with 20 points won shows 100 to 120; the defender side subtracts only the stolen
 				// points.
-				component.Set("home_start_score", m_results.m_eventAttackerTeamScore - num4);
-				component.Set("home_end_score", m_results.m_eventAttackerTeamScore);
-				component.Set("away_start_score", m_results.m_eventDefenderTeamScore - m_results.m_eventStolenPoints);
-				component.Set("away_end_score", m_results.m_eventDefenderTeamScore);
-				component.Set("home_flag", metaData.GetTeamFlag(teamIndex));
-				component.Set("away_flag", metaData.GetTeamFlag(num3));
+				dataDictionary.Set("home_start_score", m_results.m_eventAttackerTeamScore - eventPointsWon);
+				dataDictionary.Set("home_end_score", m_results.m_eventAttackerTeamScore);
+				dataDictionary.Set("away_start_score", m_results.m_eventDefenderTeamScore - m_results.m_eventStolenPoints);
+				dataDictionary.Set("away_end_score", m_results.m_eventDefenderTeamScore);
+				dataDictionary.Set("home_flag", metaData.GetTeamFlag(teamIndex));
+				dataDictionary.Set("away_flag", metaData.GetTeamFlag(awayTeamIndex));
 				Dictionary<string, string> paramsDictionary = AnalyticsTracker.Instance().GetParamsDictionary();
 				paramsDictionary.Add("eventID", regionEventData.GetEventID());
 				paramsDictionary.Add("team", regionEventData.GetTeamIndex().ToString());
-				paramsDictionary.Add("points_won", num4.ToString());
+				paramsDictionary.Add("points_won", eventPointsWon.ToString());
 				paramsDictionary.Add("enemy_id", m_defenderBase.GetPlayerID());
 				paramsDictionary.Add("enemy_dbid", m_defenderBase.GetDbID());
 				paramsDictionary.Add("enemy_level", m_defenderBase.GetPointsData().GetLevel().ToString());
@@ -214,34 +213,34 @@ public class AttackBaseResultsScreen : MonoBehaviour
 				paramsDictionary.Add("enemy_country", m_defenderBase.GetRegionData().GetCountryID());
 				paramsDictionary.Add("battle_origin", targetBaseOverviewScreen.GetSource());
 				Dictionary<TankDefinition, SecureInt> usedTanks = BattleController.Instance().GetUsedTanks();
-				int[] array = new int[4];
+				int[] unitsUsedByType = new int[4];
 				foreach (KeyValuePair<TankDefinition, SecureInt> item in usedTanks)
 				{
-					array[(int)item.Key.m_type] += item.Value;
+					unitsUsedByType[(int)item.Key.m_type] += item.Value;
 				}
-				paramsDictionary.Add("used_tanks", array[0].ToString());
-				paramsDictionary.Add("used_scouts", array[1].ToString());
-				paramsDictionary.Add("used_artillery", array[2].ToString());
-				paramsDictionary.Add("used_airstrikes", array[3].ToString());
+				paramsDictionary.Add("used_tanks", unitsUsedByType[0].ToString());
+				paramsDictionary.Add("used_scouts", unitsUsedByType[1].ToString());
+				paramsDictionary.Add("used_artillery", unitsUsedByType[2].ToString());
+				paramsDictionary.Add("used_airstrikes", unitsUsedByType[3].ToString());
 				AnalyticsTracker.Instance().LogEvent("region_event_points_won", paramsDictionary);
 			}
 		}
 		// Net medal change; start values are derived back from it, for example 300 medals now
 		// after +25 net shows 275 to 300.
-		int num5 = m_results.m_medalsWon - m_results.m_medalsLost;
-		component.Set("player_name", PlayerData.GetPlayerDisplayName());
-		component.Set("defender_name", m_defenderBase.GetPlayerID());
-		component.Set("defender_flag", m_defenderBase.GetRegionData().GetCountryID());
-		component.Set("medals_won", m_results.m_medalsWon);
-		component.Set("medals_lost", -m_results.m_medalsLost);
-		component.Set("oil_won", m_results.m_oilWon);
-		component.Set("metal_won", m_results.m_metalWon);
-		component.Set("local_medals_start", PlayerData.GetMedals() - num5);
-		component.Set("local_medals_end", PlayerData.GetMedals());
-		component.Set("defender_medals_start", m_defenderMedalsTotal);
+		int netMedals = m_results.m_medalsWon - m_results.m_medalsLost;
+		dataDictionary.Set("player_name", PlayerData.GetPlayerDisplayName());
+		dataDictionary.Set("defender_name", m_defenderBase.GetPlayerID());
+		dataDictionary.Set("defender_flag", m_defenderBase.GetRegionData().GetCountryID());
+		dataDictionary.Set("medals_won", m_results.m_medalsWon);
+		dataDictionary.Set("medals_lost", -m_results.m_medalsLost);
+		dataDictionary.Set("oil_won", m_results.m_oilWon);
+		dataDictionary.Set("metal_won", m_results.m_metalWon);
+		dataDictionary.Set("local_medals_start", PlayerData.GetMedals() - netMedals);
+		dataDictionary.Set("local_medals_end", PlayerData.GetMedals());
+		dataDictionary.Set("defender_medals_start", m_defenderMedalsTotal);
 		// Clamped so the defender's shown total never drops below zero.
-		component.Set("defender_medals_end", Mathf.Max(0, m_defenderMedalsTotal - num5));
-		component.UpdateWidgets();
+		dataDictionary.Set("defender_medals_end", Mathf.Max(0, m_defenderMedalsTotal - netMedals));
+		dataDictionary.UpdateWidgets();
 		m_goStateMachine.DisableAllStates();
 		if (m_baseDestroyed)
 		{
@@ -253,7 +252,7 @@ public class AttackBaseResultsScreen : MonoBehaviour
 			MusicManager.Instance().PlayOneShot("LoseMusic", "AmbientBaseMusic");
 			m_goStateMachine.SetState("Defeat");
 		}
-		PlayCharacterSequenceOnTransitionIn component2 = GetComponent<PlayCharacterSequenceOnTransitionIn>();
+		PlayCharacterSequenceOnTransitionIn sequencePlayer = GetComponent<PlayCharacterSequenceOnTransitionIn>();
 		string sequenceCategory;
 		if (m_baseDestroyed)
 		{
@@ -263,7 +262,7 @@ public class AttackBaseResultsScreen : MonoBehaviour
 		{
 			sequenceCategory = m_loseCharacterSequence;
 		}
-		component2.m_sequenceCategory = sequenceCategory;
+		sequencePlayer.m_sequenceCategory = sequenceCategory;
 	}
 
 	/// <summary>
@@ -288,8 +287,7 @@ public class AttackBaseResultsScreen : MonoBehaviour
 				BattleData battleData = PlayerData.GetBattleData();
 				// A destroyed base whose owner needs revenge goes to "Revenged" instead of
 				// "Stars".
-				bool flag = battleData.IsRevengeNeeded(m_defenderBase.GetPlayerID());
-				if (flag)
+				if (battleData.IsRevengeNeeded(m_defenderBase.GetPlayerID()))
 				{
 					m_goStateMachine.SetState("Revenged");
 				}

@@ -149,7 +149,7 @@ public class BattleController : MonoBehaviour
 			return null;
 		}
 
-		// AR-279 - track UID per spawned tank
+		// track UID per spawned tank
 		UnitsContainer.Instance().AddUnit(unit, tank_uid);
 
 		Seeker seeker	= unit.AddComponent<Seeker>();
@@ -350,24 +350,24 @@ public class BattleController : MonoBehaviour
 		collisionInput.transform.localRotation = Quaternion.identity;
 		collisionInput.layer = LayerMask.NameToLayer("ScalableCollision");
 
-		SphereCollider collider2 = collisionInput.AddComponent<SphereCollider>();
-		collider2.center = new Vector3(0f, 5f, 0f);
-		collider2.radius = 15f;
-		collider2.isTrigger = true;
+		SphereCollider inputCollider = collisionInput.AddComponent<SphereCollider>();
+		inputCollider.center = new Vector3(0f, 5f, 0f);
+		inputCollider.radius = 15f;
+		inputCollider.isTrigger = true;
 
-		TransformOnBaseCameraZoom zoom2 = collisionInput.AddComponent<TransformOnBaseCameraZoom>();
-		zoom2.m_inScale = 1f;
-		zoom2.m_outScale = 1.5f;
-		zoom2.m_inYPos = 0f;
-		zoom2.m_outYPos = 0f;
+		TransformOnBaseCameraZoom zoomScaler = collisionInput.AddComponent<TransformOnBaseCameraZoom>();
+		zoomScaler.m_inScale = 1f;
+		zoomScaler.m_outScale = 1.5f;
+		zoomScaler.m_inYPos = 0f;
+		zoomScaler.m_outYPos = 0f;
 
-		UIForwardEvents forwarder2 = collisionInput.AddComponent<UIForwardEvents>();
-		forwarder2.target = tank;
-		forwarder2.onPress = true;
-		forwarder2.onDrag = true;
+		UIForwardEvents inputForwarder = collisionInput.AddComponent<UIForwardEvents>();
+		inputForwarder.target = tank;
+		inputForwarder.onPress = true;
+		inputForwarder.onDrag = true;
 
-		DisableTargetOnSquash forwarder3 = tank.AddComponent<DisableTargetOnSquash>();
-		forwarder3.m_target = collisionInput;
+		DisableTargetOnSquash squashDisabler = tank.AddComponent<DisableTargetOnSquash>();
+		squashDisabler.m_target = collisionInput;
 
 		DragToDefinePath dragger = tank.AddComponent<DragToDefinePath>();
 		dragger.startOnNavPoint = false;
@@ -472,21 +472,21 @@ public class BattleController : MonoBehaviour
 		collisionInput.transform.localRotation = Quaternion.identity;
 		collisionInput.layer = LayerMask.NameToLayer("ScalableCollision");
 		
-		SphereCollider collider2 = collisionInput.AddComponent<SphereCollider>();
-		collider2.center = new Vector3(0f, 5f, 0f);
-		collider2.radius = 15f;
-		collider2.isTrigger = true;
+		SphereCollider inputCollider = collisionInput.AddComponent<SphereCollider>();
+		inputCollider.center = new Vector3(0f, 5f, 0f);
+		inputCollider.radius = 15f;
+		inputCollider.isTrigger = true;
 		
-		TransformOnBaseCameraZoom zoom2 = collisionInput.AddComponent<TransformOnBaseCameraZoom>();
-		zoom2.m_inScale = 1f;
-		zoom2.m_outScale = 1.5f;
-		zoom2.m_inYPos = 0f;
-		zoom2.m_outYPos = 0f;
+		TransformOnBaseCameraZoom zoomScaler = collisionInput.AddComponent<TransformOnBaseCameraZoom>();
+		zoomScaler.m_inScale = 1f;
+		zoomScaler.m_outScale = 1.5f;
+		zoomScaler.m_inYPos = 0f;
+		zoomScaler.m_outYPos = 0f;
 
-		UIForwardEvents forwarder2 = collisionInput.AddComponent<UIForwardEvents>();
-		forwarder2.target = tank;
-		forwarder2.onPress = true;
-		forwarder2.onDrag = true;
+		UIForwardEvents inputForwarder = collisionInput.AddComponent<UIForwardEvents>();
+		inputForwarder.target = tank;
+		inputForwarder.onPress = true;
+		inputForwarder.onDrag = true;
 		
 		UIForwardEvents forwarder = tank.AddComponent<UIForwardEvents>();
 		forwarder.onClick = true;
@@ -885,20 +885,20 @@ public class BattleController : MonoBehaviour
 
 		
 		int oilCaptured = (int)parameters[2];
-		int materialCaptured = (int)parameters[3];
+		int metalCaptured = (int)parameters[3];
 		int	medalsCaptured = (int)parameters[4];
 		int stars = (int)parameters[5];
 
 
 		int replayOilCaptured = BattleRewardsController.Instance().GetOilCaptured();			
-		int replayMetalCapture = BattleRewardsController.Instance().GetMetalCaptured();
+		int replayMetalCaptured = BattleRewardsController.Instance().GetMetalCaptured();
 		int replayMedalsCaptured = BattleRewardsController.Instance().GetMedalsCaptured();
 		// Playback may capture less than the live battle did. Only the shortfall is granted, never
 		// a reduction. Oil and metal are topped up together whenever either falls short, so the
 		// one not short may receive a zero or negative amount.
-		if (replayOilCaptured < oilCaptured || replayMetalCapture < materialCaptured)
+		if (replayOilCaptured < oilCaptured || replayMetalCaptured < metalCaptured)
 		{
-			BattleRewardsController.Instance().RewardsCaptured(oilCaptured - replayOilCaptured, materialCaptured - replayMetalCapture);
+			BattleRewardsController.Instance().RewardsCaptured(oilCaptured - replayOilCaptured, metalCaptured - replayMetalCaptured);
 		}
 		if (replayMedalsCaptured < medalsCaptured)
 		{
@@ -907,7 +907,7 @@ public class BattleController : MonoBehaviour
 
 
 		ReplayAttackScreen screen = FEScreenManager.Instance().FindScreenComponent<ReplayAttackScreen>("ReplayScreen");
-		screen.OnBattleEnded(oilCaptured, materialCaptured, medalsCaptured, stars);
+		screen.OnBattleEnded(oilCaptured, metalCaptured, medalsCaptured, stars);
 	}
 	
 	private void FinishBattleResponse(TransactionLogic logic)

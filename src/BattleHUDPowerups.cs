@@ -84,7 +84,7 @@ public class BattleHUDPowerups : MonoBehaviour
 		public void SetGameObject(GameObject go)
 		{
 			m_gameObject = go;
-			m_animation = (Animation)go.GetComponentInChildren<Animation>();	
+			m_animation = go.GetComponentInChildren<Animation>();	
 		}
 		
 		public void Init(ePowerupType type)

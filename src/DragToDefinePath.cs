@@ -396,12 +396,12 @@ public class DragToDefinePath : MonoBehaviour
 
         // endpoint is exit off streetnames, to nav points off streetnames exits, to points on streetnames
         // use only horizontal coords with a ground plane
-        Vector3 flatUnitPos = FEScreenManagerInput.Instance().GetActionPosition();
+        Vector3 pointerScreenPos = FEScreenManagerInput.Instance().GetActionPosition();
 
         // The ground plane passes through the world origin along the unit's up axis. It is used to
         // get a flat drag position that ignores height.
         Plane groundPlane = new Plane(transform.up, Vector3.zero);
-        Ray flatRay = Camera.main.ScreenPointToRay(flatUnitPos);
+        Ray flatRay = Camera.main.ScreenPointToRay(pointerScreenPos);
 
         RaycastHit hit;
         int layerMask = 1 << LayerMask.NameToLayer("ScalableCollision");
@@ -567,14 +567,14 @@ public class DragToDefinePath : MonoBehaviour
             // we have reverted to following the route back, (the mouse is closer to one of our connections now since we've stopped following indefinitely)
             // then we need to pick the ground point to the closest connection to track in from
             NavPoint bestConnection = null;
-            float bestDot = float.MaxValue;
+            float bestSqrDist = float.MaxValue;
             foreach (NavPoint connectionTest in currentManualNode.connections)
             {
                 Vector3 intoPoint = NavPointUtils.GetClosestPointOnConnection(m_groundPos, new NavPointManager.Connection(currentManualNode, connectionTest));
                 float sqrMag = (intoPoint - m_groundPos).sqrMagnitude;
-                if (sqrMag < bestDot)
+                if (sqrMag < bestSqrDist)
                 {
-                    bestDot = sqrMag;
+                    bestSqrDist = sqrMag;
                     m_endpoint = intoPoint;
                     bestConnection = connectionTest;
                 }

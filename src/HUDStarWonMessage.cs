@@ -40,10 +40,10 @@ public class HUDStarWonMessage : MonoBehaviour
 		m_fullStars[1].SetActive(false);
 		m_fullStars[2].SetActive(false);
 
-		foreach(GameObject obj in m_fullStars)
+		foreach(GameObject star in m_fullStars)
 		{
 			// Zero scale lets the star animations grow each star from nothing.
-			obj.transform.localScale = Vector3.zero;
+			star.transform.localScale = Vector3.zero;
 		}
 	}		
 	

@@ -26,11 +26,11 @@ public class HaltForCollision : MonoBehaviour
 	/// </summary>
 	private void OnDisable()
 	{
-		foreach (PathFinder item in m_halted)
+		foreach (PathFinder tank in m_halted)
 		{
-			if (item != null)
+			if (tank != null)
 			{
-				item.RemoveHaltRequest(this);
+				tank.RemoveHaltRequest(this);
 			}
 		}
 		m_halted.Clear();
@@ -38,17 +38,17 @@ public class HaltForCollision : MonoBehaviour
 
 	private void OnTriggerStay(Collider other)
 	{
-		PathFinder component = other.GetComponent<PathFinder>();
+		PathFinder tank = other.GetComponent<PathFinder>();
 		// When a validator is set, only objects it approves are halted; without one, every
 		// PathFinder qualifies.
-		if (!(component != null) || (m_haltObjectCheck != null && !m_haltObjectCheck(component.gameObject)))
+		if (!(tank != null) || (m_haltObjectCheck != null && !m_haltObjectCheck(tank.gameObject)))
 		{
 			return;
 		}
-		Vector3 intendedDirection = component.GetIntendedDirection();
+		Vector3 intendedDirection = tank.GetIntendedDirection();
 		if (intendedDirection.sqrMagnitude > 0f)
 		{
-			Ray ray = new Ray(component.transform.position, intendedDirection);
+			Ray ray = new Ray(tank.transform.position, intendedDirection);
 			// The ray is normalized, so this equals the direction's length: the zone only counts
 			// if it lies within one step of intended movement.
 			float maxDistance = Vector3.Dot(ray.direction, intendedDirection);
@@ -56,26 +56,26 @@ public class HaltForCollision : MonoBehaviour
 			{
 				// Membership is checked so a tank that stays in the trigger is added only once,
 				// not every physics frame.
-				if (!m_halted.Contains(component))
+				if (!m_halted.Contains(tank))
 				{
-					AddTank(component);
+					AddTank(tank);
 				}
 			}
-			else if (m_halted.Contains(component))
+			else if (m_halted.Contains(tank))
 			{
-				RemoveTank(component);
+				RemoveTank(tank);
 			}
 		}
 	}
 
 	private void OnTriggerExit(Collider other)
 	{
-		PathFinder component = other.GetComponent<PathFinder>();
-		if (component != null)
+		PathFinder tank = other.GetComponent<PathFinder>();
+		if (tank != null)
 		{
 			// Runs even for tanks that were never halted, so the exit message and removal can fire
 			// without a prior enter.
-			RemoveTank(component);
+			RemoveTank(tank);
 		}
 	}
 

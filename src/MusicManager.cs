@@ -38,11 +38,11 @@ internal class MusicManager : MonoBehaviour
     {
         // The fade-out rate spreads the current volume over fadeOutTime, with a floor of 0.1 s.
         // For example, volume 0.8 over 2 s drops by 0.4 per second.
-        float d = this.m_musicSource.volume / Mathf.Max(fadeOutTime, 0.1f);
+        float fadeOutRate = this.m_musicSource.volume / Mathf.Max(fadeOutTime, 0.1f);
         // AudioSource clamps volume to 0..1, so this loop stops once the subtraction reaches 0.
         while (this.m_musicSource.volume > 0f)
         {
-            this.m_musicSource.volume = this.m_musicSource.volume - d * Time.deltaTime;
+            this.m_musicSource.volume = this.m_musicSource.volume - fadeOutRate * Time.deltaTime;
             yield return 0;
         }
         MusicManager.Clip clip = this.FindClip(clipID);
@@ -52,15 +52,15 @@ internal class MusicManager : MonoBehaviour
         this.m_playingClip = clip;
         // This is the target volume, for example clip 0.5 × master 0.8 = 0.4. Over a 1 s fade-in,
         // the volume rises by 0.4 per second.
-        float single = clip.m_volume * this.m_masterVolume;
-        float d1 = single / Mathf.Max(fadeInTime, 0.1f);
-        while (this.m_musicSource.volume < single)
+        float targetVolume = clip.m_volume * this.m_masterVolume;
+        float fadeInRate = targetVolume / Mathf.Max(fadeInTime, 0.1f);
+        while (this.m_musicSource.volume < targetVolume)
         {
-            this.m_musicSource.volume = this.m_musicSource.volume + d1 * Time.deltaTime;
+            this.m_musicSource.volume = this.m_musicSource.volume + fadeInRate * Time.deltaTime;
             yield return 0;
         }
         // The last frame's step can overshoot the target, so the volume snaps to the exact value.
-        this.m_musicSource.volume = single;
+        this.m_musicSource.volume = targetVolume;
     }
 
     /// <summary>
@@ -68,10 +68,10 @@ internal class MusicManager : MonoBehaviour
     /// </summary>
     private MusicManager.Clip FindClip(string id)
     {
-        MusicManager.Clip[] mClips = this.m_clips;
-        for (int i = 0; i < (int)mClips.Length; i++)
+        MusicManager.Clip[] clips = this.m_clips;
+        for (int i = 0; i < clips.Length; i++)
         {
-            MusicManager.Clip clip = mClips[i];
+            MusicManager.Clip clip = clips[i];
             if (clip.m_id == id)
             {
                 return clip;
@@ -94,12 +94,12 @@ internal class MusicManager : MonoBehaviour
 
     public void PlayMusic(string clipID)
     {
-        MusicManager.Clip mPlayingClip = this.FindClip(clipID);
-        this.m_musicSource.clip = mPlayingClip.m_clip;
-        this.m_musicSource.volume = mPlayingClip.m_volume * this.m_masterVolume;
+        MusicManager.Clip clip = this.FindClip(clipID);
+        this.m_musicSource.clip = clip.m_clip;
+        this.m_musicSource.volume = clip.m_volume * this.m_masterVolume;
         this.m_musicSource.loop = true;
         this.m_musicSource.Play();
-        this.m_playingClip = mPlayingClip;
+        this.m_playingClip = clip;
     }
 
     public void PlayOneShot(string clipID)
@@ -122,11 +122,10 @@ internal class MusicManager : MonoBehaviour
     private IEnumerator PlayOneShot_Co(string clipID, MusicManager.Clip returningClip, float returnStartTime)
     {
         // The fade-out before a sting always takes a fixed 0.1 s.
-        float d = this.m_musicSource.volume / 0.1f;
-        float single = returnStartTime;
+        float fadeOutRate = this.m_musicSource.volume / 0.1f;
         while (this.m_musicSource.volume > 0f)
         {
-            this.m_musicSource.volume = this.m_musicSource.volume - d * Time.deltaTime;
+            this.m_musicSource.volume = this.m_musicSource.volume - fadeOutRate * Time.deltaTime;
             yield return 0;
         }
         MusicManager.Clip clip = this.FindClip(clipID);
@@ -135,7 +134,7 @@ internal class MusicManager : MonoBehaviour
         this.m_musicSource.loop = false;
         this.m_musicSource.volume = clip.m_volume * this.m_masterVolume;
         this.m_returningClip = returningClip;
-        this.m_returnStartTime = single;
+        this.m_returnStartTime = returnStartTime;
         this.m_playingClip = clip;
         // With no track to return to, the sting plays once and no clip counts as playing
         // afterwards.
@@ -152,17 +151,16 @@ internal class MusicManager : MonoBehaviour
         this.m_musicSource.clip = returningClip.m_clip;
         this.m_musicSource.Play();
         this.m_musicSource.loop = true;
-        this.m_musicSource.time = single;
+        this.m_musicSource.time = returnStartTime;
         this.m_playingClip = returningClip;
-        float single1 = returningClip.m_volume * this.m_masterVolume;
+        float targetVolume = returningClip.m_volume * this.m_masterVolume;
         // The rate equals the target per second, so the fade-in takes about one second.
-        float single2 = single1;
-        while (this.m_musicSource.volume < single1)
+        while (this.m_musicSource.volume < targetVolume)
         {
-            this.m_musicSource.volume = this.m_musicSource.volume + single2 * Time.deltaTime;
+            this.m_musicSource.volume = this.m_musicSource.volume + targetVolume * Time.deltaTime;
             yield return 0;
         }
-        this.m_musicSource.volume = single1;
+        this.m_musicSource.volume = targetVolume;
     }
 
     /// <summary>

@@ -137,8 +137,7 @@ public class PathFinder : MonoBehaviour {
     }
 
     public Vector3 GetIntendedDirection() {
-        Vector3 next = this.GetNextWaypoint() - this.m_transform.position;
-        return next;
+        return this.GetNextWaypoint() - this.m_transform.position;
     }
 
     public bool IsHalted() {

@@ -11,7 +11,7 @@ public abstract class PathTarget : MonoBehaviour
 
 	private PathFinder m_pathfinder;
 	private TeamObject m_team;
-	private PathTarget m_current;
+	private PathTarget m_chosenPathTarget;
 	private Transform m_currentTarget;
 	private Vector3 m_goalPos;
 	private bool m_started;
@@ -86,15 +86,15 @@ public abstract class PathTarget : MonoBehaviour
 		// A manual path is already being followed; with no goal the unit stays where its path ends.
 		if (chosen == null || manual)
 		{
-			m_current = chosen;
+			m_chosenPathTarget = chosen;
 			m_currentTarget = null;
 			return;
 		}
 
 		Vector3 goalPos = (target != null) ? target.position : location;
-		if (chosen != m_current || target != m_currentTarget || (goalPos - m_goalPos).sqrMagnitude > REPATH_DIST_SQ)
+		if (chosen != m_chosenPathTarget || target != m_currentTarget || (goalPos - m_goalPos).sqrMagnitude > REPATH_DIST_SQ)
 		{
-			m_current = chosen;
+			m_chosenPathTarget = chosen;
 			m_currentTarget = target;
 			m_goalPos = goalPos;
 			Pathfinder().CalcPath(target, location);

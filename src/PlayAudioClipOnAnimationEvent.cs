@@ -22,9 +22,9 @@ public class PlayAudioClipOnAnimationEvent : MonoBehaviour
     /// </summary>
     private void OnAnimationEvent(string eventID)
     {
-        if ((int)this.m_randomClipIDs.Length > 0)
+        if (this.m_randomClipIDs.Length > 0)
         {
-            this.m_ID = this.m_randomClipIDs[UnityEngine.Random.Range(0, (int)this.m_randomClipIDs.Length)];
+            this.m_ID = this.m_randomClipIDs[UnityEngine.Random.Range(0, this.m_randomClipIDs.Length)];
         }
         // Only listed event IDs play a sound, positioned at m_source.
         if (this.m_eventIDs.Contains(eventID))

@@ -32,9 +32,9 @@ public class PlayAudioClipOnEnable : MonoBehaviour
             if (AudioManager2D.Instance() != null)
             {
                 // A random ID, when any are set, overwrites m_ID.
-                if ((int)this.m_randomClipIDs.Length > 0)
+                if (this.m_randomClipIDs.Length > 0)
                 {
-                    this.m_ID = this.m_randomClipIDs[UnityEngine.Random.Range(0, (int)this.m_randomClipIDs.Length)];
+                    this.m_ID = this.m_randomClipIDs[UnityEngine.Random.Range(0, this.m_randomClipIDs.Length)];
                 }
                 AudioManager2D.Instance().CreateSource(this.m_ID, this.m_source, false);
             }

@@ -21,9 +21,9 @@ public class RenderBatchManager : MonoBehaviour
         // empty.
         if (!this.m_batches.ContainsKey(batchable.m_renderBatchID))
         {
-            GameObject gameObject = new GameObject(string.Concat("Batch_", batchable.m_renderBatchID));
-            gameObject.transform.parent = base.transform;
-            this.m_batches[batchable.m_renderBatchID] = gameObject.AddComponent<RenderBatch>();
+            GameObject batchObject = new GameObject(string.Concat("Batch_", batchable.m_renderBatchID));
+            batchObject.transform.parent = base.transform;
+            this.m_batches[batchable.m_renderBatchID] = batchObject.AddComponent<RenderBatch>();
         }
         this.m_batches[batchable.m_renderBatchID].AddRenderer(batchable);
     }

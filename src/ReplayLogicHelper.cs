@@ -47,15 +47,15 @@ public class ReplayLogicHelper : MonoBehaviour
 	{
 		// get missile launcher
 		int uid = (int)parameters[0];
-		Transform obj = ReplayUtils.UidToTarget(uid);
+		Transform launcher = ReplayUtils.UidToTarget(uid);
 		
 		// move into position
-		obj.position = (Vector3)parameters[1];
-		obj.localEulerAngles = new Vector3(0.0f, (float)parameters[2], 0.0f);
+		launcher.position = (Vector3)parameters[1];
+		launcher.localEulerAngles = new Vector3(0.0f, (float)parameters[2], 0.0f);
 		Vector3 target = (Vector3)parameters[3];
 		
 		// launch
-		obj.SendMessage("DoLaunchMissile", target);
+		launcher.SendMessage("DoLaunchMissile", target);
 	}
 	
 	
@@ -67,14 +67,14 @@ public class ReplayLogicHelper : MonoBehaviour
 		// get the bomber that can drop the required bomb
 		TankDefinition bomb = (TankDefinition)parameters[0];
 		Bomber bomber = AirstrikeController.Instance().GetBomber(bomb);
-		Transform obj = bomber.transform;
+		Transform bomberTransform = bomber.transform;
 		
 		// move into position
-		obj.position = (Vector3)parameters[1];
+		bomberTransform.position = (Vector3)parameters[1];
 		float duration = (float)parameters[2];
 		
 		// drop
-		obj.SendMessage("DoDropBomb", duration);
+		bomberTransform.SendMessage("DoDropBomb", duration);
 	}
 	
 	
@@ -98,10 +98,10 @@ public class ReplayLogicHelper : MonoBehaviour
 	{
 		int uid = (int)parameters[0];
 		GameObject unit = UnitsContainer.Instance().GetUnit(uid);
-		int rid = (int)parameters[1];
+		int reasonUid = (int)parameters[1];
 		
 		PathToObject p = unit.GetComponent<PathToObject>();
-		p.DoAddHaltRequest(rid);
+		p.DoAddHaltRequest(reasonUid);
 	}
 	
 	
@@ -111,10 +111,10 @@ public class ReplayLogicHelper : MonoBehaviour
 	{
 		int uid = (int)parameters[0];
 		GameObject unit = UnitsContainer.Instance().GetUnit(uid);
-		int rid = (int)parameters[1];
+		int reasonUid = (int)parameters[1];
 		
 		PathToObject p = unit.GetComponent<PathToObject>();
-		p.DoRemoveHaltRequest(rid);
+		p.DoRemoveHaltRequest(reasonUid);
 	}
 	
 	

@@ -49,8 +49,7 @@ public class ReplayManager : MonoBehaviour
 		m_recordStream	= new RecordStream();
 		m_mode			= eMode.RECORD;
 		
-		int attackTime = (int)ServerTime.GetCurrentTimeInSeconds();
-		m_recordStream.attackTime = attackTime;
+		m_recordStream.attackTime = (int)ServerTime.GetCurrentTimeInSeconds();
 	}
 
 
@@ -192,7 +191,7 @@ public class ReplayManager : MonoBehaviour
 				m_mode	= eMode.PLAYBACK;
 				
 				// load the battle
-				BaseData baseData = m_playbackStream.CreateBase();
+				BaseData baseData = m_playbackStream.GetBaseData();
 				ReplayAttackScreen screen = FEScreenManager.Instance().FindScreenComponent<ReplayAttackScreen>("ReplayScreen");
 				screen.Init(baseData, m_playbackStream.Rewards, m_playbackStream.AttackerName, m_playbackStream.AttackerCountry, 
 							m_playbackStream.AttackTime, m_playbackStream.GetAttackerTankInventory());

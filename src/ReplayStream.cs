@@ -36,12 +36,12 @@ public abstract class ReplayStream
 			m_time 		= br.ReadSingle();
 			m_target 	= br.ReadInt32();
 			m_message 	= br.ReadString();
-			int num   	= br.ReadInt32();
+			int paramCount   	= br.ReadInt32();
 			m_params  	= new List<object>();
-			for (int ii=0; ii<num; ++ii)
+			for (int ii=0; ii<paramCount; ++ii)
 			{
 				// Create a generic param
-				int typeID = (int)br.ReadByte();
+				int typeID = br.ReadByte();
 				object eventParam = ReplayManager.Instance().ParamSerialiser.CreateType(typeID);
 				
 				// Populate it with a read
@@ -55,9 +55,9 @@ public abstract class ReplayStream
 			bw.Write(m_time);
 			bw.Write(m_target);
 			bw.Write(m_message);
-			int num = (m_params == null) ? 0 : m_params.Count;
-			bw.Write(num);
-			for (int ii=0; ii<num; ++ii)
+			int paramCount = (m_params == null) ? 0 : m_params.Count;
+			bw.Write(paramCount);
+			for (int ii=0; ii<paramCount; ++ii)
 			{
 				// Find out it's type and write it out
 				if (m_params[ii] == null)
@@ -154,8 +154,8 @@ public class RecordStream : ReplayStream
 				
 				// write events
 				w.Write(m_events.Count);
-				int num = m_events.Count;
-				for (int ii=0; ii<num; ++ii)
+				int eventCount = m_events.Count;
+				for (int ii=0; ii<eventCount; ++ii)
 				{
 					m_events[ii].Write(w);
 				}
@@ -225,7 +225,7 @@ public class PlaybackStream : ReplayStream
 			using (ZlibStream zlib = new ZlibStream(mem, CompressionMode.Decompress))
 			{
 				BinaryReader r = new BinaryReader(zlib);
-				m_ver = (int)r.ReadByte();
+				m_ver = r.ReadByte();
 				
 				// if version doesn't match, don't use it
 				int currentVer = VERSION;
@@ -275,7 +275,7 @@ public class PlaybackStream : ReplayStream
 	}
 
 	
-	public BaseData		CreateBase()
+	public BaseData		GetBaseData()
 	{
 		return m_baseData;
 	}

@@ -98,7 +98,7 @@ public class ReplayUtils : MonoBehaviour
 			return UnitsContainer.Instance().GetUid(target.gameObject);
 		}
 		
-		return ((int)id + 1000);
+		return (id + 1000);
 	}
 	
 	

@@ -48,8 +48,7 @@ public class SalvageController : MonoBehaviour
 
             foreach (DestroyedTank tank in salvage.m_tanks)
             {
-                SalvagePickup item = CreateSalvage(salvage, tank);
-                pickups.Add(item);
+                pickups.Add(CreateSalvage(salvage, tank));
             }
 
             SalvageCollection collection = new SalvageCollection();

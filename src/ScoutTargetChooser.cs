@@ -29,7 +29,7 @@ public class ScoutTargetChooser : MonoBehaviour
 		this.m_priorityTargetChooser.AddPriorityFunc(PriorityTargetChooser.PriorityType.Threat, (BattleTarget a) => this.m_threats.IsThreat(a.GetComponent<TeamObject>()));
 		// Blockers must sit within a narrow 20 degree cone of the intended direction, so units off
 		// to the side do not outrank the base.
-		this.m_priorityTargetChooser.AddPriorityFunc(PriorityTargetChooser.PriorityType.BlockAhead, (BattleTarget a) => (BattleTarget.IsUnitType(a.m_type) || a.m_type == BattleTarget.Type.Blockade) && Vector3.Angle(this.m_pathfinder.GetIntendedDirection(), a.transform.position - base.transform.position) < 20f);
+		this.m_priorityTargetChooser.AddPriorityFunc(PriorityTargetChooser.PriorityType.BlockAhead, (BattleTarget a) => (BattleTarget.IsUnitType(a.m_type) || a.m_type == BattleTarget.Type.Blockade) && Vector3.Angle(this.m_pathfinder.GetIntendedDirection(), a.transform.position - base.transform.position) < ANGLE_FOR_BLOCKING_UNITS);
 		this.m_priorityTargetChooser.AddPriorityFunc(PriorityTargetChooser.PriorityType.BaseBuilding, (BattleTarget a) => a.m_type == BattleTarget.Type.Base);
 		this.m_priorityTargetChooser.AddPriorityFunc(PriorityTargetChooser.PriorityType.PathTarget, (BattleTarget a) => a.transform == this.m_pathfinder.GetTarget());
 		this.m_priorityTargetChooser.AddPriorityFunc(PriorityTargetChooser.PriorityType.OtherUnit, (BattleTarget a) => BattleTarget.IsUnitType(a.m_type));
@@ -109,7 +109,7 @@ public class ScoutTargetChooser : MonoBehaviour
 		// The range is how far the scout travels in 1.5 time units plus its weapon range, squared
 		// so it can be compared with sqrMagnitude without a square root. For example, speed 10 and
 		// range 20 give 35, stored as 1225.
-		this.m_interceptRangeSq = tankDef.m_speed * 1.5f + tankDef.m_range;
+		this.m_interceptRangeSq = tankDef.m_speed * INTERCEPT_RANGE_MOVEMENT_TIME + tankDef.m_range;
 		this.m_interceptRangeSq *= this.m_interceptRangeSq;
 	}
 
@@ -139,10 +139,10 @@ public class ScoutTargetChooser : MonoBehaviour
 		}
 		else
 		{
-			PathTargetPriorityFunc pathTargetPriorityFunc2 = base.gameObject.AddComponent<PathTargetPriorityFunc>();
-			pathTargetPriorityFunc2.AddPriorityFunc((BattleTarget a) => this.m_attackers.IsAttacker(a.GetComponent<TeamObject>()));
+			PathTargetPriorityFunc pathTargetPriorityFunc = base.gameObject.AddComponent<PathTargetPriorityFunc>();
+			pathTargetPriorityFunc.AddPriorityFunc((BattleTarget a) => this.m_attackers.IsAttacker(a.GetComponent<TeamObject>()));
 			// Defenders intercept artillery only when it comes within m_interceptRangeSq.
-			pathTargetPriorityFunc2.AddPriorityFunc((BattleTarget a) => a.m_armourType == BattleTarget.eArmorType.Artillery && (base.transform.position - a.transform.position).sqrMagnitude < this.m_interceptRangeSq);
+			pathTargetPriorityFunc.AddPriorityFunc((BattleTarget a) => a.m_armourType == BattleTarget.eArmorType.Artillery && (base.transform.position - a.transform.position).sqrMagnitude < this.m_interceptRangeSq);
 			base.gameObject.AddComponent<PathTargetBaseThreat>();
 			base.gameObject.AddComponent<PathTargetGeneralLocation>();
 		}
@@ -167,14 +167,12 @@ public class ScoutTargetChooser : MonoBehaviour
 	{
 		// The halt box may sit on a child object, so the BattleTarget is looked up through the
 		// parents. The same lookup on removal finds the same entry.
-		BattleTarget item = GameObjectUtils.FindComponentInParents<BattleTarget>(haltBox.transform);
-		this.m_haltBoxes.Add(item);
+		this.m_haltBoxes.Add(GameObjectUtils.FindComponentInParents<BattleTarget>(haltBox.transform));
 	}
 
 	private void OnNoLongerHaltedBy(HaltForCollision haltBox)
 	{
-		BattleTarget item = GameObjectUtils.FindComponentInParents<BattleTarget>(haltBox.transform);
-		this.m_haltBoxes.Remove(item);
+		this.m_haltBoxes.Remove(GameObjectUtils.FindComponentInParents<BattleTarget>(haltBox.transform));
 	}
 
 	private const int ANGLE_FOR_BLOCKING_UNITS = 20;

@@ -14,12 +14,12 @@ public class SquashOnOverlap : TrackedObject<SquashOnOverlap>
 		this.m_transform = base.transform;
 		// Links with every existing instance in both directions, so each unit's m_others lists all
 		// the others.
-		foreach (SquashOnOverlap squashOnOverlap in TrackedObject<SquashOnOverlap>.GetInstances())
+		foreach (SquashOnOverlap other in TrackedObject<SquashOnOverlap>.GetInstances())
 		{
-			if (!(squashOnOverlap == this))
+			if (!(other == this))
 			{
-				this.m_others.Add(squashOnOverlap);
-				squashOnOverlap.SpawnOther(this);
+				this.m_others.Add(other);
+				other.SpawnOther(this);
 			}
 		}
 		this.m_pathfinder = GameObjectUtils.FindComponentInParents<PathFinder>(base.transform);
@@ -42,9 +42,9 @@ public class SquashOnOverlap : TrackedObject<SquashOnOverlap>
 		base.OnDestroy();
 		// Unlinks this unit from every other unit, so no one keeps a reference to it after it is
 		// destroyed.
-		foreach (SquashOnOverlap squashOnOverlap in this.m_others)
+		foreach (SquashOnOverlap other in this.m_others)
 		{
-			squashOnOverlap.KillOther(this);
+			other.KillOther(this);
 		}
 	}
 
@@ -112,15 +112,15 @@ public class SquashOnOverlap : TrackedObject<SquashOnOverlap>
 			// iterated.
 			this.m_waitTimeForUnitKeys.Clear();
 			this.m_waitTimeForUnitKeys.AddRange(this.m_waitTimeForUnit.Keys);
-			foreach (SquashOnOverlap squashOnOverlap in this.m_waitTimeForUnitKeys)
+			foreach (SquashOnOverlap waitedUnit in this.m_waitTimeForUnitKeys)
 			{
-				this.m_waitTimeForUnit[squashOnOverlap] -= Time.deltaTime;
-				if (this.m_waitTimeForUnit[squashOnOverlap] < 0f)
+				this.m_waitTimeForUnit[waitedUnit] -= Time.deltaTime;
+				if (this.m_waitTimeForUnit[waitedUnit] < 0f)
 				{
-					this.m_waitTimeForUnit.Remove(squashOnOverlap);
+					this.m_waitTimeForUnit.Remove(waitedUnit);
 					// When the grace period after waiting ends, the halt request keyed by that
 					// unit is released.
-					this.m_pathfinder.RemoveHaltRequest(squashOnOverlap);
+					this.m_pathfinder.RemoveHaltRequest(waitedUnit);
 				}
 			}
 		}
@@ -130,89 +130,88 @@ public class SquashOnOverlap : TrackedObject<SquashOnOverlap>
 			return;
 		}
 		int count = this.m_squashing.Count;
-		foreach (SquashOnOverlap squashOnOverlap2 in this.m_others)
+		foreach (SquashOnOverlap other in this.m_others)
 		{
-			Vector3 rhs = squashOnOverlap2.m_transform.position - this.m_transform.position;
-			rhs.y = 0f;
-			this.dotMovingTowards = Vector3.Dot(this.m_pathfinder.GetIntendedDirection(), rhs);
-			bool flag = this.m_squashing.Contains(squashOnOverlap2);
+			Vector3 toOther = other.m_transform.position - this.m_transform.position;
+			toOther.y = 0f;
+			this.dotMovingTowards = Vector3.Dot(this.m_pathfinder.GetIntendedDirection(), toOther);
+			bool wasSquashing = this.m_squashing.Contains(other);
 			// Only overlaps with living units that lie in front count. A unit that is already
 			// being squashed stays counted even when it is behind.
-			bool flag2 = this.m_overlaps.Contains(squashOnOverlap2) && !squashOnOverlap2.GetTeamObject().IsDead() && (this.dotMovingTowards > 0f || flag);
-			bool flag3 = false;
-			if (flag2)
+			bool shouldSquash = this.m_overlaps.Contains(other) && !other.GetTeamObject().IsDead() && (this.dotMovingTowards > 0f || wasSquashing);
+			bool shouldWait = false;
+			if (shouldSquash)
 			{
 				// Opposing teams never push through each other; this unit always waits.
-				bool flag4 = squashOnOverlap2.GetTeamObject().m_isAttacker != this.m_teamObject.m_isAttacker;
-				if (flag4)
+				if (other.GetTeamObject().m_isAttacker != this.m_teamObject.m_isAttacker)
 				{
-					flag3 = true;
+					shouldWait = true;
 				}
 				else
 				{
-					this.dotBeingMovedTowards = Vector3.Dot(squashOnOverlap2.m_transform.forward, -rhs);
-					bool flag5 = this.dotBeingMovedTowards < 0f;
-					BattleTarget target = squashOnOverlap2.GetBattleTargetChoice().GetTarget();
+					this.dotBeingMovedTowards = Vector3.Dot(other.m_transform.forward, -toOther);
+					bool otherFacingAway = this.dotBeingMovedTowards < 0f;
+					BattleTarget target = other.GetBattleTargetChoice().GetTarget();
 					// Same team: wait when the other unit is not facing toward this one, is not
 					// squashed and is at least as fast. Also wait when both units head for the
 					// same target and the other unit blocks same-target units.
-					flag3 = ((flag5 && !squashOnOverlap2.IsSquashed() && this.m_pathfinder.GetSpeed() <= squashOnOverlap2.GetPathfinder().GetSpeed()) || (target != null && target.transform == this.m_pathfinder.GetTarget() && squashOnOverlap2.DoesBlockSameTargetUnits()));
+					shouldWait = ((otherFacingAway && !other.IsSquashed() && this.m_pathfinder.GetSpeed() <= other.GetPathfinder().GetSpeed()) || (target != null && target.transform == this.m_pathfinder.GetTarget() && other.DoesBlockSameTargetUnits()));
 				}
 			}
-			if (flag3 != this.m_waitList.Contains(squashOnOverlap2))
+			if (shouldWait != this.m_waitList.Contains(other))
 			{
-				if (flag3)
+				if (shouldWait)
 				{
 					if (this.m_waitList.Count == 0)
 					{
 						base.SendMessage("OnWaitingForOtherUnit", true, SendMessageOptions.DontRequireReceiver);
 					}
-					this.m_waitList.Add(squashOnOverlap2);
+					this.m_waitList.Add(other);
 					// Resuming waiting inside the grace period reuses the halt request that is
 					// still active, instead of adding a second one.
-					if (this.m_waitTimeForUnit.ContainsKey(squashOnOverlap2))
+					if (this.m_waitTimeForUnit.ContainsKey(other))
 					{
-						this.m_waitTimeForUnit.Remove(squashOnOverlap2);
+						this.m_waitTimeForUnit.Remove(other);
 					}
 					else
 					{
-						this.m_pathfinder.AddHaltRequest(squashOnOverlap2);
+						this.m_pathfinder.AddHaltRequest(other);
 					}
-					squashOnOverlap2.SendMessage("OnStartBlockingOtherUnit", this.GetTeamObject());
+					other.SendMessage("OnStartBlockingOtherUnit", this.GetTeamObject());
 				}
 				else
 				{
-					this.m_waitList.Remove(squashOnOverlap2);
+					this.m_waitList.Remove(other);
 					if (this.m_waitList.Count == 0)
 					{
 						base.SendMessage("OnWaitingForOtherUnit", false, SendMessageOptions.DontRequireReceiver);
 					}
 					// Stopping the wait keeps the halt for m_waitTime seconds, so the units do not
 					// flicker between waiting and moving.
-					this.m_waitTimeForUnit[squashOnOverlap2] = this.m_waitTime;
-					squashOnOverlap2.SendMessage("OnStopBlockingOtherUnit", this.GetTeamObject());
+					this.m_waitTimeForUnit[other] = this.m_waitTime;
+					other.SendMessage("OnStopBlockingOtherUnit", this.GetTeamObject());
 				}
 			}
-			flag2 &= !this.m_waitList.Contains(squashOnOverlap2);
-			if (flag2 != flag)
+			shouldSquash &= !this.m_waitList.Contains(other);
+			if (shouldSquash != wasSquashing)
 			{
-				if (flag2)
+				if (shouldSquash)
 				{
 					if (!this.m_pathfinder.IsHalted())
 					{
 						// Chains are avoided: this unit squashes a unit that squashes others only
 						// when it is already squashing units itself.
-						if (this.IsSquashingOthers() || !squashOnOverlap2.IsSquashingOthers())
+						if (this.IsSquashingOthers() || !other.IsSquashingOthers())
 						{
-							this.m_squashing.Add(squashOnOverlap2);
-							squashOnOverlap2.StartSquash(this);
+							this.m_squashing.Add(other);
+							other.StartSquash(this);
 						}
 					}
 				}
 				else
 				{
-					this.m_squashing.Remove(squashOnOverlap2);
-					squashOnOverlap2.StopSquash(this);
+					this.m_squashing.Remove(other);
+					other.StopSquash(this);
 				}
 			}
 		}
@@ -268,9 +267,9 @@ public class SquashOnOverlap : TrackedObject<SquashOnOverlap>
 	{
 		base.enabled = false;
 		// Releases every unit this one squashes, so none of them stays halted by a dead unit.
-		foreach (SquashOnOverlap squashOnOverlap in this.m_squashing)
+		foreach (SquashOnOverlap squashed in this.m_squashing)
 		{
-			squashOnOverlap.StopSquash(this);
+			squashed.StopSquash(this);
 		}
 		this.m_squashing.Clear();
 	}

@@ -94,9 +94,9 @@ public class TankAnimationController : MonoBehaviour
 
 	private void Update()
 	{
-		PathFinder component = GetComponent<PathFinder>();
-		UpdateBody(component);
-		UpdateTracks(component);
+		PathFinder pathfinder = GetComponent<PathFinder>();
+		UpdateBody(pathfinder);
+		UpdateTracks(pathfinder);
 	}
 
 	private void UpdateBody(PathFinder pathfinder)
@@ -125,14 +125,14 @@ public class TankAnimationController : MonoBehaviour
 		{
 			return;
 		}
-		AnimationState animationState2 = tracksTurning.target[tracksTurning.animationName];
-		if ((bool)animationState2)
+		AnimationState turningState = tracksTurning.target[tracksTurning.animationName];
+		if ((bool)turningState)
 		{
 			// Turn speed is negated against the sign of this frame's turn delta, so the clip runs
 			// backwards for the opposite turn direction.
-			animationState2.enabled = pathfinder.GetTurnDeltaThisFrame() != 0f;
-			animationState2.speed = pathfinder.GetTurnSpeedDegrees() * (0f - Mathf.Sign(pathfinder.GetTurnDeltaThisFrame()));
-			animationState2.weight = tracksTurning.weight;
+			turningState.enabled = pathfinder.GetTurnDeltaThisFrame() != 0f;
+			turningState.speed = pathfinder.GetTurnSpeedDegrees() * (0f - Mathf.Sign(pathfinder.GetTurnDeltaThisFrame()));
+			turningState.weight = tracksTurning.weight;
 		}
 	}
 
@@ -152,9 +152,9 @@ public class TankAnimationController : MonoBehaviour
 			}
 			if (bodyHit.target != null)
 			{
-				AnimationState animationState2 = bodyHit.target[bodyHit.animationName];
-				animationState2.enabled = true;
-				animationState2.weight = bodyHit.weight;
+				AnimationState bodyHitState = bodyHit.target[bodyHit.animationName];
+				bodyHitState.enabled = true;
+				bodyHitState.weight = bodyHit.weight;
 			}
 		}
 	}
@@ -290,18 +290,18 @@ public class TankAnimationController : MonoBehaviour
 
 	private void OnCopyValuesFromBuildingModel(GameObject go)
 	{
-		TankAnimationController component = go.GetComponent<TankAnimationController>();
-		turretFiring = component.turretFiring;
+		TankAnimationController source = go.GetComponent<TankAnimationController>();
+		turretFiring = source.turretFiring;
 		// The copied turret target sends its animation events to this unit rather than to the
 		// model it came from.
 		turretFiring.target.GetComponent<AnimationEventSender>().m_root = base.gameObject;
-		turretFireContinuous = component.turretFireContinuous;
-		turretHit = component.turretHit;
-		bodyHit = component.bodyHit;
-		bodyMoving = component.bodyMoving;
-		tracksMoving = component.tracksMoving;
-		tracksTurning = component.tracksTurning;
-		m_launchMissileDelay = component.m_launchMissileDelay;
+		turretFireContinuous = source.turretFireContinuous;
+		turretHit = source.turretHit;
+		bodyHit = source.bodyHit;
+		bodyMoving = source.bodyMoving;
+		tracksMoving = source.tracksMoving;
+		tracksTurning = source.tracksTurning;
+		m_launchMissileDelay = source.m_launchMissileDelay;
 	}
 
 	private void OnLastEnemyDead()

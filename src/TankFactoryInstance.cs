@@ -63,10 +63,10 @@ public class TankFactoryInstance : BuildingInstance
             {
                 HashTableReader reader = new HashTableReader(o as Hashtable);
                 string type = string.Empty;
-                int num = 0;
+                int count = 0;
                 reader.Serialise("tType", ref type);
-                reader.Serialise("num", ref num);
-                m_buildQueue[(int)System.Enum.Parse(typeof(TankDefinition.TankType), type)] += num;
+                reader.Serialise("num", ref count);
+                m_buildQueue[(int)System.Enum.Parse(typeof(TankDefinition.TankType), type)] += count;
             }
         }
         m_finishTime = -1.0;
@@ -123,9 +123,9 @@ public class TankFactoryInstance : BuildingInstance
     public int GetNumTanksBuilding()
     {
         int total = 0;
-        foreach (int num in m_buildQueue)
+        foreach (int count in m_buildQueue)
         {
-            total += num;
+            total += count;
         }
         return total;
     }

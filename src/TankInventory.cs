@@ -42,13 +42,13 @@ public class TankInventory
 			HashTableReader reader = new HashTableReader(o as Hashtable);
 			string type = string.Empty;
 			int level = 0;
-			int num = 0;
+			int count = 0;
 			reader.Serialise("tType", ref type);
 			reader.Serialise("level", ref level);
-			reader.Serialise("num", ref num);
+			reader.Serialise("num", ref count);
 			TankDefinition.TankType tankType = (TankDefinition.TankType)Enum.Parse(typeof(TankDefinition.TankType), type);
 			m_definitions[(int)tankType] = TankStore.Instance().GetTankAtLevel(tankType, level);
-			SetCount((int)tankType, num);
+			SetCount((int)tankType, count);
 		}
 	}
 
@@ -95,9 +95,9 @@ public class TankInventory
 		return total;
 	}
 
-	public void AddTanks(TankDefinition.TankType type, int num)
+	public void AddTanks(TankDefinition.TankType type, int count)
 	{
-		SetCount((int)type, m_unitCounts[(int)type] + num);
+		SetCount((int)type, m_unitCounts[(int)type] + count);
 	}
 
 	/// <summary>

@@ -51,7 +51,7 @@ public class TankTargetChooser : MonoBehaviour
 		{
 			// A unit or blockade counts as blocking when it is within 20 degrees of the intended
 			// direction and within the blockade engagement distance.
-			if ((BattleTarget.IsUnitType(a.m_type) || a.m_type == BattleTarget.Type.Blockade) && Vector3.Angle(m_pathfinder.GetIntendedDirection(), a.transform.position - base.transform.position) < 20f)
+			if ((BattleTarget.IsUnitType(a.m_type) || a.m_type == BattleTarget.Type.Blockade) && Vector3.Angle(m_pathfinder.GetIntendedDirection(), a.transform.position - base.transform.position) < ANGLE_FOR_BLOCKING_UNITS)
 			{
 				return (a.transform.position - base.transform.position).sqrMagnitude <= m_blockadeEngagementDistanceSq;
 			}
@@ -65,10 +65,10 @@ public class TankTargetChooser : MonoBehaviour
 		m_priorityTargetChooser.m_shouldStopToEngageFunc = ShouldStopToEngageManualPath;
 	}
 
-	private bool ShouldStopToEngageManualPath(BattleTarget a, PriorityTargetChooser.PriorityType priority)
+	private bool ShouldStopToEngageManualPath(BattleTarget target, PriorityTargetChooser.PriorityType priority)
 	{
 		// On a manual path, targets with artillery armour never make the tank stop.
-		if (a.m_armourType == BattleTarget.eArmorType.Artillery)
+		if (target.m_armourType == BattleTarget.eArmorType.Artillery)
 		{
 			return false;
 		}
@@ -89,7 +89,7 @@ public class TankTargetChooser : MonoBehaviour
 		// must be registered first so the flag is set before ShouldStopToEngageAutoPath reads it.
 		m_priorityTargetChooser.AddPriorityFunc(PriorityTargetChooser.PriorityType.Attacker, delegate(BattleTarget a)
 		{
-			if (!m_blockedThisFrame && (a.m_type == BattleTarget.Type.Blockade || a.m_type == BattleTarget.Type.Scout || a.m_type == BattleTarget.Type.Wall) && Vector3.Angle(m_pathfinder.GetIntendedDirection(), a.transform.position - base.transform.position) < 20f && (a.transform.position - base.transform.position).sqrMagnitude <= m_blockadeEngagementDistanceSq)
+			if (!m_blockedThisFrame && (a.m_type == BattleTarget.Type.Blockade || a.m_type == BattleTarget.Type.Scout || a.m_type == BattleTarget.Type.Wall) && Vector3.Angle(m_pathfinder.GetIntendedDirection(), a.transform.position - base.transform.position) < ANGLE_FOR_BLOCKING_UNITS && (a.transform.position - base.transform.position).sqrMagnitude <= m_blockadeEngagementDistanceSq)
 			{
 				m_blockedThisFrame = true;
 			}
@@ -103,7 +103,7 @@ public class TankTargetChooser : MonoBehaviour
 		m_priorityTargetChooser.AddPriorityFunc(PriorityTargetChooser.PriorityType.PathTarget, (BattleTarget a) => a.transform == m_pathfinder.GetTarget());
 		m_priorityTargetChooser.AddPriorityFunc(PriorityTargetChooser.PriorityType.BlockAhead, delegate(BattleTarget a)
 		{
-			if ((BattleTarget.IsUnitType(a.m_type) || a.m_type == BattleTarget.Type.Blockade) && Vector3.Angle(m_pathfinder.GetIntendedDirection(), a.transform.position - base.transform.position) < 20f)
+			if ((BattleTarget.IsUnitType(a.m_type) || a.m_type == BattleTarget.Type.Blockade) && Vector3.Angle(m_pathfinder.GetIntendedDirection(), a.transform.position - base.transform.position) < ANGLE_FOR_BLOCKING_UNITS)
 			{
 				return (a.transform.position - base.transform.position).sqrMagnitude <= m_blockadeEngagementDistanceSq;
 			}
@@ -118,16 +118,16 @@ public class TankTargetChooser : MonoBehaviour
 		m_priorityTargetChooser.m_shouldStopToEngageFunc = ShouldStopToEngageAutoPath;
 	}
 
-	private bool ShouldStopToEngageAutoPath(BattleTarget a, PriorityTargetChooser.PriorityType priority)
+	private bool ShouldStopToEngageAutoPath(BattleTarget target, PriorityTargetChooser.PriorityType priority)
 	{
 		// Defenders stop for any target except artillery.
 		if (!m_isAttacker)
 		{
-			return a.m_armourType != BattleTarget.eArmorType.Artillery;
+			return target.m_armourType != BattleTarget.eArmorType.Artillery;
 		}
 		// Attackers stop for manual targets and attackers; for artillery, only when it lies ahead,
 		// within 90 degrees.
-		if ((priority == PriorityTargetChooser.PriorityType.ManualTarget || priority == PriorityTargetChooser.PriorityType.Attacker) && (a.m_armourType != BattleTarget.eArmorType.Artillery || Vector3.Angle(m_pathfinder.GetIntendedDirection(), a.transform.position - base.transform.position) < 90f))
+		if ((priority == PriorityTargetChooser.PriorityType.ManualTarget || priority == PriorityTargetChooser.PriorityType.Attacker) && (target.m_armourType != BattleTarget.eArmorType.Artillery || Vector3.Angle(m_pathfinder.GetIntendedDirection(), target.transform.position - base.transform.position) < 90f))
 		{
 			return true;
 		}
@@ -177,8 +177,8 @@ public class TankTargetChooser : MonoBehaviour
 		else
 		{
 			base.gameObject.AddComponent<PathTargetAttacker>();
-			PathTargetPriorityFunc pathTargetPriorityFunc2 = base.gameObject.AddComponent<PathTargetPriorityFunc>();
-			pathTargetPriorityFunc2.AddPriorityFunc((BattleTarget a) => (base.transform.position - a.transform.position).sqrMagnitude < m_interceptRangeSq);
+			PathTargetPriorityFunc pathTargetPriorityFunc = base.gameObject.AddComponent<PathTargetPriorityFunc>();
+			pathTargetPriorityFunc.AddPriorityFunc((BattleTarget a) => (base.transform.position - a.transform.position).sqrMagnitude < m_interceptRangeSq);
 			base.gameObject.AddComponent<PathTargetBaseThreat>();
 			base.gameObject.AddComponent<PathTargetGeneralLocation>().m_patrolNearGarrison = true;
 		}

@@ -37,7 +37,7 @@ public class TrackRecentAttackers : MonoBehaviour
 		// resets the timeout without adding a duplicate.
 		if (!(attacker == null) && attacker.m_isAttacker != m_teamObject.m_isAttacker && !attacker.IsDead() && !((attacker.transform.position - base.transform.position).sqrMagnitude > m_rangeSq))
 		{
-			m_timeout[attacker] = 10f;
+			m_timeout[attacker] = ATTACKER_TIMEOUT;
 			if (!m_attackers.Contains(attacker))
 			{
 				m_attackers.Add(attacker);

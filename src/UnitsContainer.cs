@@ -94,8 +94,8 @@ public class UnitsContainer : MonoBehaviour
 
             eventData.Clear();
             eventData.Add(pair.Key);
-            eventData.Add((object)tank.transform.position);
-            eventData.Add((object)tank.transform.localEulerAngles.y);
+            eventData.Add(tank.transform.position);
+            eventData.Add(tank.transform.localEulerAngles.y);
             // Every recorded unit must have a PathToObject component.
             eventData.Add(tank.GetComponent<PathToObject>().GetWaypointIndex());
 

@@ -86,8 +86,8 @@ public class ReplayTests : GameRun
 		Assert.True(playback.Load(record.Save()));
 
 		Assert.Equal(("ALICE", "GB", 1700000000, 9f), (playback.AttackerName, playback.AttackerCountry, playback.AttackTime, playback.GetDuration()));
-		Assert.Equal("RECRUIT_BOT", playback.CreateBase().GetPlayerID());
-		Assert.Equal(rewards.m_baseData.GetBuildingInventory().m_buildings.Count, playback.CreateBase().GetBuildingInventory().m_buildings.Count);
+		Assert.Equal("RECRUIT_BOT", playback.GetBaseData().GetPlayerID());
+		Assert.Equal(rewards.m_baseData.GetBuildingInventory().m_buildings.Count, playback.GetBaseData().GetBuildingInventory().m_buildings.Count);
 		Assert.Equal((rewards.m_oilAvailable, rewards.m_medalCost), (playback.Rewards.m_oilAvailable, playback.Rewards.m_medalCost));
 		playback.StartPlayback();
 		playback.Update(4f);
