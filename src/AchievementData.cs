@@ -85,10 +85,10 @@ public class AchievementData
 
 	public void ReadAchievementData(Hashtable ht, BaseData baseData)
 	{
-		int num = Enum.GetValues(typeof(AchievementId)).Length;
+		int idCount = Enum.GetValues(typeof(AchievementId)).Length;
 		if (ht == null)
 		{
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < idCount; i++)
 			{
 				// Ids are assumed to be the contiguous values 0..count-1. Gaps in the
 				// AchievementId enum would leave some ids without entries here.
@@ -103,21 +103,21 @@ public class AchievementData
 			return;
 		}
 		HashTableReader hashTableReader = new HashTableReader(ht);
-		int[] array = hashTableReader.SerialiseArray("claimed", null, typeof(int), HashTableReader.StaticCastInt, HashTableWriter.Passthrough) as int[];
-		for (int j = 0; j < num; j++)
+		int[] claimedWords = hashTableReader.SerialiseArray("claimed", null, typeof(int), HashTableReader.StaticCastInt, HashTableWriter.Passthrough) as int[];
+		for (int j = 0; j < idCount; j++)
 		{
-			int num2 = j / 32;
-			int num3 = j - num2 * 32;
+			int wordIndex = j / 32;
+			int bitIndex = j - wordIndex * 32;
 			// Claimed flags are read as a bit set packed 32 per int: id j sits at bit (j % 32) of
-			// word (j / 32). For example, id 37 is bit 5 of array[1]. Ids past the end of the
+			// word (j / 32). For example, id 37 is bit 5 of claimedWords[1]. Ids past the end of the
 			// stored array read as unclaimed, so adding new ids keeps old saves loadable.
-			bool flag = num2 < array.Length && (array[num2] & (1 << num3)) != 0;
-			AchievementId key2 = (AchievementId)j;
-			m_claimed[key2] = flag;
+			bool claimed = wordIndex < claimedWords.Length && (claimedWords[wordIndex] & (1 << bitIndex)) != 0;
+			AchievementId id = (AchievementId)j;
+			m_claimed[id] = claimed;
 			// Unlock state is never loaded. It is rebuilt from live progress by
 			// CalculateUnlockStatus, so this must run before any unlock check or the dictionary
 			// lookups will throw.
-			m_unlocked[key2] = false;
+			m_unlocked[id] = false;
 		}
 		hashTableReader.Push("stats");
 		hashTableReader.Serialise("unitsBuilt", ref m_totalUnitsBuilt);
@@ -156,14 +156,14 @@ public class AchievementData
 		// Claiming clears that type's queued notification, even if other tiers of the same type
 		// are still unclaimed.
 		m_pendingNotifications.Remove(type);
-		int num = 0;
-		int num2 = 0;
-		GameParams.Instance().m_achievementParams.GetAchievementReward(id, out num2, out num);
+		int medals = 0;
+		int gems = 0;
+		GameParams.Instance().m_achievementParams.GetAchievementReward(id, out gems, out medals);
 		Dictionary<string, string> paramsDictionary = AnalyticsTracker.Instance().GetParamsDictionary();
 		paramsDictionary.Add("achievement_id", id.ToString());
 		paramsDictionary.Add("achievement_type", type.ToString());
-		paramsDictionary.Add("earned_gems", num2.ToString());
-		paramsDictionary.Add("earned_medals", num.ToString());
+		paramsDictionary.Add("earned_gems", gems.ToString());
+		paramsDictionary.Add("earned_medals", medals.ToString());
 		paramsDictionary.Add("achievement_progress", GetProgress(type).ToString());
 		AnalyticsTracker.Instance().LogEvent("achievement_claimed", paramsDictionary);
 	}
@@ -171,7 +171,7 @@ public class AchievementData
 	private void CheckForNewUnlock(AchievementType type, bool log = false)
 	{
 		int progress = GetProgress(type);
-		bool flag = false;
+		bool hasNewUnlock = false;
 		List<AchievementId> ids = GameParams.Instance().m_achievementParams.GetIds(type);
 		foreach (AchievementId item in ids)
 		{
@@ -182,7 +182,7 @@ public class AchievementData
 				// re-notify or re-log.
 				if (!m_claimed[item])
 				{
-					flag = true;
+					hasNewUnlock = true;
 					if (log)
 					{
 						Dictionary<string, string> paramsDictionary = AnalyticsTracker.Instance().GetParamsDictionary();
@@ -196,7 +196,7 @@ public class AchievementData
 		// Only one entry is queued per type, however many tiers unlocked together, and the queue
 		// is capped at 3 (MAX_NOTIFICATIONS_QUEUED). Once it is full, further unlocks still happen
 		// but raise no notification.
-		if (flag && m_pendingNotifications.Count < 3)
+		if (hasNewUnlock && m_pendingNotifications.Count < MAX_NOTIFICATIONS_QUEUED)
 		{
 			m_pendingNotifications.Add(type);
 		}
@@ -206,7 +206,7 @@ public class AchievementData
 	{
 		int progress = GetProgress(type);
 		List<AchievementId> ids = GameParams.Instance().m_achievementParams.GetIds(type);
-		bool flag = false;
+		bool anyRevoked = false;
 		foreach (AchievementId item in ids)
 		{
 			// Only unclaimed tiers are rolled back. A claim already made stands even if the
@@ -214,10 +214,10 @@ public class AchievementData
 			if (m_unlocked[item] && !m_claimed[item] && !GameParams.Instance().m_achievementParams.IsAchievementUnlocked(item, progress))
 			{
 				m_unlocked[item] = false;
-				flag = true;
+				anyRevoked = true;
 			}
 		}
-		if (flag)
+		if (anyRevoked)
 		{
 			// The whole type's notification is dropped if any of its tiers was revoked, even if
 			// another tier of that type is still unlocked.
@@ -240,30 +240,30 @@ public class AchievementData
 
 	public int GetUnlockedLevels(AchievementType type)
 	{
-		int num = 0;
+		int unlockedCount = 0;
 		List<AchievementId> ids = GameParams.Instance().m_achievementParams.GetIds(type);
 		foreach (AchievementId item in ids)
 		{
 			if (m_unlocked[item])
 			{
-				num++;
+				unlockedCount++;
 			}
 		}
-		return num;
+		return unlockedCount;
 	}
 
 	public int GetClaimedLevels(AchievementType type)
 	{
-		int num = 0;
+		int claimedCount = 0;
 		List<AchievementId> ids = GameParams.Instance().m_achievementParams.GetIds(type);
 		foreach (AchievementId item in ids)
 		{
 			if (m_claimed[item])
 			{
-				num++;
+				claimedCount++;
 			}
 		}
-		return num;
+		return claimedCount;
 	}
 
 	public bool IsClaimed(AchievementId id)
@@ -273,8 +273,7 @@ public class AchievementData
 
 	public bool HasUnclaimedAchievements()
 	{
-		Array values = Enum.GetValues(typeof(AchievementId));
-		foreach (AchievementId item in values)
+		foreach (AchievementId item in Enum.GetValues(typeof(AchievementId)))
 		{
 			if (m_unlocked[item] && !m_claimed[item])
 			{
@@ -309,8 +308,8 @@ public class AchievementData
 		{
 			// Each tower kind counts at most once, so the value ranges 0..3, one point per
 			// distinct turret kind owned.
-			int num = Mathf.Min(PlayerData.GetBuildingInventory().m_antiTankTowers.Count, 1) + Mathf.Min(PlayerData.GetBuildingInventory().m_antiScoutTowers.Count, 1);
-			return num + Mathf.Min(PlayerData.GetBuildingInventory().m_antiArtilleryTowers.Count, 1);
+			int turretKinds = Mathf.Min(PlayerData.GetBuildingInventory().m_antiTankTowers.Count, 1) + Mathf.Min(PlayerData.GetBuildingInventory().m_antiScoutTowers.Count, 1);
+			return turretKinds + Mathf.Min(PlayerData.GetBuildingInventory().m_antiArtilleryTowers.Count, 1);
 		}
 		case AchievementType.haveXPowerupsActive:
 			return PlayerData.GetPowerupData().GetActivePowerups().Count;
@@ -318,14 +317,14 @@ public class AchievementData
 			return PlayerData.GetBaseData().GetBaseLevel();
 		case AchievementType.completeXUnitUpgrades:
 		{
-			int num2 = 0;
+			int totalLevels = 0;
 			foreach (TankDefinition definition in PlayerData.GetTankInventory().m_definitions)
 			{
 				// The sum of all tank levels is used, so each level gained counts as one upgrade.
 				// Any base level a definition starts with is counted too.
-				num2 += definition.m_level;
+				totalLevels += definition.m_level;
 			}
-			return num2;
+			return totalLevels;
 		}
 		case AchievementType.buyABuilderTank:
 			// One builder is assumed to be owned from the start. This maps owning 2 or more
@@ -372,8 +371,7 @@ public class AchievementData
 		{
 			// Only mine definitions count as consumables. A null id skips the count but still
 			// rechecks the building based types.
-			bool flag = BuildingStore.Instance().FindBuilding(buildingDefId) is MineDefinition;
-			if (flag)
+			if (BuildingStore.Instance().FindBuilding(buildingDefId) is MineDefinition)
 			{
 				m_consumablesBuilt++;
 			}
@@ -454,13 +452,13 @@ public class AchievementData
 			// the kill but cannot credit either the artillery or the scout tally.
 			if (!(attacker == null))
 			{
-				BattleTarget.Type type2 = attacker.GetComponent<BattleTarget>().m_type;
-				if (type2 == BattleTarget.Type.Artillery && (type == BattleTarget.Type.Turret || type == BattleTarget.Type.Defence || type == BattleTarget.Type.Blockade))
+				BattleTarget.Type attackerType = attacker.GetComponent<BattleTarget>().m_type;
+				if (attackerType == BattleTarget.Type.Artillery && (type == BattleTarget.Type.Turret || type == BattleTarget.Type.Defence || type == BattleTarget.Type.Blockade))
 				{
 					m_battleStats.m_defencesKilledByArtillery++;
 					CheckForNewUnlock(AchievementType.destroyXDefencesWithArtillery);
 				}
-				if (type2 == BattleTarget.Type.Scout && armourType == BattleTarget.eArmorType.Artillery)
+				if (attackerType == BattleTarget.Type.Scout && armourType == BattleTarget.eArmorType.Artillery)
 				{
 					m_battleStats.m_artilleryKilledByScouts++;
 					CheckForNewUnlock(AchievementType.destroyXArtilleryWithScouts);

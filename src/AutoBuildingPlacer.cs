@@ -83,7 +83,7 @@ public class AutoBuildingPlacer : System.IDisposable
 		// Spawn points are counted inside a cube centred on the candidate, with the play-area edge
 		// length scaled by the path generator's world x scale and the zoom.
 		Bounds spawnArea = new Bounds(pos, Vector3.one * MapAiPathGenerator.Instance().playAreaBoundsLength * scale * m_zoomScale);
-		return NavPointManager.Instance().CalcSpawnPointCount(spawnArea, (float)MapAiPathGenerator.Instance().minAnglePreferred, (float)MapAiPathGenerator.Instance().minAngleDefinite);
+		return NavPointManager.Instance().CalcSpawnPointCount(spawnArea, MapAiPathGenerator.Instance().minAnglePreferred, MapAiPathGenerator.Instance().minAngleDefinite);
 	}
 
 	

@@ -17,12 +17,11 @@ public class BarracksScreen : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		Array values = Enum.GetValues(typeof(TankDefinition.TankType));
-		foreach (TankDefinition.TankType item in values)
+		foreach (TankDefinition.TankType tankType in Enum.GetValues(typeof(TankDefinition.TankType)))
 		{
-			m_tanksByType[item] = new List<TankDefinition>();
-			Transform typeNode = GameObjectUtils.FindChildTransform(base.transform, item.ToString());
-			m_buttonsForType[item] = GameObjectUtils.GetNumberedChildren<BarracksUnitButton>(typeNode);
+			m_tanksByType[tankType] = new List<TankDefinition>();
+			Transform typeNode = GameObjectUtils.FindChildTransform(base.transform, tankType.ToString());
+			m_buttonsForType[tankType] = GameObjectUtils.GetNumberedChildren<BarracksUnitButton>(typeNode);
 		}
 	}
 
@@ -30,50 +29,50 @@ public class BarracksScreen : MonoBehaviour
 	{
 		// Lists are cleared each time the screen opens, so entering it again does not duplicate
 		// definitions.
-		foreach (List<TankDefinition> value in m_tanksByType.Values)
+		foreach (List<TankDefinition> tanks in m_tanksByType.Values)
 		{
-			value.Clear();
+			tanks.Clear();
 		}
 		List<TankDefinition> allDefinitions = TankStore.Instance().GetAllDefinitions();
-		foreach (TankDefinition item in allDefinitions)
+		foreach (TankDefinition definition in allDefinitions)
 		{
-			m_tanksByType[item.m_type].Add(item);
+			m_tanksByType[definition.m_type].Add(definition);
 		}
-		TankFactoryDefinition tankFactoryDefinition = null;
+		TankFactoryDefinition highestFactoryDefinition = null;
 		// Unlocks come from the highest-level tank factory only; with no factory every type shows
 		// as locked.
 		foreach (TankFactoryInstance tankFactory in PlayerData.GetBuildingInventory().m_tankFactories)
 		{
-			TankFactoryDefinition tankFactoryDefinition2 = (TankFactoryDefinition)BuildingStore.Instance().FindBuilding(tankFactory.m_defID);
-			if (tankFactoryDefinition == null || tankFactoryDefinition2.m_level > tankFactoryDefinition.m_level)
+			TankFactoryDefinition factoryDefinition = (TankFactoryDefinition)BuildingStore.Instance().FindBuilding(tankFactory.m_defID);
+			if (highestFactoryDefinition == null || factoryDefinition.m_level > highestFactoryDefinition.m_level)
 			{
-				tankFactoryDefinition = tankFactoryDefinition2;
+				highestFactoryDefinition = factoryDefinition;
 			}
 		}
-		foreach (TankDefinition.TankType value2 in Enum.GetValues(typeof(TankDefinition.TankType)))
+		foreach (TankDefinition.TankType tankType in Enum.GetValues(typeof(TankDefinition.TankType)))
 		{
-			List<BarracksUnitButton> list = m_buttonsForType[value2];
-			List<TankDefinition> list2 = m_tanksByType[value2];
-			bool flag = tankFactoryDefinition != null && tankFactoryDefinition.m_unlockedUnitTypes.Contains(value2);
+			List<BarracksUnitButton> buttons = m_buttonsForType[tankType];
+			List<TankDefinition> definitions = m_tanksByType[tankType];
+			bool typeUnlocked = highestFactoryDefinition != null && highestFactoryDefinition.m_unlockedUnitTypes.Contains(tankType);
 			// Buttons beyond the number of definitions for a type are left as they were.
-			for (int i = 0; i < list.Count && i < list2.Count; i++)
+			for (int i = 0; i < buttons.Count && i < definitions.Count; i++)
 			{
-				list[i].SetTankDefinition(list2[i], flag);
+				buttons[i].SetTankDefinition(definitions[i], typeUnlocked);
 			}
 		}
-		int num = PlayerData.GetTankInventory().GetTotalStorageSpaceFilled();
-		int num2 = 0;
-		foreach (TankFactoryInstance tankFactory2 in PlayerData.GetBuildingInventory().m_tankFactories)
+		int spaceUsed = PlayerData.GetTankInventory().GetTotalStorageSpaceFilled();
+		int tanksBuilding = 0;
+		foreach (TankFactoryInstance tankFactory in PlayerData.GetBuildingInventory().m_tankFactories)
 		{
 			// Space used counts stored tanks plus space reserved by tanks still being built; the
 			// label is capped at the maximum space.
-			num += tankFactory2.GetTotalStorageSpaceNeeded();
-			num2 += tankFactory2.GetNumTanksBuilding();
+			spaceUsed += tankFactory.GetTotalStorageSpaceNeeded();
+			tanksBuilding += tankFactory.GetNumTanksBuilding();
 		}
-		GameObjectUtils.GetChildComponent<UILabel>(base.transform, "CODE_BuildingLabel").text = string.Empty + num2;
+		GameObjectUtils.GetChildComponent<UILabel>(base.transform, "CODE_BuildingLabel").text = string.Empty + tanksBuilding;
 		GameObjectUtils.GetChildComponent<UILabel>(base.transform, "CODE_TotalLabel").text = string.Empty + PlayerData.GetTankInventory().GetTotalNumOfTanks();
 		int maxTankUnitSpace = PlayerData.GetBuildingInventory().GetMaxTankUnitSpace();
-		GameObjectUtils.GetChildComponent<UILabel>(base.transform, "CODE_SpaceUsed").text = string.Empty + Mathf.Min(num, maxTankUnitSpace);
+		GameObjectUtils.GetChildComponent<UILabel>(base.transform, "CODE_SpaceUsed").text = string.Empty + Mathf.Min(spaceUsed, maxTankUnitSpace);
 		GameObjectUtils.GetChildComponent<UILabel>(base.transform, "CODE_SpaceLimit").text = string.Empty + maxTankUnitSpace;
 	}
 }

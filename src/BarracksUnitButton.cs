@@ -100,10 +100,10 @@ public class BarracksUnitButton : MonoBehaviour
 		{
 			// Unlocked
 			m_state.SetState("ACTIVE");
-			int num = (int)PlayerData.GetTankInventory().m_unitCounts[typeIndex];	
+			int unitCount = (int)PlayerData.GetTankInventory().m_unitCounts[typeIndex];	
 			TankSpriteUtils.SetSpriteForTank(m_icon, tankDef);
 		    m_nameLabel.text = tankDef.m_niceName;
-			m_countLabel.text = "" + num;
+			m_countLabel.text = "" + unitCount;
 
 			for (int i = 0; i < m_starIcons.Length; i++)
 			{

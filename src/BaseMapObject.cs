@@ -193,10 +193,10 @@ public class BaseMapObject : MonoBehaviour
 
     private void OnDestroyInBattle()
     {
-        GOStateMachine go = gameObject.GetComponent<GOStateMachine>();
-        if(go)
+        GOStateMachine stateMachine = gameObject.GetComponent<GOStateMachine>();
+        if(stateMachine)
         {
-            go.SetState("Damaged");
+            stateMachine.SetState("Damaged");
         }
 
         // Destroying the base, unlike other buildings, also informs the rewards controller.

@@ -126,37 +126,35 @@ public class BaseScreen : MonoBehaviour
 		PlayerData.GetBaseData().upgradeFinishedEvent += FinishBaseUpgrade;
 		foreach (BuildingInstance building in buildingInventory.m_buildings)
 		{
-			BuildingDefinition definition2 = BuildingStore.Instance().FindBuilding(building.m_defID);
+			BuildingDefinition definition = BuildingStore.Instance().FindBuilding(building.m_defID);
 			BuildingEntry buildingEntry = new BuildingEntry();
 			buildingEntry.buildingInstance = building;
-			buildingEntry.buildingDefinition = definition2;
+			buildingEntry.buildingDefinition = definition;
 			buildingEntry.CalcIsUpgradeAvailable();
-			BuildingMapObject buildingWithInstanceID = BuildingsController.Instance().GetBuildingWithInstanceID(building.ID);
-			DraggableBuildingPlacer component = buildingWithInstanceID.GetComponent<DraggableBuildingPlacer>();
-			NavPointManager.Connection closestConnection = component.GetClosestConnection();
+			BuildingMapObject buildingObject = BuildingsController.Instance().GetBuildingWithInstanceID(building.ID);
+			DraggableBuildingPlacer placer = buildingObject.GetComponent<DraggableBuildingPlacer>();
+			NavPointManager.Connection closestConnection = placer.GetClosestConnection();
 			if (closestConnection != null)
 			{
-				string streetName = closestConnection.a.GetStreetName(closestConnection.b);
-				buildingEntry.roadName = streetName;
+				buildingEntry.roadName = closestConnection.a.GetStreetName(closestConnection.b);
 			}
 			m_buildingEntries.Add(buildingEntry);
 		}
 		foreach (ConstructionInstance construction in buildingInventory.m_constructions)
 		{
-			BuildingDefinition definition3 = BuildingStore.Instance().FindBuilding(construction.m_defID);
-			BuildingEntry buildingEntry2 = new BuildingEntry();
-			buildingEntry2.constructionInstance = construction;
-			buildingEntry2.buildingDefinition = definition3;
-			buildingEntry2.CalcIsUpgradeAvailable();
-			ConstructionMapObject constructionWithInstanceID = BuildingsController.Instance().GetConstructionWithInstanceID(construction.m_instanceID);
-			DraggableBuildingPlacer component2 = constructionWithInstanceID.GetComponent<DraggableBuildingPlacer>();
-			NavPointManager.Connection closestConnection2 = component2.GetClosestConnection();
-			if (closestConnection2 != null)
+			BuildingDefinition definition = BuildingStore.Instance().FindBuilding(construction.m_defID);
+			BuildingEntry buildingEntry = new BuildingEntry();
+			buildingEntry.constructionInstance = construction;
+			buildingEntry.buildingDefinition = definition;
+			buildingEntry.CalcIsUpgradeAvailable();
+			ConstructionMapObject constructionObject = BuildingsController.Instance().GetConstructionWithInstanceID(construction.m_instanceID);
+			DraggableBuildingPlacer placer = constructionObject.GetComponent<DraggableBuildingPlacer>();
+			NavPointManager.Connection closestConnection = placer.GetClosestConnection();
+			if (closestConnection != null)
 			{
-				string streetName2 = closestConnection2.a.GetStreetName(closestConnection2.b);
-				buildingEntry2.roadName = streetName2;
+				buildingEntry.roadName = closestConnection.a.GetStreetName(closestConnection.b);
 			}
-			m_buildingEntries.Add(buildingEntry2);
+			m_buildingEntries.Add(buildingEntry);
 		}
 		m_buildingEntries.Sort((BuildingEntry a, BuildingEntry b) => 
 		{
@@ -203,13 +201,13 @@ public class BaseScreen : MonoBehaviour
 
 	private void ConfigureButton(Transform button, int index)
 	{
-		BuildingOverviewWidget component = button.GetComponent<BuildingOverviewWidget>();
+		BuildingOverviewWidget widget = button.GetComponent<BuildingOverviewWidget>();
 		BuildingEntry buildingEntry = m_buildingEntries[index];
-		m_buildingForWidget[component] = buildingEntry;
+		m_buildingForWidget[widget] = buildingEntry;
 		BuildingInstance buildingInstance = buildingEntry.buildingInstance;
 		BuildingDefinition buildingDefinition = buildingEntry.buildingDefinition;
 		bool animate = buildingEntry.upgradeLevelsAvailable > 0;
-		component.ConfigureButton(buildingInstance, buildingDefinition, animate, buildingEntry.roadName, buildingEntry.isBusy);
+		widget.ConfigureButton(buildingInstance, buildingDefinition, animate, buildingEntry.roadName, buildingEntry.isBusy);
 	}
 
 	private void FinishConstruction(ConstructionInstance constructionInstance, BuildingInstance buildingInstance)
@@ -271,27 +269,26 @@ public class BaseScreen : MonoBehaviour
 		}
 		// Same Resources path convention as the results screen; the prefab must exist for the
 		// current base level.
-		GameObject gameObject = Resources.Load("Buildings/BASE/BASE_LV" + PlayerData.GetBaseData().GetBaseLevel()) as GameObject;
-		m_building = UnityEngine.Object.Instantiate(gameObject) as GameObject;
+		GameObject prefab = Resources.Load("Buildings/BASE/BASE_LV" + PlayerData.GetBaseData().GetBaseLevel()) as GameObject;
+		m_building = UnityEngine.Object.Instantiate(prefab) as GameObject;
 		m_building.transform.parent = m_buildingNode;
 		m_building.transform.localScale = Vector3.one;
 		m_building.transform.localPosition = Vector3.zero;
 		m_building.transform.localRotation = Quaternion.identity;
 		// Only objects that carry a Renderer are moved to the FECharacters layer, not the whole
 		// hierarchy.
-		int num = LayerMask.NameToLayer("FECharacters");
-		Renderer[] componentsInChildren = m_building.GetComponentsInChildren<Renderer>();
-		foreach (Renderer renderer in componentsInChildren)
+		int layer = LayerMask.NameToLayer("FECharacters");
+		foreach (Renderer renderer in m_building.GetComponentsInChildren<Renderer>())
 		{
-			renderer.gameObject.layer = num;
+			renderer.gameObject.layer = layer;
 		}
-		FrontendBuildingTransform component = m_building.GetComponent<FrontendBuildingTransform>();
+		FrontendBuildingTransform frontendTransform = m_building.GetComponent<FrontendBuildingTransform>();
 		// A FrontendBuildingTransform on the prefab overrides the default unit scale and zero
 		// position.
-		if (component != null)
+		if (frontendTransform != null)
 		{
-			m_building.transform.localScale = Vector3.one * component.scale;
-			m_building.transform.localPosition = component.position;
+			m_building.transform.localScale = Vector3.one * frontendTransform.scale;
+			m_building.transform.localPosition = frontendTransform.position;
 		}
 	}
 }

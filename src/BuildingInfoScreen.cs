@@ -155,9 +155,9 @@ public class BuildingInfoScreen : MonoBehaviour
 		{
 			FarmDefinition farmDefinition = (FarmDefinition)m_buildingDefinition;
 			// Oil farms show oil icons; every other farm type shows metal.
-			bool flag = farmDefinition.m_farmType == eResourceType.OIL;
-			m_capacityMetalIcon.SetActive(!flag);
-			m_capacityOilIcon.SetActive(flag);
+			bool isOil = farmDefinition.m_farmType == eResourceType.OIL;
+			m_capacityMetalIcon.SetActive(!isOil);
+			m_capacityOilIcon.SetActive(isOil);
 			if (m_buildingInstance == null)
 			{
 				// With no placed building, capacity shows the maximum and an empty bar.
@@ -171,17 +171,17 @@ public class BuildingInfoScreen : MonoBehaviour
 				m_capacityLabel.text = Mathf.FloorToInt(proportionFinished * (float)farmDefinition.m_maxAmount) + "/" + farmDefinition.m_maxAmount;
 				m_capacityBar.sliderValue = proportionFinished;
 			}
-			m_rateMetalIcon.SetActive(!flag);
-			m_rateOilIcon.SetActive(flag);
+			m_rateMetalIcon.SetActive(!isOil);
+			m_rateOilIcon.SetActive(isOil);
 			m_rateLabel.text = Localization.Get("TEXT_Rate_Per_Min", farmDefinition.m_farmRate);
 			m_rateBar.sliderValue = 1f;
 		}
 		else if (m_buildingDefinition is SiloDefinition)
 		{
 			SiloDefinition siloDefinition = (SiloDefinition)m_buildingDefinition;
-			bool flag2 = siloDefinition.m_resourceType == eResourceType.OIL;
-			m_capacityMetalIcon.SetActive(!flag2);
-			m_capacityOilIcon.SetActive(flag2);
+			bool isOil = siloDefinition.m_resourceType == eResourceType.OIL;
+			m_capacityMetalIcon.SetActive(!isOil);
+			m_capacityOilIcon.SetActive(isOil);
 			if (m_buildingInstance == null)
 			{
 				m_capacityLabel.text = string.Empty + siloDefinition.m_maxStored;
@@ -192,11 +192,11 @@ public class BuildingInfoScreen : MonoBehaviour
 				// A silo's fill level is the player's total stock of that resource over total
 				// storage, applied to this silo's own maximum: 300 of 1200 stored shows "250/1000"
 				// for a 1000 silo.
-				int num = (!flag2) ? PlayerData.GetResourceInventory().GetMetal() : PlayerData.GetResourceInventory().GetOil();
-				int num2 = (!flag2) ? PlayerData.GetResourceInventory().GetMaxNumStoredResources(eResourceType.METAL) : PlayerData.GetResourceInventory().GetMaxNumStoredResources(eResourceType.OIL);
-				float num3 = (float)num / (float)num2;
-				m_capacityLabel.text = Mathf.FloorToInt(num3 * (float)siloDefinition.m_maxStored) + "/" + siloDefinition.m_maxStored;
-				m_capacityBar.sliderValue = num3;
+				int stored = (!isOil) ? PlayerData.GetResourceInventory().GetMetal() : PlayerData.GetResourceInventory().GetOil();
+				int capacity = (!isOil) ? PlayerData.GetResourceInventory().GetMaxNumStoredResources(eResourceType.METAL) : PlayerData.GetResourceInventory().GetMaxNumStoredResources(eResourceType.OIL);
+				float fill = (float)stored / (float)capacity;
+				m_capacityLabel.text = Mathf.FloorToInt(fill * (float)siloDefinition.m_maxStored) + "/" + siloDefinition.m_maxStored;
+				m_capacityBar.sliderValue = fill;
 			}
 		}
 		else if (!(m_buildingDefinition is TankFactoryDefinition))
@@ -280,21 +280,20 @@ public class BuildingInfoScreen : MonoBehaviour
 		// Moves every renderer to the FECharacters layer so the model draws with the frontend
 		// rather than the game world.
 		int layer = LayerMask.NameToLayer("FECharacters");
-		Renderer[] componentsInChildren = m_building.GetComponentsInChildren<Renderer>();
-		foreach (Renderer renderer in componentsInChildren)
+		foreach (Renderer renderer in m_building.GetComponentsInChildren<Renderer>())
 		{
 			renderer.gameObject.layer = layer;
 		}
 		// An optional per-prefab component overrides the default unit scale and zero offset.
-		FrontendBuildingTransform component = m_building.GetComponent<FrontendBuildingTransform>();
-		if (component != null)
+		FrontendBuildingTransform frontendTransform = m_building.GetComponent<FrontendBuildingTransform>();
+		if (frontendTransform != null)
 		{
-			m_building.transform.localScale = Vector3.one * component.scale;
-			m_building.transform.localPosition = component.position;
+			m_building.transform.localScale = Vector3.one * frontendTransform.scale;
+			m_building.transform.localPosition = frontendTransform.position;
 		}
 		if (buildingDef is TurretDefinition)
 		{
-			m_building.SendMessage("OnSetTurretDefinition", (TurretDefinition)buildingDef);
+			m_building.SendMessage("OnSetTurretDefinition", buildingDef);
 		}
 	}
 

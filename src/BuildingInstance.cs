@@ -381,9 +381,9 @@ public class BuildingInventory
         {
             for ( int a = 0; a < constructions.Count; a++ )
             {
-                Hashtable buildingInstance = ( Hashtable )constructions[ a ];
+                Hashtable constructionData = ( Hashtable )constructions[ a ];
                 ConstructionInstance newConstruction = new ConstructionInstance( localPlayer );
-                newConstruction.Read( buildingInstance );
+                newConstruction.Read( constructionData );
                 m_constructions.Add( newConstruction );
                 m_nextID = Mathf.Max( m_nextID, newConstruction.m_instanceID + 1 );
             }
@@ -877,13 +877,13 @@ public class BuildingInventory
 
         if ( building.m_type == eBuildingType.FARM )
         {
-            FarmInstance farmDef = building as FarmInstance;
-            return farmDef.GetFarmType() == resourceType;
+            FarmInstance farm = building as FarmInstance;
+            return farm.GetFarmType() == resourceType;
         }
         else if ( building.m_type == eBuildingType.SILO )
         {
-            SiloInstance siloDef = building as SiloInstance;
-            return siloDef.GetSiloType() == resourceType;
+            SiloInstance silo = building as SiloInstance;
+            return silo.GetSiloType() == resourceType;
         }
         return true;
     }

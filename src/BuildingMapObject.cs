@@ -223,10 +223,10 @@ public class BuildingMapObject : MonoBehaviour
 
     private void OnDestroyInBattle()
     {
-        GOStateMachine go = gameObject.GetComponent<GOStateMachine>();
-        if(go)
+        GOStateMachine stateMachine = gameObject.GetComponent<GOStateMachine>();
+        if(stateMachine)
         {
-            go.SetState("Damaged");
+            stateMachine.SetState("Damaged");
         }
     }
 

@@ -43,9 +43,9 @@ public class BuildingsController : MonoBehaviour
         m_forceBuildingsToNeutral = toggle;
         if (sendCheckState)
         {
-            foreach (Transform transform in base.transform)
+            foreach (Transform child in base.transform)
             {
-                transform.gameObject.SendMessage("OnCheckState", SendMessageOptions.DontRequireReceiver);
+                child.gameObject.SendMessage("OnCheckState", SendMessageOptions.DontRequireReceiver);
             }
         }
     }
@@ -61,11 +61,10 @@ public class BuildingsController : MonoBehaviour
     private GameObject InstantiateBuildingAtCoord(GameObject prefab, MapCoord coords)
     {
         Vector3 position = MapUtils.MapToWorldPos(coords);
-        GameObject obj2 = UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity) as GameObject;
-        obj2.transform.parent = base.transform;
-        DraggableBuildingPlacer component = obj2.GetComponent<DraggableBuildingPlacer>();
-        OrientateBuildingNotOverlappingBase(component, position);
-        return obj2;
+        GameObject building = UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity) as GameObject;
+        building.transform.parent = base.transform;
+        OrientateBuildingNotOverlappingBase(building.GetComponent<DraggableBuildingPlacer>(), position);
+        return building;
     }
 
     private void OrientateBuildingNotOverlappingBase(DraggableBuildingPlacer draggable, Vector3 worldPos)
@@ -76,9 +75,8 @@ public class BuildingsController : MonoBehaviour
         minDistSq *= minDistSq;
         OrientateBuilding(draggable, worldPos);
         Vector3 position = draggable.transform.position;
-        Vector3 vector4 = draggable.transform.position - m_baseBuildingDraggable.transform.position;
-        bool flag = vector4.sqrMagnitude < minDistSq;
-        if (flag)
+        Vector3 offsetFromBase = draggable.transform.position - m_baseBuildingDraggable.transform.position;
+        if (offsetFromBase.sqrMagnitude < minDistSq)
         {
             // Placement is made strict only while searching for a spot clear of the base, then
             // relaxed again so later drags behave as before.
@@ -89,8 +87,7 @@ public class BuildingsController : MonoBehaviour
             draggable.LookForGoodLocationNearOrigin(worldPos, 10f, 50);
             draggable.allowInvalidPlacement = true;
             draggable.m_optionalSuccessCheck = null;
-            string[] textArray1 = new string[] { draggable.name, " overlaps base building, shifted position from ", position.ToString(), " to ", draggable.transform.position.ToString() };
-            Debug.LogWarning(string.Concat(textArray1), draggable);
+            Debug.LogWarning(string.Concat(new string[] { draggable.name, " overlaps base building, shifted position from ", position.ToString(), " to ", draggable.transform.position.ToString() }), draggable);
         }
     }
 
@@ -112,15 +109,15 @@ public class BuildingsController : MonoBehaviour
             // disagree on count.
             prefab = Resources.Load("Buildings/SILO/SILO_OIL_LV0") as GameObject;
         }
-        GameObject obj2 = InstantiateBuildingAtCoord(prefab, buildingInstance.m_coords);
-        BuildingMapObject component = obj2.GetComponent<BuildingMapObject>();
-        if (component != null)
+        GameObject buildingObject = InstantiateBuildingAtCoord(prefab, buildingInstance.m_coords);
+        BuildingMapObject mapObject = buildingObject.GetComponent<BuildingMapObject>();
+        if (mapObject != null)
         {
-            component.Init(buildingInstance, isNewBuild, m_buildingScale);
+            mapObject.Init(buildingInstance, isNewBuild, m_buildingScale);
         }
         // Added even when the prefab has no BuildingMapObject, in which case a null entry goes
         // into the list.
-        m_buildings.Add(component);
+        m_buildings.Add(mapObject);
     }
 
     public void CreateConstruction(ConstructionInstance constructionInstance, bool newConstruction)
@@ -128,10 +125,10 @@ public class BuildingsController : MonoBehaviour
         string constructionPrefabName = BuildingStore.Instance().GetConstructionPrefabName(constructionInstance.m_defID);
         GameObject prefab = Resources.Load("Buildings/CONSTRUCTION/" + constructionPrefabName) as GameObject;
         Assert.Test(prefab != null, "Couldn't find prefab : " + constructionPrefabName);
-        GameObject obj2 = InstantiateBuildingAtCoord(prefab, constructionInstance.m_coords);
-        ConstructionMapObject component = obj2.GetComponent<ConstructionMapObject>();
-        component.Init(constructionInstance, newConstruction);
-        m_constructions.Add(component);
+        GameObject constructionObject = InstantiateBuildingAtCoord(prefab, constructionInstance.m_coords);
+        ConstructionMapObject mapObject = constructionObject.GetComponent<ConstructionMapObject>();
+        mapObject.Init(constructionInstance, newConstruction);
+        m_constructions.Add(mapObject);
     }
 
     /// <summary>
@@ -142,11 +139,11 @@ public class BuildingsController : MonoBehaviour
     {
         GameObject prefab = Resources.Load("Buildings/Templates/BASE") as GameObject;
         Vector3 position = MapUtils.MapToWorldPos(baseData.GetBaseCoords());
-        GameObject obj2 = UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity) as GameObject;
-        obj2.transform.parent = base.transform;
-        m_base = obj2.GetComponent<BaseMapObject>();
+        GameObject baseObject = UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity) as GameObject;
+        baseObject.transform.parent = base.transform;
+        m_base = baseObject.GetComponent<BaseMapObject>();
         m_base.Init(baseData);
-        m_baseBuildingDraggable = obj2.GetComponent<DraggableBuildingPlacer>();
+        m_baseBuildingDraggable = baseObject.GetComponent<DraggableBuildingPlacer>();
         m_baseBuildingDraggable.m_mustFaceForwards = true;
         OrientateBuilding(m_baseBuildingDraggable, position);
         BuildingInventory buildingInventory = baseData.GetBuildingInventory();
@@ -156,9 +153,9 @@ public class BuildingsController : MonoBehaviour
         {
             CreateBuilding(instance, false);
         }
-        foreach (ConstructionInstance instance2 in buildingInventory.m_constructions)
+        foreach (ConstructionInstance construction in buildingInventory.m_constructions)
         {
-            CreateConstruction(instance2, false);
+            CreateConstruction(construction, false);
         }
         m_isLocalBaseBuilt = isLocalBase;
         // Only the local base listens for new and finished constructions; remote bases are static
@@ -169,20 +166,20 @@ public class BuildingsController : MonoBehaviour
             m_buildingInventory.startConstructionCallback += new BuildingInventory.StartConstructionDelegate(CreateNewConstruction);
             m_buildingInventory.finishConstructionCallback += new BuildingInventory.FinishConstructionDelegate(FinishConstruction);
         }
-        return obj2;
+        return baseObject;
     }
 
     public GameObject CreatePOIBase(MapPOI poi)
     {
         GameObject prefab = Resources.Load("Buildings/Templates/POI") as GameObject;
-        GameObject obj2 = UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
-        obj2.transform.parent = Instance().transform;
-        PoiMapObject component = obj2.GetComponent<PoiMapObject>();
-        component.Init(poi);
-        DraggableBuildingPlacer draggable = obj2.GetComponent<DraggableBuildingPlacer>();
+        GameObject poiObject = UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+        poiObject.transform.parent = Instance().transform;
+        PoiMapObject poiMapObject = poiObject.GetComponent<PoiMapObject>();
+        poiMapObject.Init(poi);
+        DraggableBuildingPlacer draggable = poiObject.GetComponent<DraggableBuildingPlacer>();
         draggable.m_mustFaceForwards = true;
         OrientateBuilding(draggable, Vector3.zero);
-        return obj2;
+        return poiObject;
     }
 
     public void DestroyAll()
@@ -194,9 +191,9 @@ public class BuildingsController : MonoBehaviour
             m_buildingInventory.startConstructionCallback -= new BuildingInventory.StartConstructionDelegate(CreateNewConstruction);
             m_buildingInventory.finishConstructionCallback -= new BuildingInventory.FinishConstructionDelegate(FinishConstruction);
         }
-        foreach (Transform transform in base.transform)
+        foreach (Transform child in base.transform)
         {
-            UnityEngine.Object.Destroy(transform.gameObject);
+            UnityEngine.Object.Destroy(child.gameObject);
         }
         m_buildings.Clear();
         m_constructions.Clear();
@@ -206,11 +203,11 @@ public class BuildingsController : MonoBehaviour
 
     public BuildingMapObject GetBuildingWithInstanceID(int id)
     {
-        foreach (BuildingMapObject obj2 in m_buildings)
+        foreach (BuildingMapObject building in m_buildings)
         {
-            if (obj2.GetBuildingInstance().ID == id)
+            if (building.GetBuildingInstance().ID == id)
             {
-                return obj2;
+                return building;
             }
         }
         return null;
@@ -227,20 +224,20 @@ public class BuildingsController : MonoBehaviour
     /// </summary>
     public static void AddBattleComponents(GameObject go, int radius, int health)
     {
-        BattleTarget item = go.AddComponent<BattleTarget>();
-        if (!m_battleTargets.Contains(item))
+        BattleTarget battleTarget = go.AddComponent<BattleTarget>();
+        if (!m_battleTargets.Contains(battleTarget))
         {
-            m_battleTargets.Add(item);
+            m_battleTargets.Add(battleTarget);
         }
-        Health health2 = go.AddComponent<Health>();
-        health2.SetIsBuilding(health);
+        Health healthComponent = go.AddComponent<Health>();
+        healthComponent.SetIsBuilding(health);
         go.AddComponent<BattleTargetHud>();
-        TeamObject obj3 = go.AddComponent<TeamObject>();
+        TeamObject team = go.AddComponent<TeamObject>();
         // Sent before the team and radius are set, so receivers of OnInitForBattle see the
         // defaults.
         go.SendMessage("OnInitForBattle", SendMessageOptions.DontRequireReceiver);
-        obj3.SetIsAttackerTeam(false);
-        obj3.radius = radius;
+        team.SetIsAttackerTeam(false);
+        team.radius = radius;
         PlayAnimationOnClick click = go.GetComponent<PlayAnimationOnClick>();
         if (click != null)
         {

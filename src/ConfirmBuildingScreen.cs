@@ -189,8 +189,8 @@ public class ConfirmBuildingScreen : MonoBehaviour
             BuildingsController buildingsController = BuildingsController.Instance();
             // Takes the last entry of m_constructions as the one StartConstructionLogic just
             // added; this relies on Submit appending it at once.
-            ConstructionMapObject C = buildingsController.m_constructions[buildingsController.m_constructions.Count - 1];
-            ConstructionMapObject.activeConstruction = C;
+            ConstructionMapObject newConstruction = buildingsController.m_constructions[buildingsController.m_constructions.Count - 1];
+            ConstructionMapObject.activeConstruction = newConstruction;
 
             BuildingMapObject.activeBuilding = null;
             BaseMapObject.activeBase = null;

@@ -111,9 +111,9 @@ public class ConstructionMapObject : MonoBehaviour
             PlayerData.GetBaseData().AssignTanksToGarrisons();
 
             // update other garrisons; as adding one may change the tank distribution
-            foreach(GarrisonMapObject go in TrackedObject<GarrisonMapObject>.GetInstances())
+            foreach(GarrisonMapObject garrison in TrackedObject<GarrisonMapObject>.GetInstances())
             {
-                go.UpdateUI();
+                garrison.UpdateUI();
             }
         }
     }

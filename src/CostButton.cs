@@ -53,11 +53,11 @@ public class CostButton : MonoBehaviour
         if (cost > 0)
         {
             costObject.SetActive(true);
-            UILabel componentInChildren = GameObjectUtils.GetComponentInChildren<UILabel>(costObject, true);
-            componentInChildren.text = NGUIUtils.GetNiceNumber(cost);
+            UILabel label = GameObjectUtils.GetComponentInChildren<UILabel>(costObject, true);
+            label.text = NGUIUtils.GetNiceNumber(cost);
             // Oil and metal turn red when the price is above the amount available; a cost equal to
             // the stock stays white. Gems are always white.
-            componentInChildren.color = (resourceType == eResourceType.GEMS) ? Color.white : (!(cost > PlayerData.GetResourceInventory().GetNumAvailable(resourceType)) ? Color.white : Color.red);
+            label.color = (resourceType == eResourceType.GEMS) ? Color.white : (!(cost > PlayerData.GetResourceInventory().GetNumAvailable(resourceType)) ? Color.white : Color.red);
         }
         else
         {

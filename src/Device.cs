@@ -130,18 +130,18 @@ public class Device
 	{
 		if (JNIUtils.RunningOnAndroid())
 		{
-			AndroidJavaObject activity, window;
+			AndroidJavaObject configuration, window;
 
 			// grab the java objects
 			using (AndroidJavaObject actObject = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity"))
 			{
 				window = actObject.Call<AndroidJavaObject>( "getSystemService", "window" );
-				activity = actObject.Call<AndroidJavaObject>( "getResources" ).Call<AndroidJavaObject>( "getConfiguration" );
+				configuration = actObject.Call<AndroidJavaObject>( "getResources" ).Call<AndroidJavaObject>( "getConfiguration" );
 			}
 
 			// get the orientation
             int rotation = window.Call<AndroidJavaObject>( "getDefaultDisplay" ).Call<int>( "getRotation" );
-            int orientation = activity.Get<int>( "orientation" ); 
+            int orientation = configuration.Get<int>( "orientation" ); 
 
 			// all the possible orientation constants
 			int rotation_0 = 0;

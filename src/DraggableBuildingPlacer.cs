@@ -324,9 +324,9 @@ public class DraggableBuildingPlacer : TrackedObject<DraggableBuildingPlacer>
 				if( other == this ){ continue; }
 				if( !other.gameObject.activeSelf ) { continue; }
 
-				float combinedRadius = (radiusBuildings+other.radiusBuildings) * (radiusBuildings+other.radiusBuildings);
+				float combinedRadiusSq = (radiusBuildings+other.radiusBuildings) * (radiusBuildings+other.radiusBuildings);
 				Vector3 diff = m_transform.position - other.m_transform.position;
-				if( diff.sqrMagnitude < combinedRadius )
+				if( diff.sqrMagnitude < combinedRadiusSq )
 				{
 					m_overlapBuilding = other;
 					SetPlacementState( PlacementState.OverlappingBuilding ); // we overlap another building

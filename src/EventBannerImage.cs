@@ -20,8 +20,8 @@ public class EventBannerImage : MonoBehaviour
         RegionEventMetaData metaData = regionEventData.GetMetaData();
         if (metaData != null)
         {
-            DownloadableUITexture component = base.gameObject.GetComponent<DownloadableUITexture>();
-            component.Init(metaData.GetBannerImageURL());
+            DownloadableUITexture bannerTexture = base.gameObject.GetComponent<DownloadableUITexture>();
+            bannerTexture.Init(metaData.GetBannerImageURL());
         }
     }
 }

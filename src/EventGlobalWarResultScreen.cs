@@ -85,16 +85,16 @@ public class EventGlobalWarResultScreen : MonoBehaviour
             m_state = eState.RESULT_LOST;
         }
 
-        var dictionary = AnalyticsTracker.Instance().GetParamsDictionary();
-        dictionary.Add("eventID", m_eventData.GetEventID());
-        dictionary.Add("team", m_eventData.GetTeamIndex().ToString());
-        dictionary.Add("won", (winningTeamIndex == m_eventData.GetTeamIndex()).ToString());
-        dictionary.Add("points", cache.GetCachedEventLeaderboard().GetPlayerScore(PlayerData.GetPlayerID()).ToString());
-        dictionary.Add("home_points", cache.GetRegionEventTeamScore(homeIndex).ToString());
-        dictionary.Add("away_points", cache.GetRegionEventTeamScore(awayIndex).ToString());
-        dictionary.Add("medals_rewarded", m_medalsWon.ToString());
-        dictionary.Add("gems_rewarded", m_gemsWon.ToString());
-        AnalyticsTracker.Instance().LogEvent("region_event_ended", dictionary);
+        var analyticsParams = AnalyticsTracker.Instance().GetParamsDictionary();
+        analyticsParams.Add("eventID", m_eventData.GetEventID());
+        analyticsParams.Add("team", m_eventData.GetTeamIndex().ToString());
+        analyticsParams.Add("won", (winningTeamIndex == m_eventData.GetTeamIndex()).ToString());
+        analyticsParams.Add("points", cache.GetCachedEventLeaderboard().GetPlayerScore(PlayerData.GetPlayerID()).ToString());
+        analyticsParams.Add("home_points", cache.GetRegionEventTeamScore(homeIndex).ToString());
+        analyticsParams.Add("away_points", cache.GetRegionEventTeamScore(awayIndex).ToString());
+        analyticsParams.Add("medals_rewarded", m_medalsWon.ToString());
+        analyticsParams.Add("gems_rewarded", m_gemsWon.ToString());
+        AnalyticsTracker.Instance().LogEvent("region_event_ended", analyticsParams);
     }
 
     private void SetString(Transform root, string labelName, string text)

@@ -22,8 +22,8 @@ public class EventNotificationWidget : MonoBehaviour
     private UILabel m_score_ourTeamScoreLabel;
     private UILabel m_score_theirTeamScoreLabel;
 
-    private UILabel m_ourTeamScoreLabel;
-    private UILabel m_theirTeamScoreLabel;
+    private UILabel m_time_ourTeamScoreLabel;
+    private UILabel m_time_theirTeamScoreLabel;
 
     private UILabel m_time_ourTeamLabel;
     private UILabel m_time_ourTeamShadowLabel;
@@ -65,8 +65,8 @@ public class EventNotificationWidget : MonoBehaviour
         m_timeLabel = GameObjectUtils.GetChildComponent<UILabel>(timeState, "CODE_TimeLabel");
 
         // These score labels come from the TimeUpdate layout; the ScoreUpdate layout has its own.
-        m_ourTeamScoreLabel = GameObjectUtils.GetChildComponent<UILabel>(timeState, "CODE_HomeScore");
-        m_theirTeamScoreLabel = GameObjectUtils.GetChildComponent<UILabel>(timeState, "CODE_AwayScore");
+        m_time_ourTeamScoreLabel = GameObjectUtils.GetChildComponent<UILabel>(timeState, "CODE_HomeScore");
+        m_time_theirTeamScoreLabel = GameObjectUtils.GetChildComponent<UILabel>(timeState, "CODE_AwayScore");
     }
 
     /// <summary>
@@ -133,8 +133,8 @@ public class EventNotificationWidget : MonoBehaviour
             this.m_time_ourTeamShadowLabel.text = ourTeamname;
             this.m_time_theirTeamLabel.text = theirTeamName;
             this.m_time_theirTeamShadowLabel.text = theirTeamName;
-            this.m_ourTeamScoreLabel.text = string.Empty + ourTeamScore;
-            this.m_theirTeamScoreLabel.text = string.Empty + theirTeamScore;
+            this.m_time_ourTeamScoreLabel.text = string.Empty + ourTeamScore;
+            this.m_time_theirTeamScoreLabel.text = string.Empty + theirTeamScore;
             this.m_timeLabel.text = string.Empty;
         };
 

@@ -12,8 +12,8 @@ public class EventPointTypeImage : MonoBehaviour
         RegionEventMetaData metaData = regionEventData.GetMetaData();
         if (metaData != null)
         {
-            DownloadableUITexture component = base.gameObject.GetComponent<DownloadableUITexture>();
-            component.Init(metaData.GetPointsIconImageURL());
+            DownloadableUITexture iconTexture = base.gameObject.GetComponent<DownloadableUITexture>();
+            iconTexture.Init(metaData.GetPointsIconImageURL());
         }
     }
 }

@@ -463,8 +463,8 @@ public class GameStateController : MonoBehaviour
 	{
 		BattleController.Instance().EnsureBattleNotRunning();
 
-		AttackEnemyBaseScreen	base1	= FEScreenManager.Instance().FindScreenComponent<AttackEnemyBaseScreen>("AttackEnemyBase");
-		base1.OnDestroyBase();
+		AttackEnemyBaseScreen	enemyBaseScreen	= FEScreenManager.Instance().FindScreenComponent<AttackEnemyBaseScreen>("AttackEnemyBase");
+		enemyBaseScreen.OnDestroyBase();
 	}
 
 	//-----------------------------------------------------------------------------
@@ -473,8 +473,8 @@ public class GameStateController : MonoBehaviour
 	{
 		BattleController.Instance().EnsureBattleNotRunning();
 
-		AttackPoiScreen	base1	= FEScreenManager.Instance().FindScreenComponent<AttackPoiScreen>("AttackPoi");
-		base1.OnDestroyBase();
+		AttackPoiScreen	poiScreen	= FEScreenManager.Instance().FindScreenComponent<AttackPoiScreen>("AttackPoi");
+		poiScreen.OnDestroyBase();
 	}
 
 	//-----------------------------------------------------------------------------

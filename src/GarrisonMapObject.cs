@@ -168,7 +168,7 @@ public class GarrisonMapObject : TrackedObject<GarrisonMapObject>
 	}
 
 	//-----------------------------------------------------------------------------------
-	void OnCheckState (BuildingInstance farmInstance)
+	void OnCheckState (BuildingInstance instance)
 	{
 		OnCheckState ();
 	}

@@ -118,7 +118,7 @@ public class HammerMapObject : MonoBehaviour
 		}		
 	}
 
-	void OnCheckState (BuildingInstance mineInstance)
+	void OnCheckState (BuildingInstance instance)
 	{
 		OnCheckState ();
 	}

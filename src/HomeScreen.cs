@@ -90,12 +90,12 @@ public class HomeScreen : MonoBehaviour
 
         if (ed.HasRewardsToCollect())
         {
-            GetRegionEventDataLogic regionEventData = PlayerLeaderboardCache.Instance().GetCachedEventLeaderboard();
-            if (regionEventData != null)
+            GetRegionEventDataLogic eventLeaderboard = PlayerLeaderboardCache.Instance().GetCachedEventLeaderboard();
+            if (eventLeaderboard != null)
             {
                 //Cache is invalid if it was recieved before the start of the event
                 float elapsedTime = -ed.GetTimeRemaining();
-                float cacheAge = regionEventData.GetTimeSinceRecieved();
+                float cacheAge = eventLeaderboard.GetTimeSinceRecieved();
                 if (cacheAge < elapsedTime)
                 {
                     FEScreenManager.Instance().PushScreen("EventGlobalWarResults");

@@ -108,14 +108,14 @@ public class LeaderboardMapScreen : MonoBehaviour
         camera.GetComponent<Camera>().enabled = true;
 
         float rayDistance = 0.0f;
-        Ray map = Camera.main.ViewportPointToRay(Vector3.one * 0.5f);
-        Plane mapplane = new Plane(Vector3.up, Vector3.zero);
+        Ray viewRay = Camera.main.ViewportPointToRay(Vector3.one * 0.5f);
+        Plane groundPlane = new Plane(Vector3.up, Vector3.zero);
 
         // Cast from the viewport centre onto the ground plane at y = 0 to find the point the
         // camera is looking at.
-        mapplane.Raycast(map, out rayDistance);
+        groundPlane.Raycast(viewRay, out rayDistance);
 
-        Vector3 worldPos = map.GetPoint(rayDistance); // Where the camera is looking at
+        Vector3 worldPos = viewRay.GetPoint(rayDistance); // Where the camera is looking at
 
         // Convert this into a position we can sample the map from
         Vector3 mapPos = MapUtils.MapToWorldPos(playerCoords);
@@ -308,9 +308,9 @@ public class LeaderboardMapScreen : MonoBehaviour
 
     private void OnRegionsRecieved(TransactionLogic logic)
     {
-        GetChildLeaderboardsLogic getLeaderboardLogic = (GetChildLeaderboardsLogic)logic;
-        LeaderboardMetadata meta = m_leaderboardCache.GetMetadata(getLeaderboardLogic.GetLeaderboardID());
-        m_regionsScreen.SetLeaderboard(getLeaderboardLogic, meta);
+        GetChildLeaderboardsLogic childLeaderboardsLogic = (GetChildLeaderboardsLogic)logic;
+        LeaderboardMetadata meta = m_leaderboardCache.GetMetadata(childLeaderboardsLogic.GetLeaderboardID());
+        m_regionsScreen.SetLeaderboard(childLeaderboardsLogic, meta);
 
         //Show the regions screen
         FEScreenManager.Instance().PushScreen("LeaderboardRegions");

@@ -109,7 +109,7 @@ public class PlayerLeaderboardScreen : MonoBehaviour
         }
 
         // Index of this player's row, staying 0 if they are not in the list.
-        int playerScore = 0;
+        int playerIndex = 0;
 
         LeaderboardScoreEntry[] scores = getLeaderboardLogic.GetScores();
         int numScoresToUse = Mathf.Min(scores.Length, m_players.Length);
@@ -119,7 +119,7 @@ public class PlayerLeaderboardScreen : MonoBehaviour
             m_players[i].gameObject.SetActive(true);
 
             if (scores[i].m_playerID == PlayerData.GetPlayerID())
-                playerScore = i;
+                playerIndex = i;
         }
 
         m_topPlayersGrid.Reposition();
@@ -127,7 +127,7 @@ public class PlayerLeaderboardScreen : MonoBehaviour
 
         // Offset from the player's row, e.g. index 10 gives 5 and a player not in the list gives
         // -5.
-        m_draggablePlayers.Init((playerScore - 2) - 3);
+        m_draggablePlayers.Init((playerIndex - 2) - 3);
 
         //Hook up button labels
         switch (level)

@@ -46,9 +46,9 @@ public class PreAttackUnitCountPanel : MonoBehaviour
 			{
 					tnkTypesCount[idx] = 0;
 			}
-			foreach(TankDefinition definitions in tanks)
+			foreach(TankDefinition definition in tanks)
 			{
-					tnkTypesCount[(int)definitions.m_type] ++;
+					tnkTypesCount[(int)definition.m_type] ++;
 			}
 			for(int i = 0; i < 4 && i < m_labels.Count; ++i)
 			{

@@ -155,8 +155,7 @@ public class ResearchLabMapObject : MonoBehaviour
 		unitUnlockScreen.Init(m_labInstance.GetCurrentResearchTankDef());
 		FEScreenManager.Instance().PushScreen("UnitUnlock");
 
-		CollectVehicleResearchLogic logic = new CollectVehicleResearchLogic(m_labInstance);
-		logic.Submit();
+		new CollectVehicleResearchLogic(m_labInstance).Submit();
 
 		OnCheckState();
 	}

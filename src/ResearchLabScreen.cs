@@ -311,8 +311,7 @@ public class ResearchLabScreen : MonoBehaviour {
 
 	void ResearchStart()
 	{
-		StartVehicleResearchLogic logic = new StartVehicleResearchLogic(m_labInstance, m_selectedResearch.next);
-		logic.Submit(null);
+		new StartVehicleResearchLogic(m_labInstance, m_selectedResearch.next).Submit(null);
 
 		SetBusyState();
 	}
@@ -336,8 +335,7 @@ public class ResearchLabScreen : MonoBehaviour {
 			unitUnlockScreen.Init( def );
 			FEScreenManager.Instance().PushScreen( "UnitUnlock" );
 			
-			InstantCollectVehicleResearchLogic logic = new InstantCollectVehicleResearchLogic(m_labInstance, cost);
-			logic.Submit(null);
+			new InstantCollectVehicleResearchLogic(m_labInstance, cost).Submit(null);
 			SetAvailableState();
 		}
 		else

@@ -199,7 +199,7 @@ public class SRUIGrid : MonoBehaviour
 			
 			// With a vertical arrangement x runs down the column and y steps across columns, so
 			// the two counters trade axes.
-			t.localPosition = (int)arrangement == (int)Arrangement.Horizontal ?
+			t.localPosition = arrangement == Arrangement.Horizontal ?
 								new Vector3(cellWidth * x + centerOffset, -cellHeight * y, 0f) :
 								new Vector3(cellWidth * y + centerOffset, -cellHeight * x, 0f);
 			

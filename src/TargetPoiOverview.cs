@@ -49,25 +49,25 @@ public class TargetPoiOverview : MonoBehaviour
 		int i = 0;
 		while (true)
 		{
-			GameObject obj = GameObjectUtils.FindChildGameObject(m_leaderboardObject.transform, i.ToString());
-			if (obj == null)
+			GameObject rowGameObject = GameObjectUtils.FindChildGameObject(m_leaderboardObject.transform, i.ToString());
+			if (rowGameObject == null)
 			{
 				break;
 			}
 
 			RowObject row = new RowObject();
-			row.gameObject = obj;
-			row.playerNameLabel = GameObjectUtils.FindChildGameObject(obj.transform, "NameLabel").GetComponent<UILabel>();
-			row.medalsLabel = GameObjectUtils.FindChildGameObject(obj.transform, "MedalsLabel").GetComponent<UILabel>();
+			row.gameObject = rowGameObject;
+			row.playerNameLabel = GameObjectUtils.FindChildGameObject(rowGameObject.transform, "NameLabel").GetComponent<UILabel>();
+			row.medalsLabel = GameObjectUtils.FindChildGameObject(rowGameObject.transform, "MedalsLabel").GetComponent<UILabel>();
 
 
-			GameObject rankLabelObj = GameObjectUtils.FindChildGameObject(obj.transform, "PositionLabel");
+			GameObject rankLabelObj = GameObjectUtils.FindChildGameObject(rowGameObject.transform, "PositionLabel");
 			// The rank and the "#" label are optional per row. Rows without a PositionLabel leave
 			// both set to null.
 			if (rankLabelObj != null)
 			{
 				row.rankLabel = rankLabelObj.GetComponent<UILabel>();
-				row.hashLabel = GameObjectUtils.FindChildGameObject(obj.transform, "Label").GetComponent<UILabel>();
+				row.hashLabel = GameObjectUtils.FindChildGameObject(rowGameObject.transform, "Label").GetComponent<UILabel>();
 			}
 
 			m_rowObjects.Add(row);

@@ -132,7 +132,7 @@ public class UILabelNumberTicker : MonoBehaviour
 		// the last value one short.
 		while(m_fraction < 0.99f)
 		{
-			m_current = Mathf.FloorToInt(Mathf.Lerp((float)m_currentStart, (float)m_currentEnd, m_fraction));
+			m_current = Mathf.FloorToInt(Mathf.Lerp(m_currentStart, m_currentEnd, m_fraction));
 			UpdateLabel();
 			
 			float dt = Time.realtimeSinceStartup - previousTime;

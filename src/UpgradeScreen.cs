@@ -632,7 +632,7 @@ public class UpgradeScreen : MonoBehaviour {
 		{
 			// Only turrets are given their definition, so the preview can show the upgraded
 			// turret.
-			m_building.SendMessage( "OnSetTurretDefinition", (TurretDefinition)buildingDef );
+			m_building.SendMessage( "OnSetTurretDefinition", buildingDef );
 		}
 	}
 

@@ -991,7 +991,7 @@ public class ViewBaseScreen : MonoBehaviour
 
 	void OnRandomAttackButton()
 	{
-		TargetBaseOverviewScreen targetBaseOverviewScreen = (TargetBaseOverviewScreen)FEScreenManager.Instance().FindScreenComponent<TargetBaseOverviewScreen>("TargetBaseOverview");
+		TargetBaseOverviewScreen targetBaseOverviewScreen = FEScreenManager.Instance().FindScreenComponent<TargetBaseOverviewScreen>("TargetBaseOverview");
 		targetBaseOverviewScreen.StartQuickMatchFlow("quick_match");
 		OnClearContextMenu();
 	}
