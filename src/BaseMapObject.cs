@@ -111,15 +111,7 @@ public class BaseMapObject : MonoBehaviour
         
         // The prefab's top-level children are moved onto this object, replacing same-named
         // children. This lets an upgrade swap the model while keeping this object's components.
-        Transform[] children = new Transform[go.transform.childCount];
-        for (int i = 0; i < children.Length; i++)
-        {
-            children[i] = go.transform.GetChild(i);
-        }
-        foreach(Transform child in children)
-        {
-            GameObjectUtils.MoveAndReplaceChildGameObjects(transform, child.name, child);
-        }
+        GameObjectUtils.MoveAndReplaceChildGameObjects(transform, go.transform);
         
         Destroy(go);
 

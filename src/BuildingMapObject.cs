@@ -145,15 +145,7 @@ public class BuildingMapObject : MonoBehaviour
         
         GameObject go = Instantiate(prefab) as GameObject;
 
-        List<Transform> children = new List<Transform>();
-        foreach(Transform child in go.transform)
-        {
-            children.Add(child);
-        }
-        foreach(Transform child in children)
-        {
-            GameObjectUtils.MoveAndReplaceChildGameObjects(transform, child.name,child);
-        }
+        GameObjectUtils.MoveAndReplaceChildGameObjects(transform, go.transform);
 
         // Here the values are copied before Destroy, while the base version sends them after; both
         // work because destruction is deferred.

@@ -65,16 +65,7 @@ public class FarmMapObject : MonoBehaviour
 
 			// The prefab's children are moved onto this building and the emptied prefab root is
 			// destroyed right after.
-			List<Transform> widgetChildren = new List<Transform>();
-			foreach (Transform child in widgetModel.transform)
-			{
-				widgetChildren.Add(child);
-			}
-
-			foreach (Transform child in widgetChildren) 
-			{
-				GameObjectUtils.MoveAndReplaceChildGameObjects(this.transform, child.name, child.transform);
-			}
+			GameObjectUtils.MoveAndReplaceChildGameObjects(this.transform, widgetModel.transform);
 
 			Destroy (widgetModel);
 			

@@ -180,4 +180,19 @@ public static class GameObjectUtils
 		child.localRotation = rotation;
 		child.localScale = scale;
 	}
+
+	// Moves every child of source onto parent as above. They are listed first: moving a child out of source shifts the
+	// places of the rest, so a walk over source's children would pass every other one.
+	public static void MoveAndReplaceChildGameObjects(Transform parent, Transform source)
+	{
+		Transform[] children = new Transform[source.childCount];
+		for (int i = 0; i < children.Length; i++)
+		{
+			children[i] = source.GetChild(i);
+		}
+		foreach (Transform child in children)
+		{
+			MoveAndReplaceChildGameObjects(parent, child.name, child);
+		}
+	}
 }

@@ -77,18 +77,9 @@ public class PoiMapObject : MonoBehaviour
 		{
 			GameObject model = Instantiate (resource) as GameObject;
 
-			Transform[] children = new Transform[model.transform.childCount];
-			for( int i = 0; i < children.Length; ++i )
-			{
-				children[i] = model.transform.GetChild(i);
-			}
-
-			foreach (Transform child in children) 
-			{
-				// Children of the loaded model replace same-named children on this object; the
-				// emptied root is then destroyed.
-				GameObjectUtils.MoveAndReplaceChildGameObjects(transform, child.name, child);
-			}
+			// Children of the loaded model replace same-named children on this object; the
+			// emptied root is then destroyed.
+			GameObjectUtils.MoveAndReplaceChildGameObjects(transform, model.transform);
 
 			Destroy (model);
 		} 
