@@ -286,7 +286,7 @@ public class AchievementParams
 	
 	public bool IsMultiLevelAchievement(AchievementType type)
 	{
-		return GetAchievement(type).levels.Length > 1;
+		return GetLevelCount(type) > 1;
 	}
 	
 	public int GetLevelCount(AchievementType type)

@@ -114,10 +114,8 @@ public class BuildingsController : MonoBehaviour
         if (mapObject != null)
         {
             mapObject.Init(buildingInstance, isNewBuild, m_buildingScale);
+            m_buildings.Add(mapObject);
         }
-        // Added even when the prefab has no BuildingMapObject, in which case a null entry goes
-        // into the list.
-        m_buildings.Add(mapObject);
     }
 
     public void CreateConstruction(ConstructionInstance constructionInstance, bool newConstruction)

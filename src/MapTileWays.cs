@@ -146,7 +146,7 @@ public class MapTileWays : MapTileData
 								}
 								else if (tag.Key == "highway")
 								{
-									mapWay.areaFlag = MapWay.eAreaFlag.LANDUSE;
+									mapWay.areaFlag = MapWay.eAreaFlag.NONE;
 								}
 							}
 

@@ -11,11 +11,8 @@ public class OsmMember{
 	#endregion
 
 	#region Attribute: reference
-	/// <summary>
-	/// "ref" is parsed as an int, so ids outside the int range make deserialization fail.
-	/// </summary>
-	[XmlAttribute(DataType="int", AttributeName="ref")]
-	public int		reference;
+	[XmlAttribute(DataType="long", AttributeName="ref")]
+	public long		reference;
 	#endregion
 
 	#region Attribute: role

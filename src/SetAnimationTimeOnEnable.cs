@@ -9,10 +9,10 @@ public class SetAnimationTimeOnEnable : MonoBehaviour
 	private void OnEnable ()
 	{
 		AnimationState animState = animation[m_animationName];
-		animState.time = m_time;
 		animation.clip = animation.GetClip(m_animationName);
 		animation.Play(m_animationName);
 		animation.Rewind();
+		animState.time = m_time;
 		// Sample writes the pose immediately, so the object keeps that frame even when Stop
 		// follows because m_play is false.
 		animation.Sample();

@@ -105,5 +105,8 @@ public class AchievementTests : GameRun
 		Refused(AchievementType.buildXUnits, 0);
 		Assert.False(PlayerData.GetAchievements().IsClaimed(AchievementId.buildXUnits_0));
 		Resources(500, 0);
+		// Building each turret has one level of the three a type can hold; raising the base has three.
+		Assert.False(GameParams.Instance().m_achievementParams.IsMultiLevelAchievement(AchievementType.buildEachTurret));
+		Assert.True(GameParams.Instance().m_achievementParams.IsMultiLevelAchievement(AchievementType.upgradeBaseToLevelX));
 	}
 }

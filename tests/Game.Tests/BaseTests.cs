@@ -29,6 +29,15 @@ public class BaseTests : GameRun
 		Assert.Equal(new[] { "SILO_METAL_LV0", "SILO_OIL_LV0", "FARM_METAL_LV0", "FARM_OIL_LV0" }, BuildingsController.Instance().m_buildings.ConvertAll(b => b.GetBuildingInstance().m_defID));
 		Assert.Equal(1500, PlayerData.GetResourceInventory().GetOil());
 		Assert.True(FEScreenManager.Instance().IsAtScreen("ViewBase"));
+		// A template without a BuildingMapObject gives the map no entry, and the lookups go on.
+		BuildingInstance silo = PlayerData.GetBuildingInventory().m_silos[0];
+		GameObject bare = PlayerLoop.CreatePrefab("Bare");
+		bare.AddComponent<GOStateMachine>();
+		bare.AddComponent<DraggableBuildingPlacer>();
+		PlayerLoop.RegisterPrefab("Buildings/Templates/" + silo.m_type, bare);
+		BuildingsController.Instance().CreateBuilding(silo, false);
+		Assert.Equal(4, BuildingsController.Instance().m_buildings.Count);
+		Assert.Null(BuildingsController.Instance().GetBuildingWithInstanceID(-2));
 	}
 
 	[Fact]

@@ -44,6 +44,14 @@ public class MapTests : GameRun
 		int points = NavPointManager.Instance().GetPoints().Length;
 		Assert.Equal(points, AstarPath.active.graphs[0].nodes.Length);
 		Assert.Single(Directory.GetFiles(Path.Combine(m_dir, "phone", "TileCache", "vector"), "BASE_ANN_*.vec"));
+		// The way service's tile (OSM XML of highways) holds roads, not land-use areas.
+		MapUtils.GetTiles(PlayerData.GetBaseData().GetLocationCoords(), 13, out int x, out int y);
+		WWW ways = new WWW(MapSettings.GetTileWaysUrl(x, y, 13));
+		RunUntil(() => ways.isDone);
+		MapTileWays tile = new MapTileWays(x, y, 13);
+		tile.WaysDownloaded(true, ways.bytes);
+		Assert.NotEmpty(tile.Ways.Values);
+		Assert.All(tile.Ways.Values, w => Assert.Equal(MapWay.eAreaFlag.NONE, w.areaFlag));
 
 		Start("phone");
 		bool downloaded = false;

@@ -34,4 +34,12 @@ public class OsmTests
 		Assert.Equal(new[] { 2, 5, 9 }, Array.ConvertAll(ways, w => w.Id));
 		Assert.Throws<ArgumentException>(() => ways[0].CompareTo("way"));
 	}
+
+	[Fact]
+	public void RelationMembersKeepNodeIdsBeyondTheIntRange()
+	{
+		const string RelationXml = "<relation id=\"7\"><member type=\"node\" ref=\"12345678901\" role=\"stop\"/></relation>";
+		OsmRelation relation = (OsmRelation)new XmlSerializer(typeof(OsmRelation)).Deserialize(new StringReader(RelationXml));
+		Assert.Equal(12345678901L, relation.Members[0].reference);
+	}
 }
