@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -6,8 +7,13 @@ namespace Game.Tests;
 using Assert = Xunit.Assert;
 
 // Effects and widgets that set their animation's time as they come on.
-public class AnimationTests
+public class AnimationTests : IDisposable
 {
+	public void Dispose()
+	{
+		PlayerLoop.Reset();
+	}
+
 	[Fact]
 	public void AnAnimationEnabledAtAConfiguredTimePlaysFromThatTime()
 	{
@@ -22,6 +28,5 @@ public class AnimationTests
 		effect.SetActive(true);
 		Assert.Equal(0.75f, effect.animation["Pulse"].time);
 		Assert.True(effect.animation.isPlaying);
-		PlayerLoop.Reset();
 	}
 }
